@@ -1,0 +1,136 @@
+using Belroza.Mobile.Services.Settings;
+using Newtonsoft.Json;
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+namespace Belroza.Mobile.Services.Connectivity
+{
+    public static class ConnectionService
+    {
+        /// <summary>
+        /// Despite the name this blocks on .Result. Every failure, whether non-success status,
+        /// network error or bad URL, returns an empty string, so callers cannot tell an empty body
+        /// from an error.
+        /// </summary>
+        public static string GetAsync(string url)
+        {
+            try
+            {
+                using (var httpClient = new HttpClient())
+                {
+                    // Each call creates and disposes its own HttpClient, so default headers set
+                    // here never leak between requests.
+                    httpClient.DefaultRequestHeaders.Accept.Clear();
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                    var task = httpClient.GetAsync(url);
+                    var response = task.Result;
+
+                    if (response.IsSuccessStatusCode)
+                    {
+                        var task1 = response.Content.ReadAsStringAsync();
+                        var result = task1.Result;
+                        return result;
+                    }
+                }
+            }
+            catch (System.Exception)
+            {
+                return string.Empty;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The user parameter is not used in the request.
+        /// </summary>
+        public async static Task<string> RunAsync(string url, int user, string token)
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                    // The token travels in a custom "Token" header. Login passes an empty string,
+                    // which still adds the header with no value.
+                    client.DefaultRequestHeaders.Add("Token", token);
+
+                    var response = await client.GetAsync(url);
+                    if (response.IsSuccessStatusCode)
+                        return await response.Content.ReadAsStringAsync();
+                }
+                return string.Empty;
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
+        public async static Task<string> PostAsync(string url, string token, HttpContent content)
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                    client.DefaultRequestHeaders.Add("Token", token);
+
+                    var response = await client.PostAsync(url, content);
+                    if (response.IsSuccessStatusCode)
+                        return await response.Content.ReadAsStringAsync();
+                }
+                return string.Empty;
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
+        public static string Post(string url, string token, HttpContent content)
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                    client.DefaultRequestHeaders.Add("Token", token);
+                    // Blocking on .Result can deadlock if called from a thread with a
+                    // synchronization context, such as the UI thread; prefer PostAsync there.
+                    var task = client.PostAsync(url, content);
+                    var response = task.Result;
+
+                    if (response.IsSuccessStatusCode)
+                    {
+                        var task1 = response.Content.ReadAsStringAsync();
+                        var result = task1.Result;
+                        return result;
+
+                    }
+                }
+                return string.Empty;
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Deserializes a canned JSON string directly with no network call. Malformed input throws
+        /// rather than returning empty.
+        /// </summary>
+        public static T FakeData<T>(string data)
+        {
+            return JsonConvert.DeserializeObject<T>(data);
+        }
+    }
+}

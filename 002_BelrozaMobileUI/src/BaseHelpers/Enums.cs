@@ -1,0 +1,22 @@
+namespace Belroza.Mobile.UI.BaseHelpers
+{
+    /// <summary>
+    /// NotSet comes first, so an unassigned value means no chart chosen.
+    /// </summary>
+    public enum ChartType
+    {
+        NotSet,
+        PieChart,
+        BarChart
+    }
+
+    public enum FormatType
+    {
+        Variation,
+        Decimal,
+        Integer,
+        Default,
+        Money,
+        MoneyDecimal
+    }
+}

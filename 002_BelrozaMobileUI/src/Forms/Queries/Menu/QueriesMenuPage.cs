@@ -1,0 +1,43 @@
+using Belroza.Mobile.Services.Menu;
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace Belroza.Mobile.UI.Forms.Queries.Menu
+{
+    public class QueriesMenuPage : ContentPage
+    {
+        /// <summary>
+        /// Exposed so the master-detail page can hook each list's ItemTapped to close the menu.
+        /// </summary>
+        public List<ListView> Menu { get; set; }
+
+        public QueriesMenuPage()
+        {
+            Title = "Consultas";
+
+            Menu = new List<ListView>();
+
+            var stackMaster = new StackLayout
+            {
+                Spacing = 0,
+                BackgroundColor = Color.Red
+            };
+
+            var stack = new ContentView
+            {
+                Padding = new Thickness(10, 36, 0, 5),
+                Content = new Label
+                {
+                    TextColor = Color.FromHex("AAAAAA"),
+                    Text = "MENU"
+                }
+            };
+
+            var menuYpf = new QueriesMenuListView(MenuService.QueriesMenuItems);
+            stackMaster.Children.Add(stack);
+            // The list is registered in Menu, but only the header label is added to the layout.
+            Menu.Add(menuYpf);
+            Content = stackMaster;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Belroza.Mobile.UI.Models.User
+{
+    /// <summary>
+    /// Carries only the common response fields.
+    /// </summary>
+    public class PasswordChangeModel : BaseModel
+    {
+
+    }
+}

@@ -1,0 +1,70 @@
+using Xamarin.Forms;
+using Belroza.Mobile.Services.Settings;
+using Belroza.Mobile.Services.Helpers;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Belroza.Mobile.Services.Connectivity;
+using Newtonsoft.Json;
+
+namespace Belroza.Mobile.UI.Test
+{
+    /// <summary>
+    /// Page that posts a login request and shows the loading indicator while it waits.
+    /// </summary>
+    public class TestPage : BaseContentPage
+    {
+        private Label lb = new Label();
+        public TestPage()
+        {
+            var def = new Button { Text = "load data" };
+            lb.Text = "nada";
+
+            def.Clicked += async (sender, args) =>
+            {
+                lb.Text = "pepe";
+                await Load();
+            };
+
+            var stack = new StackLayout();
+            stack.Children.Add(FormActivityIndicator);
+            stack.Children.Add(def);
+            stack.Children.Add(lb);
+            this.Content = stack;
+        }
+
+        private async Task Load()
+        {
+            // IsBusy drives the indicator bound in the base page.
+            IsBusy = true;
+
+            await LoadFromWebServer();
+
+            lb.Text = "Todo";
+            // If the load throws, this line is skipped and IsBusy stays true.
+            IsBusy = false;
+
+        }
+
+        private Task<string> LoadFromWebServer()
+        {
+            // The request and JSON parsing run on a worker thread; the result string is not used
+            // by Load.
+            return Task.Run(async () =>
+            {
+                var postParams = new FormUrlEncodedContent(new[]
+{
+                               new KeyValuePair<string, string>("id", "<ID>"),
+                               new KeyValuePair<string, string>("usuario", "<USER>"),
+                               new KeyValuePair<string, string>("pass", "<PASSWORD>")});
+
+                var response = await ConnectionService.PostAsync(
+                    loginUrl: string.Format(SysVar.GetUrl("login")),
+                    token: string.Empty,
+                    parameters: postParams);
+
+                return JsonConvert.DeserializeObject<Belroza.Mobile.Services.Security.UserResponse>(response).Success.ToString();
+            });
+        }
+    }
+}
