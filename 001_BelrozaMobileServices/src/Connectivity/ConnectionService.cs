@@ -45,7 +45,7 @@ namespace Belroza.Mobile.Services.Connectivity
         /// <summary>
         /// The user parameter is not used in the request.
         /// </summary>
-        public async static Task<string> RunAsync(string url, int user, string token)
+        public async static Task<string> RunAsync(string url, int user, string token = "")
         {
             try
             {

@@ -37,7 +37,7 @@ namespace Belroza.Mobile.Services.Orders
             };
         }
 
-        public static OrderExchangeValidationResult ValidateExchangeOrder(FundOrder order)
+        public static OrderExchangeValidationResult ValidateExchange(ExchangeOrder order)
         {
             var result = new List<string>();
            

@@ -42,6 +42,14 @@ namespace Belroza.Mobile.Services.Settings
         }
 
         /// <summary>
+        /// The strings of a list under "client"; throws like GetClient when the key is absent.
+        /// </summary>
+        public static System.Collections.Generic.List<string> GetClientList(string code)
+        {
+            return ((Newtonsoft.Json.Linq.JToken)GetValue("client", code, isList: true)).ToObject<System.Collections.Generic.List<string>>();
+        }
+
+        /// <summary>
         /// Unlike the other getters, a missing text gives an empty string instead of throwing, so
         /// validation messages never fail on absent texts.
         /// </summary>

@@ -1,5 +1,13 @@
 namespace Belroza.Model.Annotations
 {
+	/// <summary>
+	/// Marks a parameter or member whose value may be null.
+	/// </summary>
+	[System.AttributeUsage(System.AttributeTargets.All)]
+	public sealed class CanBeNullAttribute : System.Attribute
+	{
+	}
+
 	public enum AssertionConditionType
 	{
 		IS_TRUE = 0,

@@ -6,7 +6,9 @@ namespace Belroza.Model.Enums
 		/// <summary>
 		/// The numeric value is what gets serialized, so 9000 must stay as is.
 		/// </summary>
-		Dolares = 9000
+		Dolares = 9000,
+		ARS = Pesos,
+		USD = Dolares
 	}
 
 }

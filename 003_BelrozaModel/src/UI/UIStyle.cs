@@ -9,6 +9,27 @@ namespace Belroza.Model.UI
 		Success,
 		Primary,
 		Default,
-		Custom
+		Custom,
+		Accent,
+		Base,
+		BaseHorizontal,
+		BlueButtonRoundCorners,
+		Caution,
+		DARK,
+		File,
+		Info,
+		LightGray,
+		Link,
+		MainButton,
+		NORMAL,
+		None,
+		Quaternary,
+		SECONDARY,
+		Secondary,
+		SecondaryButton,
+		SelectedOption,
+		SimpleButton,
+		Warning,
+		reverse
 	}
 }

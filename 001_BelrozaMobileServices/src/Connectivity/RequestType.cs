@@ -1,0 +1,7 @@
+namespace Belroza.Mobile.Services.Connectivity
+{
+    public enum RequestType
+    {
+        Get
+    }
+}
