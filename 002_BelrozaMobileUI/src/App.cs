@@ -9,6 +9,7 @@ using Belroza.Mobile.UI.Forms.Main;
 using Belroza.Mobile.UI.Forms.Orders;
 using Belroza.Mobile.UI.Forms.Prices;
 using Belroza.Mobile.UI.Forms.Queries.AccountBrief;
+using Belroza.Mobile.UI.Forms.Test;
 using Belroza.Mobile.UI.Forms.User;
 using Belroza.Mobile.UI.Models;
 using Belroza.Mobile.UI.Models.Auth;
@@ -37,6 +38,7 @@ namespace Belroza.Mobile.UI
         public static CustomPricesMenuItem lastPanel = null;
         public static string Token = string.Empty;
         public static AppModel AppInfo = new AppModel();
+        public static Models.User.ContactsModel Contacts { get; set; } = new Models.User.ContactsModel { Result = new Models.User.Contacts() };
         
 
         public static bool Demo = false;
@@ -86,7 +88,7 @@ namespace Belroza.Mobile.UI
         /// </summary>
         public static bool GetSettings(string company, string version)
         {
-            var json = JsonConvert.DeserializeObject<dynamic>(ConnectionService.GetAsync("https://firestore.googleapis.com/v1/projects/YOUR_PROJECT_ID/databases/(default)/documents/Routes/" + company + version));
+            var json = JsonConvert.DeserializeObject<dynamic>(ConnectionService.GetAsync(Const.SettingsUrl + company + version));
             var result = string.Empty;
 
             //si el cliente no tiene acceso a internet verifico si me guardo alguna configuracion previa y los datos de usuario
@@ -187,7 +189,7 @@ namespace Belroza.Mobile.UI
 		/// term is 1-based and becomes a 0-based index, so term 1 selects index 0. For option
 		/// tickers index 1 is always forced, overriding any term passed in.
 		/// </summary>
-		public static void SetOrderPage(string ticker, int orderNumber, decimal? quantity, decimal? price, decimal? amount, bool? buy, int? term = null)
+		public static void SetOrderPage(string ticker, int orderNumber = 0, decimal? quantity = null, decimal? price = null, decimal? amount = null, bool? buy = null, int? term = null)
 		{
 			var master = App.Current.MainPage as MainMasterDetailPage;
 			var page = new PageHistory("OrdersPage", new OrdersPage());

@@ -1,10 +1,8 @@
 using System.Threading.Tasks;
-using Belroza.Mobile.Screens.UI;
 using Belroza.Mobile.Services.Helpers;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Connectivity;
-using Belroza.Mobile.UI.Screens;
 using Belroza.Model.Prices;
 using Xamarin.Forms;
 

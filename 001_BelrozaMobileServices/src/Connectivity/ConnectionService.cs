@@ -70,7 +70,7 @@ namespace Belroza.Mobile.Services.Connectivity
             }
         }
 
-        public async static Task<string> PostAsync(string url, string token, HttpContent content)
+        public async static Task<string> PostAsync(string loginUrl, string token, HttpContent parameters)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace Belroza.Mobile.Services.Connectivity
 
                     client.DefaultRequestHeaders.Add("Token", token);
 
-                    var response = await client.PostAsync(url, content);
+                    var response = await client.PostAsync(loginUrl, parameters);
                     if (response.IsSuccessStatusCode)
                         return await response.Content.ReadAsStringAsync();
                 }

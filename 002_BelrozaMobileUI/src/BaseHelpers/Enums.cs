@@ -17,6 +17,9 @@ namespace Belroza.Mobile.UI.BaseHelpers
         Integer,
         Default,
         Money,
-        MoneyDecimal
+        MoneyDecimal,
+        int_format,
+        money_format,
+        percent_format
     }
 }

@@ -560,7 +560,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
             return Color.White;
         }
 
-        public static StackLayout CreatePanelSelector(string text, EventHandler eventHandler, bool goBack)
+        public static StackLayout CreatePanelSelector(string text, EventHandler eventHandler, bool goBack = false)
         {
             StackLayout layout = new StackLayout
             {

@@ -14,5 +14,11 @@ namespace Belroza.Mobile.UI.UI
             this.Spacing = 5;
             this.BackgroundColor = UIHelper.GetUIColor("backgroundColor");
         }
+
+        public BaseContainer AddChild(View child)
+        {
+            Children.Add(child);
+            return this;
+        }
     }
 }

@@ -7,8 +7,20 @@ namespace Belroza.Mobile.UI.UI
     /// <summary>
     /// Date picker showing day/month/year by default.
     /// </summary>
-    public class BaseDatePicker : DatePicker
+    public class BaseDatePicker : DatePicker, ILabeleable
     {
+        public string Label { get; set; }
+
+        public BaseDatePicker(string label) : this()
+        {
+            Label = label;
+        }
+
+        public BaseLabel CreateLabel(string text = null)
+        {
+            return new BaseLabel(text ?? Label, Belroza.Model.UI.UIStyle.Default);
+        }
+
         private const string DateFormat = "dd/MM/yyyy";
 
         public BaseDatePicker(

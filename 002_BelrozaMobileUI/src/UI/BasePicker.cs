@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Belroza.Mobile.Services.Models.Application;
 using Belroza.Mobile.UI.Connectivity;
 using Belroza.Model.UI;
 using Xamarin.Forms;
@@ -15,8 +14,10 @@ namespace Belroza.Mobile.UI.UI
 
         public BasePicker(string placeHolder,                          
                           List<T> items, 
-                          int? selectedIndex = null)
+                          int? selectedIndex = null,
+                          System.EventHandler selectedIndexChanged = null)
         {
+            if (selectedIndexChanged != null) this.SelectedIndexChanged += selectedIndexChanged;
             this.Label = placeHolder;
             this.ItemsSource = items;
             // Without selectedIndex the picker starts with nothing selected.

@@ -15,7 +15,7 @@ namespace Belroza.Mobile.UI.UI
         /// <param name="grid">Target grid</param>
         /// <param name="titles">All the columns names</param>
         /// <param name="position">(Optional) column span of each title</param>
-        public static void CreateHeader(Grid grid, string[] titles, [CanBeNull] int[] position = null)
+        public static void CreateHeader(this Grid grid, string[] titles, [CanBeNull] int[] position = null)
         {
             //Contador de vuelta de elementos en lista
             var i = 0;
@@ -65,7 +65,7 @@ namespace Belroza.Mobile.UI.UI
                 textColor,
                 gestureRecognizer: null,
                 fontSize: 12,
-                horizontalTextAlignment: TextAlignment.Center);
+                verticalTextAlignment: TextAlignment.Center);
 
             // Overrides the fixed 12 passed above, so the fontSize argument is the size that
             // shows.

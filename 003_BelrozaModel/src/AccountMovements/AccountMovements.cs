@@ -19,7 +19,7 @@ namespace Belroza.Model.AccountMovements
 		[JsonProperty(PropertyName = "moneda")]
 		public Currency Currency { get; set; }
 		[JsonProperty(PropertyName = "tipoCuenta")]
-		public int BankAccountType { get; set; }
+		public string BankAccountType { get; set; }
 		[JsonProperty(PropertyName = "nombreTitular")]
 		public string AccountHolderName { get; set; }
 		[JsonProperty(PropertyName = "cuitTitular")]
@@ -30,7 +30,7 @@ namespace Belroza.Model.AccountMovements
 		/// Note the parameter order differs from the assignment order: bankAccountNumber comes
 		/// fourth, before currency.
 		/// </summary>
-		public AddBankAccountRequest(string idNumber, int accountNumber, string cbu, string bankAccountNumber, Currency currency, int bankAccountType, string accountHolderName, string accountHolderCuit)
+		public AddBankAccountRequest(string idNumber, int accountNumber, string cbu, string bankAccountNumber, Currency currency, string bankAccountType, string accountHolderName, string accountHolderCuit)
 		{
 			IdNumber = idNumber;
 			AccountNumber = accountNumber;

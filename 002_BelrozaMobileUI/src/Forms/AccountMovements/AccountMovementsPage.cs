@@ -6,21 +6,15 @@ using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.UI;
 using Belroza.Model;
 using Belroza.Model.Enums;
-using Belroza.Model.Exceptions;
 using Belroza.Model.Orders;
 using Xamarin.Forms;
 using Belroza.Model.UI;
-using Belroza.Mobile.Services.AccountMovements;
-using Belroza.Mobile.Services.General;
 using Belroza.Mobile.Services.Security;
-using Belroza.Mobile.Services.Services.Orders;
 using Belroza.Mobile.UI.Models.AccountMovements;
 using Belroza.Mobile.UI.Forms.AccountMovements;
 using System.Net.Http;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.Forms.Orders;
-using Belroza.Model.Services.Orders;
-using Belroza.Model.Orders.Transactions;
 
 namespace Belroza.Mobile.UI.Forms.AccountMovements
 {
@@ -207,7 +201,7 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
 
             _sendBtn.Clicked += async (sender, args) => await VerifyTransfer();
 
-            var cleanBtn = new BaseButton("Limpiar", UIStyle.SimpleButton, clickedAction: (s, e) => ClearForm());
+            var cleanBtn = new BaseButton("Limpiar", UIStyle.SimpleButton, onClick: (s, e) => ClearForm());
             var addBankAccBtn = new BaseButton("Agregar Cuenta Bancaria", UIStyle.MainButton);
             addBankAccBtn.Clicked += async (sender, args) =>
             {

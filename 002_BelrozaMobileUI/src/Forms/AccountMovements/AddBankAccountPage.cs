@@ -1,4 +1,3 @@
-using Belroza.Mobile.Services.AccountMovements;
 using Belroza.Mobile.Services.Security;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
@@ -31,7 +30,7 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
 
             _sendBtn = new BaseButton("Aceptar", UIStyle.SelectedOption);
             _returnBtn = new BaseButton("Volver", UIStyle.SecondaryButton,
-                clickedAction: async (s, e) => await Navigation.PopModalAsync());
+                onClick: async (s, e) => await Navigation.PopModalAsync());
             _errorLabel = new BaseLabel();
 
             var entryCbu = new BaseEntry("CBU", Keyboard.Numeric, 22);
@@ -65,7 +64,7 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
                 // field is picked up on the next attempt.
                 var model = new AddBankAccountRequest(
                     App.CurrentUser.IdNumber, App.AppInfo.AccountNumber,
-                    entryCbu.Text, currencySelector.GetValue(), accountTypeSelector.GetValue(), 
+                    entryCbu.Text, null, currencySelector.GetValue(), accountTypeSelector.GetValue(), 
                     holderName.Text, holderCuit.Text);
 
                 var validationResponse = ValidateInfo(model);

@@ -176,7 +176,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 null,
                 null,
                 null,
-                fontSize: 20f);
+                fontSize: 20);
 
             // With zero prices the page still renders. CalculateAmount's zero check then keeps a
             // peso amount from dividing by zero.
@@ -199,11 +199,11 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 Model,
                 keyboard: Keyboard.Numeric,
                 converter: new DecimalConverter());
-            var quantityLabel = UIHelper.EntryLabel(quantity, withImage: false, inverted: true);
+            var quantityLabel = UIHelper.EntryLabel(quantity, hidded: false);
             // Read-only result of the conversion. It always shows the other currency from the one
             // typed in the bound entry.
             MultipliedQuantityEntry = new Entry { Text = "0", IsEnabled = false, HorizontalTextAlignment = TextAlignment.End };
-            var MultipliedQuantityEntryLabel = UIHelper.EntryLabel(MultipliedQuantityEntry, withImage: false, inverted: true);
+            var MultipliedQuantityEntryLabel = UIHelper.EntryLabel(MultipliedQuantityEntry, hidded: false);
             MultipliedQuantityEntryLabel.Text = GetText("amountDollar");
 
             var exchangeImage = new Image { Source = "exchangeChange.png", HorizontalOptions = LayoutOptions.End, WidthRequest = 40, HeightRequest = 40 };
@@ -235,8 +235,8 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             };
 
             var margin = new Thickness(3);
-            var buyBtn = new BaseButton(GetText("buyButton"), UIStyle.Info, margin: margin);
-            var sellBtn = new BaseButton(GetText("sellButton"), UIStyle.Danger, margin: margin);
+            var buyBtn = new BaseButton(GetText("buyButton"), UIStyle.Info, padding: margin);
+            var sellBtn = new BaseButton(GetText("sellButton"), UIStyle.Danger, padding: margin);
             buyBtn.Clicked += (sender, args) =>
             {
                 SetOperation(true);

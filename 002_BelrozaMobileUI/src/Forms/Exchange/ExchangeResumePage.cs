@@ -10,7 +10,6 @@ using Belroza.Mobile.UI.Models.Orders;
 using Belroza.Mobile.UI.UI;
 using Belroza.Model.UI;
 using Newtonsoft.Json;
-using Belroza.Mobile.Services.Model;
 
 namespace Belroza.Mobile.UI.Forms.Exchange
 {
@@ -157,9 +156,9 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 
 							//Terms
 							UIHelper.CreateLabelWithBorder(
-								text: GetText("terms"),
+								text: GetText("terms"), textAlignment: TextAlignment.Center, borderSize: 0, borderColor: UIHelper.GetUIColor("infoBlueBack"), padding: 5,
 								fontSize: 12,
-								backgroundColor: UIHelper.GetUIColor("infoBlueBack"),
+								bgColor: UIHelper.GetUIColor("infoBlueBack"),
 								textColor: UIHelper.GetUIColor("infoBlue")),
 
 							//imagen

@@ -5,7 +5,6 @@ using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.BaseHelpers.Converters;
 using Belroza.Mobile.UI.Models;
 using Belroza.Mobile.UI.Models.Funds;
-using Belroza.Mobile.UI.Services.Languages;
 using Belroza.Mobile.UI.UI;
 using Xamarin.Forms;
 using Belroza.Mobile.Services.Orders;
@@ -29,7 +28,7 @@ namespace Belroza.Mobile.UI.Forms.Funds
             #region Buttons
 
             var sendButton = new BaseButton("Enviar");
-            var clearButton = new BaseButton("Limpiar", buttonType: Belroza.Model.UI.UIStyle.Secondary);
+            var clearButton = new BaseButton("Limpiar", style: Belroza.Model.UI.UIStyle.Secondary);
 
             // The picker lists fund names and binds the selection to the model's Symbol.
             var fundPicker = UIHelper.CreateBindedPicker(x => x.Symbol, Model, Model.Funds.Select(x => x.Name).ToList(), null, null, "Seleccione el FCI");
@@ -38,7 +37,7 @@ namespace Belroza.Mobile.UI.Forms.Funds
             // the model's Amount.
             var amountEntry = UIHelper.CreateBindedEntry<FundOrderModel>("Monto", x => x.Amount, Model, true, Keyboard.Numeric, Color.White, new DecimalConverter(), TextAlignment.Start, 16, null);
             var amountLabel = UIHelper.EntryLabel(amountEntry, false, true);
-            var cleanButton = new BaseButton(GetText("clean"), buttonType: Belroza.Model.UI.UIStyle.Secondary, grayStyle: true);
+            var cleanButton = new BaseButton(GetText("clean"), style: Belroza.Model.UI.UIStyle.Secondary);
 
             sendButton.Clicked += async (sender, args) => {
                 // Turning IsBusy on before the service call lets the form's activity indicator

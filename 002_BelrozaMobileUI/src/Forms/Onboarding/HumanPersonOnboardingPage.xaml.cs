@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
-using Belroza.Model.UI.Onboarding;
 using Belroza.Mobile.UI.UI;
 using Belroza.Model.UI;
 

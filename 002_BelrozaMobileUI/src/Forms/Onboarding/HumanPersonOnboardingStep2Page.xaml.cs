@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Belroza.Model.UI;
-using Belroza.Model.UI.Onboarding;
 using Belroza.Mobile.UI.UI;
-using Belroza.Mobile.UI.UI.Chart;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

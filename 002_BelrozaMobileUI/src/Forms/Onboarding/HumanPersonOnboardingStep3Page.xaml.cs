@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using System.Collections.Generic;
-using Belroza.Model.UI.Onboarding;
 using Belroza.Model.UI;
 using Belroza.Mobile.UI.UI;
 

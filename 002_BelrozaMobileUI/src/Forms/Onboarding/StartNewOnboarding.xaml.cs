@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Belroza.Model.UI.Onboarding;
 using Belroza.Model.UI;
 using Belroza.Mobile.UI.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Belroza.Mobile.Services.Onboarding;
 
 namespace Belroza.Mobile.UI.Forms.Onboarding
 {

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Belroza.Mobile.Services.Settings;
-using Belroza.Mobile.UI.Annotations;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models.Orders;
 using Belroza.Model.Orders;

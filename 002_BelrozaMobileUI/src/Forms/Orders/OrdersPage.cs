@@ -406,13 +406,13 @@ namespace Belroza.Mobile.UI.Forms.Orders
             SignalRClient.On<Price>("sendStock", UpdateStock);
             SignalRClient.On<Price>("sendStartStock", UpdateStock);
 
-            var buyPrice = UIHelper.CreateLabel<StockModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, StockPrice, showFullInfoFlag: true);
-            var variationPrice = UIHelper.CreateLabel<StockModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.End, StockPrice, 20, false, null, LayoutOptions.EndAndExpand, showFullInfoFlag: true);
-            var ticker = UIHelper.CreateLabel<StockModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, StockPrice, 20, false, null, LayoutOptions.StartAndExpand, showFullInfoFlag: true);
-            var buyQuantity = UIHelper.CreateLabel<StockModel>(x => x.BuyQuantity, FormatType.Integer, Color.FromHex(SysVar.GetUI("buyPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12, showFullInfoFlag: true);
-            var buyPrices = UIHelper.CreateLabel<StockModel>(x => x.BuyPrice, FormatType.Decimal, Color.FromHex(SysVar.GetUI("buyPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12, showFullInfoFlag: true);
-            var sellPrices = UIHelper.CreateLabel<StockModel>(x => x.SellPrice, FormatType.Decimal, Color.FromHex(SysVar.GetUI("sellPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12, showFullInfoFlag: true);
-            var sellQuantity = UIHelper.CreateLabel<StockModel>(x => x.SellQuantity, FormatType.Integer, Color.FromHex(SysVar.GetUI("sellPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12, showFullInfoFlag: true);
+            var buyPrice = UIHelper.CreateLabel<StockModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, StockPrice);
+            var variationPrice = UIHelper.CreateLabel<StockModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.End, StockPrice, 20, false, null, LayoutOptions.EndAndExpand);
+            var ticker = UIHelper.CreateLabel<StockModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, StockPrice, 20, false, null, LayoutOptions.StartAndExpand);
+            var buyQuantity = UIHelper.CreateLabel<StockModel>(x => x.BuyQuantity, FormatType.Integer, Color.FromHex(SysVar.GetUI("buyPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12);
+            var buyPrices = UIHelper.CreateLabel<StockModel>(x => x.BuyPrice, FormatType.Decimal, Color.FromHex(SysVar.GetUI("buyPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12);
+            var sellPrices = UIHelper.CreateLabel<StockModel>(x => x.SellPrice, FormatType.Decimal, Color.FromHex(SysVar.GetUI("sellPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12);
+            var sellQuantity = UIHelper.CreateLabel<StockModel>(x => x.SellQuantity, FormatType.Integer, Color.FromHex(SysVar.GetUI("sellPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12);
 
             #region Eventing
 

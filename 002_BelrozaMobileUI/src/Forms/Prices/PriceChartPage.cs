@@ -1,13 +1,10 @@
 using System;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
-using Belroza.Mobile.UI.Models.Base;
 using Belroza.Mobile.UI.UI;
-using Belroza.Mobile.UI.UI.HTML;
 using Belroza.Model;
 using Belroza.Model.UI;
 using Xamarin.Forms;
-using Belroza.Mobile.UI.HTMLParser;
 using Belroza.Mobile.UI.Models.Prices;
 
 namespace Belroza.Mobile.UI.Forms.Prices

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using Belroza.Mobile.UI.Enums;
-using Belroza.Mobile.UI.Model;
 using Belroza.Mobile.UI.Models.Prices;
 using System.Threading.Tasks;
 using Belroza.Mobile.UI.BaseHelpers;
@@ -14,7 +12,6 @@ using System.Collections.ObjectModel;
 using Belroza.Mobile.Services.Prices;
 using Belroza.Mobile.UI.Connectivity;
 using Belroza.Mobile.Services.Menu;
-using Belroza.Mobile.UI.Services.Connectivity;
 using Belroza.Mobile.UI.UI;
 using Belroza.Mobile.Services.Settings;
 

@@ -4,8 +4,6 @@ using System.Net.Http;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models.Orders;
-using Belroza.Mobile.UI.ViewModels.Stocks;
-using Belroza.Model.MiFid.Operations;
 using Belroza.Model.UI;
 using Xamarin.Forms;
 

@@ -10,14 +10,8 @@ using Belroza.Mobile.UI.UI;
 using System.Net.Http;
 using Belroza.Mobile.UI.Models.Orders;
 using Belroza.Mobile.Services.Settings;
-using Belroza.Mobile.UI.Models.Accounts;
-using Belroza.Mobile.UI.Models.Settlements;
 using Belroza.Mobile.UI.Models.Prices;
-using Belroza.Mobile.UI.Pages;
-using Belroza.Mobile.UI.Orders;
 using Belroza.Mobile.UI.Models.Queries;
-using Belroza.Mobile.Services.Services.Helpers;
-using Belroza.Mobile.UI.Models.Charts;
 using OxyPlot.Xamarin.Forms;
 using OxyPlot;
 

@@ -1,5 +1,4 @@
 using System;
-using Belroza.Model.Queries;
 
 namespace Belroza.Mobile.UI.Models.Queries
 {

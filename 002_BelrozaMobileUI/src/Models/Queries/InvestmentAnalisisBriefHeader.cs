@@ -1,7 +1,5 @@
-using Belroza.Model.Queries;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Belroza.Model.PortfolioAnalysis;
 
 namespace Belroza.Mobile.UI.Models.Queries
 {
@@ -12,7 +10,7 @@ namespace Belroza.Mobile.UI.Models.Queries
     {
 
         [JsonProperty(PropertyName = "Totales")]
-        public Model.Queries.Totals Totals { get; set; }
+        public Totals Totals { get; set; }
 
         [JsonProperty(PropertyName = "Activos")]
         public List<AccountBriefItem> Assets { get; set; }

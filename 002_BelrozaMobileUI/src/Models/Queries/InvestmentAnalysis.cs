@@ -1,7 +1,5 @@
-using Belroza.Model.Queries;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Belroza.Model.PortfolioAnalysis;
 
 namespace Belroza.Mobile.UI.Models.Queries
 {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Forms.User.StockAccount;
-using Belroza.Mobile.UI.Helpers;
 using Belroza.Mobile.UI.Models.General;
 using Belroza.Mobile.UI.Models.Queries;
 using Xamarin.Forms;

@@ -9,8 +9,8 @@ using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models.Queries;
 using Belroza.Mobile.UI.UI;
+using Belroza.Model.UI;
 using Xamarin.Forms;
-using PullToRefreshLayout = Refractored.XamForms.PullToRefresh.PullToRefreshLayout;
 
 #endregion
 
@@ -225,11 +225,11 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
         private BaseCard CreateSearchBar()
         {
             // Picking a date only updates param; nothing reloads until Buscar is tapped.
-            var fromDate = new BaseDatePicker(GetStartDate(), onSelected: (x, e) => { param[1] = e.NewDate.ToString(DateFormat); });
-            var toDate = new BaseDatePicker(GetEndDate(), onSelected: (x, e) => { param[2] = e.NewDate.ToString(DateFormat); });
+            var fromDate = new BaseDatePicker(GetStartDate(), dateSelected: (x, e) => { param[1] = e.NewDate.ToString(DateFormat); });
+            var toDate = new BaseDatePicker(GetEndDate(), dateSelected: (x, e) => { param[2] = e.NewDate.ToString(DateFormat); });
             // The button is disabled while the query runs so repeated taps do not start
             // overlapping loads.
-            var ok = new BaseButton("Buscar", UIStyle.BaseHorizontal, onTap: async (b, e) =>
+            var ok = new BaseButton("Buscar", UIStyle.BaseHorizontal, onClick: async (b, e) =>
             {
                 (b as BaseButton).IsEnabled = false;
                 await GetExternalData();

@@ -23,25 +23,25 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
 
             // The header panel pops the modal, just like the "Volver" button. Both calls assume
             // this page was pushed with a modal push.
-            FlowLayout.Children.Add(UIHelper.CreatePanelSelector(String.Format("Comitente Nro. {0}", App.AppInfo.AccountNumber), OnClicked: async (s, e) =>
+            FlowLayout.Children.Add(UIHelper.CreatePanelSelector(String.Format("Comitente Nro. {0}", App.AppInfo.AccountNumber), async (s, e) =>
             {
                 await Navigation.PopModalAsync();
-            }, IsIcon: true));
+            }, true));
 
             FlowLayout.Children.Add(
                 new BaseCard(new List<View>
                 {
                     new BaseLabelTitle("Detalle Cuenta Corriente"),
-                    new BaseResumeLabel(model.ExecutionDate, FontSize: 16, Title:"Fecha Liquidacion"),
-                    new BaseResumeLabel(model.OperationDate, FontSize: 16, Title:"Fecha Operacion"),
-                    new BaseResumeLabel(model.Reference, FontSize: 16, Title:"Referencia"),
-                    new BaseResumeLabel(model.Ticker, FontSize: 16, Title:"Especie"),
-                    new BaseResumeLabel(model.Quantity == null? "-": ((decimal)model.Quantity).ToString(SysVar.IntegerFormat), FontSize: 16, Title:"Cantidad"),
-                    new BaseResumeLabel(model.Price == null? "-": ((decimal)model.Price).ToString("$" + SysVar.IntegerFormat), FontSize: 16, Title:"Precio"),
-                    new BaseResumeLabel(model.Amount == null? "-": ((decimal)model.Amount).ToString("$" + SysVar.IntegerFormat), FontSize: 16, Title:"Importe"),
-                    new BaseResumeLabel(model.Total.ToString("$" + SysVar.IntegerFormat), FontSize: 16, Title:"Saldo"),
+                    new BaseResumeLabel(model.ExecutionDate, fontSize: 16, label:"Fecha Liquidacion"),
+                    new BaseResumeLabel(model.OperationDate, fontSize: 16, label:"Fecha Operacion"),
+                    new BaseResumeLabel(model.Reference, fontSize: 16, label:"Referencia"),
+                    new BaseResumeLabel(model.Ticker, fontSize: 16, label:"Especie"),
+                    new BaseResumeLabel(model.Quantity == null? "-": ((decimal)model.Quantity).ToString(SysVar.IntegerFormat), fontSize: 16, label:"Cantidad"),
+                    new BaseResumeLabel(model.Price == null? "-": ((decimal)model.Price).ToString("$" + SysVar.IntegerFormat), fontSize: 16, label:"Precio"),
+                    new BaseResumeLabel(model.Amount == null? "-": ((decimal)model.Amount).ToString("$" + SysVar.IntegerFormat), fontSize: 16, label:"Importe"),
+                    new BaseResumeLabel(model.Total.ToString("$" + SysVar.IntegerFormat), fontSize: 16, label:"Saldo"),
                     FormActivityIndicator,
-                    new BaseButton("Volver", OnClicked: async (s, e) =>
+                    new BaseButton("Volver", onClick: async (s, e) =>
                     {
                         await Navigation.PopModalAsync();
                     })

@@ -34,14 +34,14 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
 
             // Variable names don't match the bound fields (Tic shows Price, Cantidad shows
             // Ticker), so go by the lambda when editing.
-            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.MoneyDecimal, Color.Default, TextAlignment.Center, FontSize: FontSize, Margin: new Thickness(5, 5));
-            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, FontSize: 15, Margin: new Thickness(5, 5));
-            var Compra = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, FontSize: FontSize, Margin: new Thickness(5, 5));
-            var Venta = UIHelper.CreateLabel<DiaryResultModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.Center, FontSize: 15);
+            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.MoneyDecimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5));
+            var Compra = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var Venta = UIHelper.CreateLabel<DiaryResultModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15);
             // The background layout is bound to VariationAmount. The label inside uses white text
             // so it stays readable on that background.
             var Limite = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.VariationAmount);
-            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.VariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, FontSize: FontSize, TextColor: Color.White, Margin: new Thickness(5, 5)));
+            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.VariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: FontSize, textColor: Color.White, thickness: new Thickness(5, 5)));
 
             FlowLayout.Children.Add(Compra, 0, 0);
             FlowLayout.Children.Add(Tic, 1, 0);

@@ -4,11 +4,9 @@ using System.Linq;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models.Queries;
 using Belroza.Mobile.UI.Models.Queries.Results;
-using Belroza.Mobile.UI.Resources;
 using Belroza.Mobile.UI.UI;
 using Xamarin.Forms;
 using Belroza.Mobile.Services.Settings;
-using Color = Belroza.Mobile.Models.Interfaces.Common.Color;
 
 namespace Belroza.Mobile.UI.Forms.Queries.Results
 {

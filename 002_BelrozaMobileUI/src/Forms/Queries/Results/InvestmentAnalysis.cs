@@ -1,4 +1,3 @@
-using Belroza.Mobile.Services.Requests;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models;

@@ -1,5 +1,4 @@
 using Belroza.Mobile.UI.BaseHelpers;
-using Belroza.Mobile.UI.Resources;
 using Xamarin.Forms;
 
 namespace Belroza.Mobile.UI.Forms.Queries.Results

@@ -3,8 +3,6 @@ using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.BaseHelpers.Converters;
 using Belroza.Mobile.UI.Connectivity;
-using Belroza.Mobile.UI.Forms.Queries.Holdings;
-using Belroza.Mobile.UI.TypeExtensions;
 using Belroza.Mobile.UI.Models.Queries.Results;
 using Belroza.Mobile.UI.Models.Prices;
 using Belroza.Mobile.UI.UI;

@@ -31,15 +31,15 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
 
             var FontSize = 12;
 
-            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, FontSize: FontSize, Margin: new Thickness(5, 5));
-            var Sell = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyPrice, FormatType.Decimal, Color.Default, TextAlignment.Center, FontSize: FontSize, Margin: new Thickness(5, 5));
-            var Prices = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, FontSize: 15, Margin: new Thickness(5, 5), Bold: true);
-            var Forward = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, FontSize: FontSize, Margin: new Thickness(5, 5));
-            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariation, FormatType.Variation, Color.Default, TextAlignment.Center, FontSize: 15, Margin: new Thickness(5, 5));
+            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var Sell = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyPrice, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var Prices = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5), bold: true);
+            var Forward = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15, thickness: new Thickness(5, 5));
             // The background layout is bound to BuyVariationAmount. The label inside is drawn in
             // white over that colour.
             var Limite = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.BuyVariationAmount);
-            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, FontSize: 15, TextColor: Color.White, Margin: new Thickness(5, 5)));
+            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: 15, textColor: Color.White, thickness: new Thickness(5, 5)));
 
             // Grid placement is (column, row). Columns 0–2 of row 0 carry the headline values, and
             // the same columns of row 1 carry the detail values beneath them.

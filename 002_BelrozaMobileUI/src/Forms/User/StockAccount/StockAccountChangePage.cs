@@ -7,7 +7,6 @@ using Belroza.Model.UI;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Forms.Main;
 using Belroza.Mobile.UI.Connectivity;
-using Belroza.Mobile.UI.Helpers;
 using Belroza.Mobile.UI.Models;
 using Belroza.Mobile.UI.Models.General;
 using Belroza.Mobile.UI.Models.User;
@@ -97,7 +96,7 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
                     {
                         Padding = new Thickness(5, 5, 5, 5),
                         Children = {
-                            UIHelper.CreateLabel("Seleccione una Cuenta Comitente", TextAlignment.Center, isBold: true, fontSize: 24)
+                            UIHelper.CreateLabel("Seleccione una Cuenta Comitente", TextAlignment.Center, bold: true, fontSize: 24)
                         }
                     },
                     new StackLayout
