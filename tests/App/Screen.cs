@@ -7,7 +7,7 @@ using Belroza.Stubs.Device;
 using Xamarin.Forms;
 using Xunit;
 
-namespace Belroza.Tests.App
+namespace Belroza.Tests.Ui
 {
     /// <summary>
     /// Drives the app as a user on the phone stand-in: boots it as the host does, runs its main
@@ -23,6 +23,10 @@ namespace Belroza.Tests.App
         {
             Phone.Alerts.Clear();
             Phone.AlertAnswer = true;
+            // A new start is a new process: the app's session state starts empty.
+            Belroza.Mobile.UI.App.Token = string.Empty;
+            Belroza.Mobile.UI.App.Demo = false;
+            Belroza.Mobile.UI.App.AppInfo = new Belroza.Mobile.UI.Models.Auth.AppModel();
             return Program.Boot(settingsUrl, dataFolder ?? NewDataFolder());
         }
 
@@ -71,6 +75,9 @@ namespace Belroza.Tests.App
         public static Button Button(Element root, string text) => All<Button>(root).First(b => b.Text == text);
 
         public static void Tap(Element root, string buttonText) => Button(root, buttonText).SendClicked();
+
+        public static void Fill(Element root, string placeholder, string text) =>
+            All<Entry>(root).First(e => e.Placeholder == placeholder).Text = text;
 
         public static string Texts(Element root) => string.Join(" | ", All<Label>(root).Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)));
     }

@@ -4,7 +4,7 @@ using Belroza.Mobile.UI.Forms.User;
 using Belroza.Tests.Services;
 using Xunit;
 
-namespace Belroza.Tests.App
+namespace Belroza.Tests.Ui
 {
     public class StartTests
     {

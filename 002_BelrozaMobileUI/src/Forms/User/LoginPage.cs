@@ -285,7 +285,8 @@ namespace Belroza.Mobile.UI.Forms.User
 							new StackLayout
 							{
 								Orientation = StackOrientation.Horizontal,
-								HorizontalOptions = LayoutOptions.FillAndExpand
+								HorizontalOptions = LayoutOptions.FillAndExpand,
+								Children = { demoButton, contactButton, phoneButton, scanButton }
 							}
 						}
 					},
