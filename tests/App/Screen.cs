@@ -79,6 +79,23 @@ namespace Belroza.Tests.Ui
         public static void Fill(Element root, string placeholder, string text) =>
             All<Entry>(root).First(e => e.Placeholder == placeholder).Text = text;
 
+        /// <summary>
+        /// Taps an entry of the side menu of the main page.
+        /// </summary>
+        public static void Menu(string title)
+        {
+            var master = (MasterDetailPage)Application.Current.MainPage;
+            var list = ((Belroza.Mobile.UI.Forms.Main.Menu.MainMenuPage)master.Master).Menu.Single();
+            var items = ((IEnumerable<Belroza.Mobile.Services.Menu.BelrozaMenuItem>)list.ItemsSource).ToList();
+            list.NotifyRowTapped(items.FindIndex(i => i.Title == title), null);
+        }
+
+        /// <summary>
+        /// Taps a view through its first tap gesture.
+        /// </summary>
+        public static void TapView(View view) =>
+            ((TapGestureRecognizer)view.GestureRecognizers.First(g => g is TapGestureRecognizer)).SendTapped(view);
+
         public static string Texts(Element root) => string.Join(" | ", All<Label>(root).Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xamarin.Forms;
@@ -8,13 +9,15 @@ namespace Belroza.Mobile.UI.Connectivity
 {
     /// <summary>
     /// The one connection to the price hub. Handlers run on the main thread; those added before
-    /// the connection exists are attached when it is made.
+    /// the connection exists are attached when it is made. Each handler reads the message as its
+    /// own type, as pages read the same quote as a Stock or a Price.
     /// </summary>
     public static class SignalRClient
     {
         static HubConnection connection;
         static Task starting = Task.CompletedTask;
         static readonly List<Action<HubConnection>> handlers = new List<Action<HubConnection>>();
+        static readonly JsonSerializerOptions json = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
 
         public static bool IsConnected()
         {
@@ -35,7 +38,12 @@ namespace Belroza.Mobile.UI.Connectivity
 
         public static void On<T>(string method, Action<T> handler)
         {
-            Action<HubConnection> attach = hub => hub.On<T>(method, value => Device.BeginInvokeOnMainThread(() => handler(value)));
+            // As with the hub client's own dispatch, a handler that fails does not stop the others.
+            Action<HubConnection> attach = hub => hub.On<JsonElement>(method, value => Device.BeginInvokeOnMainThread(() =>
+            {
+                try { handler(JsonSerializer.Deserialize<T>(value.GetRawText(), json)); }
+                catch (Exception) { }
+            }));
             handlers.Add(attach);
             if (connection != null) attach(connection);
         }

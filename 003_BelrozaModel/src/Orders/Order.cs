@@ -1,21 +1,31 @@
 using System;
+using Belroza.Model.General;
 
 namespace Belroza.Model.Orders
 {
-	public class Order
+	/// <summary>
+	/// An order as the order form edits it; the form's fields follow its changes.
+	/// </summary>
+	public class Order : BindableModel
 	{
-		public string Ticker { get; set; }
-		public int OrderNumber { get; set; }
-		public bool Buy { get; set; }
-		public decimal Quantity { get; set; }
-		public decimal Price { get; set; }
-		public decimal Import { get; set; }
-		public string Term { get; set; }
+		string ticker, term;
+		int orderNumber, termIndex;
+		bool buy;
+		decimal quantity, price, import;
+		DateTime orderDueDate = DateTime.Today;
+
+		public string Ticker { get => ticker; set => Set(ref ticker, value); }
+		public int OrderNumber { get => orderNumber; set => Set(ref orderNumber, value); }
+		public bool Buy { get => buy; set => Set(ref buy, value); }
+		public decimal Quantity { get => quantity; set => Set(ref quantity, value); }
+		public decimal Price { get => price; set => Set(ref price, value); }
+		public decimal Import { get => import; set => Set(ref import, value); }
+		public string Term { get => term; set => Set(ref term, value); }
 		/// <summary>
 		/// 0-based index into availableOperationTerms; the server's term code is TermIndex + 1.
 		/// </summary>
-		public int TermIndex { get; set; }
-		public DateTime OrderDueDate { get; set; } = DateTime.Today;
+		public int TermIndex { get => termIndex; set => Set(ref termIndex, value); }
+		public DateTime OrderDueDate { get => orderDueDate; set => Set(ref orderDueDate, value); }
 	}
 
 	public class FundOrder

@@ -38,6 +38,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
             panelLabel = selector.Children.OfType<Label>().First();
             SignalRClient.On<Price>("sendStartStock", price => TakeQuote(price, true));
             SignalRClient.On<Price>("sendStock", price => TakeQuote(price, false));
+            LoadPortfolio().ConfigureAwait(true);
             Content = new StackLayout
             {
                 Spacing = 0,

@@ -154,7 +154,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                     // The order's EndPrice is passed as priceUp and its StartPrice as priceDown;
                     // the lower (red) box shows EndPrice and the upper (green) box shows
                     // StartPrice, so the swap here mirrors the display mapping.
-                    AnulaStopLoss(deleteButton,order.Ticker,order.EndPrice,order.StartPrice);                    
+                    AnulaStopLoss(deleteButton,order.Ticker,order.StartPrice,order.EndPrice);                    
                 };
 
                 var cancelStack = new StackLayout

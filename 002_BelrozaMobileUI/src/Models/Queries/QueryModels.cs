@@ -1,3 +1,4 @@
+using Belroza.Model.General;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

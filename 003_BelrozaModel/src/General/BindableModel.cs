@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace Belroza.Mobile.UI.Models
+namespace Belroza.Model.General
 {
     /// <summary>
     /// A model whose bound views follow its changes, for values that the price hub updates.

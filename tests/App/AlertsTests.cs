@@ -1,0 +1,57 @@
+using System.Linq;
+using Belroza.Mobile.UI.Forms.Prices;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Belroza.Tests.Ui
+{
+    public class AlertsTests
+    {
+        [Fact]
+        public void An_alert_is_created_listed_and_deleted_on_the_server()
+        {
+            LoginTests.LogIn("mgomez", "clave456", "27333444");
+            Screen.Menu("Alertas de Precios");
+            var list = Screen.WaitFor<StopLossQueryPage>();
+            Screen.Until(() => Screen.All<Button>(list).Any(b => b.Text == "Nueva Alerta"), "the alert list");
+            Assert.DoesNotContain("MIRG", Screen.Texts(list));
+
+            Screen.Tap(list, "Nueva Alerta");
+            var form = Screen.WaitFor<StopLossPage>();
+            var entries = Screen.All<Entry>(form).ToList();
+            entries[0].Text = "MIRG";
+            Screen.Tap(form, "Enviar");
+            Screen.Until(() => Screen.Texts(form).Contains("Debe digitar un precio de alza o uno de baja"), "the missing price message");
+
+            entries[1].Text = "25000";
+            entries[2].Text = "18000,5";
+            Screen.Tap(form, "Enviar");
+            Screen.Until(() => Screen.Texts(form).Contains("Alerta creada con exito"), "the created alert");
+
+            form.Navigation.PopAsync();
+            list = Screen.WaitFor<StopLossQueryPage>();
+            Screen.Until(() => Screen.Texts(list).Contains("MIRG"), "the alert in the list");
+            Assert.Contains(25000m.ToString("#,##0.00"), Screen.Texts(list));
+            Assert.Contains(18000.5m.ToString("#,##0.00"), Screen.Texts(list));
+
+            Screen.Tap(list, "Eliminar");
+            Screen.Until(() => !Screen.Texts(list).Contains("MIRG"), "the alert gone");
+        }
+
+        [Fact]
+        public void The_server_refuses_an_alert_price_on_the_wrong_side_of_the_last_price()
+        {
+            LoginTests.LogIn("mgomez", "clave456", "27333444");
+            Screen.Menu("Alertas de Precios");
+            var list = Screen.WaitFor<StopLossQueryPage>();
+            Screen.Until(() => Screen.All<Button>(list).Any(b => b.Text == "Nueva Alerta"), "the alert list");
+            Screen.Tap(list, "Nueva Alerta");
+            var form = Screen.WaitFor<StopLossPage>();
+            var entries = Screen.All<Entry>(form).ToList();
+            entries[0].Text = "MIRG";
+            entries[1].Text = "100";
+            Screen.Tap(form, "Enviar");
+            Screen.Until(() => Screen.Texts(form).Contains("Los precios deben quedar por encima y por debajo del último"), "the server's refusal");
+        }
+    }
+}
