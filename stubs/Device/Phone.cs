@@ -79,11 +79,30 @@ namespace Belroza.Stubs.Device
             var page = Application.Current == null ? null : OnScreen(Application.Current.MainPage);
             if (page != shown)
             {
+                Enable(Application.Current.MainPage);
                 var old = shown;
                 shown = page;
                 old?.SendDisappearing();
                 page?.SendAppearing();
                 if (page != null) PageShown?.Invoke(page);
+            }
+        }
+
+        /// <summary>
+        /// The pages on the phone's screen and in its stacks have their platform: they can show
+        /// alerts.
+        /// </summary>
+        static void Enable(Page page, HashSet<Page> seen = null)
+        {
+            seen = seen ?? new HashSet<Page>();
+            if (page == null || !seen.Add(page)) return;
+            page.IsPlatformEnabled = true;
+            foreach (var modal in page.Navigation.ModalStack) Enable(modal, seen);
+            switch (page)
+            {
+                case MasterDetailPage master: Enable(master.Master, seen); Enable(master.Detail, seen); break;
+                case NavigationPage navigation: foreach (var inner in navigation.Navigation.NavigationStack) Enable(inner, seen); break;
+                case TabbedPage tabs: foreach (var tab in tabs.Children) Enable(tab, seen); break;
             }
         }
 
