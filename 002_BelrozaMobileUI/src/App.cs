@@ -375,6 +375,9 @@ namespace Belroza.Mobile.UI
             {
                 AppInfo.AccountNumber = user.AvailableStockAccounts.First().Number;
                 Holdings = new List<Holding>();
+                if (!string.IsNullOrEmpty(user.Token))
+                    Contacts = JsonConvert.DeserializeObject<Models.User.ContactsModel>(ConnectionService.Post(SysVar.GetUrl("Contactos"), user.Token,
+                        new System.Net.Http.FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("id", user.IdNumber) }))) ?? Contacts;
 
                 DependencyService.Get<ISaveAndLoad>().LoadText(Const.RegistrationToken);
             }

@@ -23,7 +23,7 @@ namespace Belroza.Stubs.Device
 
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         int mainThread;
-        Page shown;
+        Page shown, main;
 
         /// <summary>What the user answers to an alert with two buttons: true is the accept button.</summary>
         public bool AlertAnswer { get; set; } = true;
@@ -65,7 +65,7 @@ namespace Belroza.Stubs.Device
         {
             mainThread = Thread.CurrentThread.ManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(new MainThreadContext(this));
-            shown = null;
+            shown = main = null;
             QuitRequested = false;
         }
 
@@ -76,6 +76,12 @@ namespace Belroza.Stubs.Device
         {
             if (queue.TryTake(out var first, wait)) first();
             while (queue.TryTake(out var next)) next();
+            // A new main page is a new screen: the modal pages of the old one are gone.
+            if (Application.Current != null && Application.Current.MainPage != main)
+            {
+                main = Application.Current.MainPage;
+                while (main != null && main.Navigation.ModalStack.Any(m => m != main)) main.Navigation.PopModalAsync(false);
+            }
             var page = Application.Current == null ? null : OnScreen(Application.Current.MainPage);
             if (page != shown)
             {

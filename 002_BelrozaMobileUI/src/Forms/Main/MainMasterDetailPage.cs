@@ -103,7 +103,7 @@ namespace Belroza.Mobile.UI.Forms.Main
                 // "AccountStatementDollar" is the only page built with a constructor argument,
                 // false; every other type needs a parameterless constructor.
                 var pageInst = customQueriesMenu.TypeString == "AccountStatementDollar"
-                    ? (Page) Activator.CreateInstance(type, false)
+                    ? (Page) Activator.CreateInstance(type, new object[] { false })
                     : (Page) Activator.CreateInstance(type);
 
                 App.Pages.Add(new PageHistory(customQueriesMenu.TypeString, pageInst));

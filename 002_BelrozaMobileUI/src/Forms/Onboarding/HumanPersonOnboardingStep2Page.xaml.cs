@@ -111,7 +111,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
             });
          
 
-            var btnContinue = new BaseButton("Continuar", UIStyle.Secondary, true, null, true, null, null, async (s, e) => await Navigation.PushAsync(new HumanPersonOnboardingStep2()));
+            var btnContinue = new BaseButton("Continuar", UIStyle.Secondary, true, null, true, null, null, async (s, e) => await Navigation.PushAsync(new HumanPersonOnboardingStep3()));
 
             // The order of this list is the order on screen. Each hidden field is placed right
             // after the control that reveals it.

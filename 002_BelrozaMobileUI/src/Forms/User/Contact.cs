@@ -53,6 +53,11 @@ namespace Belroza.Mobile.UI.Forms.User
             // Kept in a field so SendMessage can disable it while a send is in progress and
             // re-enable it afterwards.
             _sendButton = sendButton;
+            var name = new CustomEntry(GetUIProperty("fontColor")) { Placeholder = "Nombre" };
+            var lastname = new CustomEntry(GetUIProperty("fontColor")) { Placeholder = "Apellido" };
+            var telephone = new CustomEntry(GetUIProperty("fontColor")) { Placeholder = "Teléfono", Keyboard = Keyboard.Telephone };
+            var email = new CustomEntry(GetUIProperty("fontColor")) { Placeholder = "Correo electrónico", Keyboard = Keyboard.Email };
+            sendButton.Clicked += (sender, args) => SendMessage(name.Text, lastname.Text, telephone.Text, email.Text, query.Text);
 
             Xamarin.Forms.Button cancelButton = new Xamarin.Forms.Button
             {
@@ -86,6 +91,10 @@ namespace Belroza.Mobile.UI.Forms.User
                         FontSize = 12,
                         TextColor = fontColor
                     },
+                    name,
+                    lastname,
+                    telephone,
+                    email,
                     new Label
                     {
                         Text = "Consulta:",
