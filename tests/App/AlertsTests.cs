@@ -7,17 +7,22 @@ namespace Belroza.Tests.Ui
 {
     public class AlertsTests
     {
-        [Fact]
-        public void An_alert_is_created_listed_and_deleted_on_the_server()
+        static StopLossPage OpenNewAlert(out StopLossQueryPage list)
         {
             LoginTests.LogIn("mgomez", "clave456", "27333444");
             Screen.Menu("Alertas de Precios");
-            var list = Screen.WaitFor<StopLossQueryPage>();
-            Screen.Until(() => Screen.All<Button>(list).Any(b => b.Text == "Nueva Alerta"), "the alert list");
-            Assert.DoesNotContain("MIRG", Screen.Texts(list));
+            var page = Screen.WaitFor<StopLossQueryPage>();
+            Screen.Until(() => Screen.All<Button>(page).Any(b => b.Text == "Nueva Alerta"), "the alert list");
+            list = page;
+            Screen.Tap(page, "Nueva Alerta");
+            return Screen.WaitFor<StopLossPage>();
+        }
 
-            Screen.Tap(list, "Nueva Alerta");
-            var form = Screen.WaitFor<StopLossPage>();
+        [Fact]
+        public void An_alert_is_created_listed_and_deleted_on_the_server()
+        {
+            var form = OpenNewAlert(out var list);
+            Assert.DoesNotContain("MIRG", Screen.Texts(list));
             var entries = Screen.All<Entry>(form).ToList();
             entries[0].Text = "MIRG";
             Screen.Tap(form, "Enviar");
@@ -41,12 +46,7 @@ namespace Belroza.Tests.Ui
         [Fact]
         public void The_server_refuses_an_alert_price_on_the_wrong_side_of_the_last_price()
         {
-            LoginTests.LogIn("mgomez", "clave456", "27333444");
-            Screen.Menu("Alertas de Precios");
-            var list = Screen.WaitFor<StopLossQueryPage>();
-            Screen.Until(() => Screen.All<Button>(list).Any(b => b.Text == "Nueva Alerta"), "the alert list");
-            Screen.Tap(list, "Nueva Alerta");
-            var form = Screen.WaitFor<StopLossPage>();
+            var form = OpenNewAlert(out _);
             var entries = Screen.All<Entry>(form).ToList();
             entries[0].Text = "MIRG";
             entries[1].Text = "100";

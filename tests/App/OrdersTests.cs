@@ -77,7 +77,8 @@ namespace Belroza.Tests.Ui
             var page = OpenOrders("mgomez", "clave456", "27333444");
             Screen.Fill(page, "Especie", "ALUA");
             Screen.Fill(page, "Importe", "5000");
-            Screen.Fill(page, "Precio", "1000");
+            Screen.Fill(page, "Precio", "1000.");
+            Assert.Equal("1000.", Screen.All<Entry>(page).First(e => e.Placeholder == "Precio").Text);
             Screen.Tap(page, "Comprar");
             Send(page, "Comprar");
             Screen.WaitFor<OrderResumePage>();

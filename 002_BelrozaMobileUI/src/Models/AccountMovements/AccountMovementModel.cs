@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Belroza.Model.Enums;
 using Belroza.Model.Orders;
-using Newtonsoft.Json;
+using Belroza.Mobile.UI.Models.General;
 
 namespace Belroza.Mobile.UI.Models.AccountMovements
 {
@@ -20,10 +20,8 @@ namespace Belroza.Mobile.UI.Models.AccountMovements
         public BankAccount BankAccount { get; set; }
     }
 
-    public class AccountMovementsBankAccountsModel : BaseModel
+    public class AccountMovementsBankAccountsModel : BaseRequestModel<BankAccountsResult>
     {
-        [JsonProperty("result")]
-        public BankAccountsResult Result { get; set; }
     }
 
     public class BankAccountsResult

@@ -1,11 +1,9 @@
-using Newtonsoft.Json;
+using Belroza.Mobile.UI.Models.General;
 
 namespace Belroza.Mobile.UI.Models.Exchange
 {
-    public class ExchangePriceResponse : BaseModel
+    public class ExchangePriceResponse : BaseRequestModel<ExchangeResult>
     {
-        [JsonProperty("result")]
-        public ExchangeResult Result { get; set; }
     }
 
     /// <summary>
@@ -17,10 +15,8 @@ namespace Belroza.Mobile.UI.Models.Exchange
         public decimal SellPrice { get; set; }
     }
 
-    public class ResponseExchangeOrder : BaseModel
+    public class ResponseExchangeOrder : BaseRequestModel<ResponseExchangeOrderResult>
     {
-        [JsonProperty("result")]
-        public ResponseExchangeOrderResult Result { get; set; }
     }
 
     public class ResponseExchangeOrderResult

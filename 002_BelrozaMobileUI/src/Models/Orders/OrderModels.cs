@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Belroza.Model.Orders;
-using Newtonsoft.Json;
+using Belroza.Mobile.UI.Models.General;
 
 namespace Belroza.Mobile.UI.Models.Orders
 {
@@ -12,10 +12,8 @@ namespace Belroza.Mobile.UI.Models.Orders
     /// <summary>
     /// The answer to an order, a cancel, an alert or a dollar order.
     /// </summary>
-    public class ResponseOrden : BaseModel
+    public class ResponseOrden : BaseRequestModel<ResponseOrdenResult>
     {
-        [JsonProperty("result")]
-        public ResponseOrdenResult Result { get; set; }
     }
 
     public class ResponseOrdenResult
@@ -35,10 +33,8 @@ namespace Belroza.Mobile.UI.Models.Orders
         public decimal? Cantidad { get; set; }
     }
 
-    public class StockSearchModel : BaseModel
+    public class StockSearchModel : BaseRequestModel<List<StockSearchItem>>
     {
-        [JsonProperty("result")]
-        public List<StockSearchItem> Result { get; set; }
     }
 
     public class StockSearchItem
