@@ -15,8 +15,8 @@ namespace Belroza.Mobile.UI.Forms.Queries
 
             foreach (var item in menuPage.Menu)
             {
-                // Clearing the selection lets the same item be tapped again, and hiding the master
-                // closes the side menu after a choice.
+                // Clearing the selection lets the same item be tapped again, hiding the master
+                // closes the side menu, and the chosen query opens in the detail.
                 item.ItemTapped += (sender, e) =>
                 {
                     ((Xamarin.Forms.ListView)sender).SelectedItem = null;

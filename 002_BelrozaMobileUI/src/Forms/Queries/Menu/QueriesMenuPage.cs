@@ -36,7 +36,6 @@ namespace Belroza.Mobile.UI.Forms.Queries.Menu
             var menuYpf = new QueriesMenuListView(MenuService.QueriesMenuItems);
             stackMaster.Children.Add(stack);
             stackMaster.Children.Add(menuYpf);
-            // The list is registered in Menu, but only the header label is added to the layout.
             Menu.Add(menuYpf);
             Content = stackMaster;
         }
