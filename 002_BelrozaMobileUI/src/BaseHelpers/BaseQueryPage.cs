@@ -54,8 +54,6 @@ namespace Belroza.Mobile.UI.BaseHelpers
                 }
                 catch (Exception)
                 {
-                    layout.Children.Clear();
-                    if (HasCustomTitle) layout.Children.Add(CustomTitle);
                     ErrorLabel.Text = string.IsNullOrEmpty(error) ? GetGeneralText("queryError") : error;
                     ErrorLabel.IsVisible = true;
                 }

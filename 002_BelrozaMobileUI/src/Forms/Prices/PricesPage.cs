@@ -63,10 +63,10 @@ namespace Belroza.Mobile.UI.Forms.Prices
         /// </summary>
         public async Task ChangePanel(CustomPricesMenuItem item)
         {
-            item = item ?? MenuService.PricesMenuItems.First(x => !x.IsTerm);
-            if (item.IsTerm) App.Term = item.Value;
-            else panel = item;
-            panel = panel ?? MenuService.PricesMenuItems.First(x => !x.IsTerm);
+            var firstPanel = MenuService.PricesMenuItems.First(x => !x.IsTerm);
+            if (item != null && item.IsTerm) App.Term = item.Value;
+            else panel = item ?? firstPanel;
+            panel = panel ?? firstPanel;
             App.Term = App.Term ?? MenuService.PricesMenuItems.FirstOrDefault(x => x.IsTerm)?.Value ?? string.Empty;
             App.Panel = panel.Value;
             panelLabel.Text = $"{panel.Name} - {MenuService.PricesMenuItems.FirstOrDefault(x => x.IsTerm && x.Value == App.Term)?.Name}";
