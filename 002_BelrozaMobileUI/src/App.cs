@@ -52,8 +52,7 @@ namespace Belroza.Mobile.UI
             Pages = new List<PageHistory>();
 
             // Connectivity changes are shown on the current MainPage when it is a BaseContentPage;
-            // otherwise the last page in the history is used, which assumes the history is not
-            // empty.
+            // otherwise on the last page in the history, if there is one.
             CrossConnectivity.Current.ConnectivityChanged += (sender, args) =>
             {
                 Page page = this.MainPage;
@@ -61,8 +60,9 @@ namespace Belroza.Mobile.UI
                 if (page is BaseContentPage) model = (BaseContentPage)page;
                 else
                 {
-                    model = Pages.Last().Page as BaseContentPage;
+                    model = Pages.LastOrDefault()?.Page as BaseContentPage;
                 }
+                if (model == null) return;
                 if (!args.IsConnected)
                 {
                     model.noConnectionLayout.IsVisible = true;

@@ -75,6 +75,20 @@ namespace Belroza.Tests.Ui
         }
 
         [Fact]
+        public void The_rows_are_formatted_and_the_details_depth_follows_the_quotes()
+        {
+            var prices = OpenPrices();
+            var model = prices.Stocks.Single(s => s.Ticker == "ALUA");
+            var row = new PricesTableCustomCell { BindingContext = model };
+            Assert.StartsWith($"ALUA | {model.Price:#,##0.00} | {model.Variation:0.00}%", Screen.Texts((Layout)row.View));
+            Screen.TapView((View)row.View);
+            var detail = Screen.WaitFor<PriceDetailPage>();
+            Screen.Until(() => detail.Content != null, "the detail");
+            StandInServer.Post("admin/cotizacion", ("ticker", "ALUA"), ("last", "1200"));
+            Screen.Until(() => Screen.Texts(detail).Contains("90 | 1201.20"), "the moved depth");
+        }
+
+        [Fact]
         public void Favourites_panel_shows_the_users_portfolio()
         {
             var prices = OpenPrices();

@@ -192,11 +192,16 @@ namespace Belroza.Tests.Ui
             LoginTests.LogIn();
             Screen.Menu("Precios");
             var prices = Screen.WaitFor<PricesPage>();
+            Screen.Until(() => prices.Stocks.Count == 5, "the leaders panel");
             CrossConnectivity.Current.IsConnected = false;
+            // A lost network drops the hub's socket, and with it the hub's groups.
+            ((Microsoft.AspNetCore.SignalR.Client.HubConnection)typeof(SignalRClient).GetField("connection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).StopAsync().Wait();
             Assert.True(prices.noConnectionLayout.IsVisible);
             CrossConnectivity.Current.IsConnected = true;
             Assert.False(prices.noConnectionLayout.IsVisible);
             Screen.Until(SignalRClient.IsConnected, "the hub");
+            StandInServer.Post("admin/cotizacion", ("ticker", "ALUA"), ("last", "1250"));
+            Screen.Until(() => prices.Stocks.Single(s => s.Ticker == "ALUA").Price == 1250m, "quotes after the reconnect");
         }
     }
 }

@@ -18,6 +18,8 @@ namespace Belroza.Tests.Ui
             using var settingsServer = new LoopbackServer();
             Screen.Boot("http://127.0.0.1:9/nothing/", data);
             var noConnection = Screen.WaitFor<NoConnectionPage>();
+            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = false;
+            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = true;
 
             settingsServer.Respond = form => FirestoreDocument(File.ReadAllText("settings.json"));
             Belroza.Mobile.UI.BaseHelpers.Const.SettingsUrl = settingsServer.Url + "Routes/";

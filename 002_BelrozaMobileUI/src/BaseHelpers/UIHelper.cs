@@ -343,6 +343,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
             switch (format)
             {
                 case FormatType.Decimal:
+                case FormatType.money_format:
                     label.SetBinding(Label.TextProperty, field, BindingMode.TwoWay, converter: new DecimalConverter());
                     break;
 
@@ -351,6 +352,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
                     break;
 
                 case FormatType.Variation:
+                case FormatType.percent_format:
                     label.SetBinding(Label.TextProperty, field, BindingMode.TwoWay, converter: new VariationConverter());
                     break;
 

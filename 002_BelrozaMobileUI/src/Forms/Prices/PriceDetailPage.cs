@@ -306,8 +306,13 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 // for buy and red for sell.
                 var isEven = book.Position % 2 == 0;
                 var backgroundColor = buy ? (isEven ? Color.FromHex("#F3FAF3") : Color.FromHex("#D9EFD9")) : (isEven ? Color.FromHex("#FEF4F4") : Color.FromHex("#FEDCDC"));
-                var cellQuantity = UIHelper.CreateLabel<OfferBook>(x => x.Quantity, FormatType.Decimal, backgroundColor, TextAlignment.End, book, fontSize, false, null, LayoutOptions.FillAndExpand);
-                var cellPrice = UIHelper.CreateLabel<OfferBook>(x => x.Price, FormatType.Decimal, backgroundColor, TextAlignment.End, book, fontSize, false, null, LayoutOptions.FillAndExpand);
+                var cellQuantity = UIHelper.CreateLabel<OfferBook>(x => x.Quantity, FormatType.Decimal, backgroundColor, TextAlignment.End, null, fontSize, false, null, LayoutOptions.FillAndExpand);
+                var cellPrice = UIHelper.CreateLabel<OfferBook>(x => x.Price, FormatType.Decimal, backgroundColor, TextAlignment.End, null, fontSize, false, null, LayoutOptions.FillAndExpand);
+                // Each quote puts new entries on the model, so the cells follow the entry at this
+                // index of the model's book rather than the entry they were built from.
+                var path = string.Format("{0}[{1}]", buy ? nameof(StockModel.BuyOfferBook) : nameof(StockModel.SellOfferBook), (buy ? StockPrice.BuyOfferBook : StockPrice.SellOfferBook).IndexOf(book));
+                cellQuantity.SetBinding(BindingContextProperty, new Binding(path, source: StockPrice));
+                cellPrice.SetBinding(BindingContextProperty, new Binding(path, source: StockPrice));
                 gridPrices.Children.Add(cellQuantity, buy ? 0 : 3, book.Position);
                 gridPrices.Children.Add(cellPrice, buy ? 1 : 2, book.Position);
             };
@@ -318,8 +323,8 @@ namespace Belroza.Mobile.UI.Forms.Prices
             {
                 StockPrice.BuyOfferBook = CreateEmptyOffer();
             }
-            // Rows are added once from the current collection. Entries added to the book later get
-            // no row, while existing entries update through their bindings.
+            // Rows are added once, one for each entry of the current collection; entries past that
+            // count in later quotes get no row.
             foreach (var buyOfferBook in StockPrice.BuyOfferBook)
             {
                 AddRowOffer(buyOfferBook, true);

@@ -89,6 +89,15 @@ namespace Belroza.Mobile.UI.Forms.Prices
             IsBusy = false;
         }
 
+        /// <summary>
+        /// A reopened hub connection is in no group: the panel's groups are joined again.
+        /// </summary>
+        internal override async Task Connection()
+        {
+            await base.Connection();
+            await ChangePanel(panel);
+        }
+
         string Group(string name) => $"{name.ToUpper()}*{(App.Panel == "opciones" ? string.Empty : App.Term)}";
 
         /// <summary>
