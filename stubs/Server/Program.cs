@@ -103,7 +103,8 @@ app.MapPost("/api/consultas", ForUser((user, form, context) =>
         "CuentaCorrienteDolares" => Reply(Queries.Statement(account, "USD", from, to)),
         "EstadoOrdenes" => Reply(Queries.OrderStatus(account)),
         "DailyResult" => Reply(Queries.DailyResult(store, account)),
-        "TenenciaPrecioCompra" => Reply(new { Success = true, result = account.Holdings.Select(h => new { h.Ticker, h.Quantity, h.BuyPrice, Price = store.Quote(h.Ticker).Last, Multiplier = store.Multiplier(h.Ticker), Type = 1 }) }),
+        // The multiplier turns price times quantity into pesos, as the other results are.
+        "TenenciaPrecioCompra" => Reply(new { Success = true, result = account.Holdings.Select(h => new { h.Ticker, h.Quantity, h.BuyPrice, Price = store.Quote(h.Ticker).Last, Multiplier = store.Multiplier(h.Ticker) * (h.Currency == "USD" ? store.Dollar.Buy : 1), Type = 1 }) }),
         "AnalisisInversionGlobal" => Reply(Queries.InvestmentAnalysis(store, account, Param(1, new DateTime(DateTime.Today.Year, 1, 1)), to)),
         "StopLossQuery" => Reply(new { Success = true, result = account.Alerts.Select(a => new { a.Ticker, EndPrice = a.Down ?? 0, StartPrice = a.Up ?? 0, EndDate = Date(a.Created.AddMonths(1)) }) }),
         var other => Error($"La consulta {other} no existe.")

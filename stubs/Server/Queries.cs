@@ -11,8 +11,8 @@ public static class Queries
     static decimal InPesos(Store store, decimal amount, string currency) => currency == "USD" ? amount * store.Dollar.Buy : amount;
 
     /// <summary>
-    /// Balance and holdings valued at the last prices: totals by asset type and currency (in pesos)
-    /// and each holding.
+    /// Balance and holdings valued at the last prices: totals by asset type and currency and each
+    /// holding, all amounts in pesos.
     /// </summary>
     public static object Brief(Store store, Account account)
     {
@@ -31,10 +31,10 @@ public static class Queries
                 Totales = new { TotalPosicion = total, Detalle = details },
                 Activos = account.Holdings.Select((h, i) => new
                 {
-                    MONE = Symbol(h.Currency), ESPE = (int?)(i + 1), CANT = (decimal?)h.Quantity, IMPO = (decimal?)Value(store, h),
+                    MONE = Symbol(h.Currency), ESPE = (int?)(i + 1), CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, Value(store, h), h.Currency),
                     PCIO = store.Quote(h.Ticker).Last, TICK = h.Ticker, TESP = 1, TIPOACTIVO = h.AssetType, NERE = store.Quote(h.Ticker).Name,
                     DIVI = store.Multiplier(h.Ticker),
-                    Detalle = new[] { new { DETA = "Precio de compra", CANT = (decimal?)h.Quantity, IMPO = (decimal?)(h.Quantity * h.BuyPrice * store.Multiplier(h.Ticker)), PCIO = h.BuyPrice } }
+                    Detalle = new[] { new { DETA = "Precio de compra", CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, h.Quantity * h.BuyPrice * store.Multiplier(h.Ticker), h.Currency), PCIO = h.BuyPrice } }
                 })
             }
         };
@@ -102,8 +102,9 @@ public static class Queries
     }
 
     /// <summary>
-    /// The range's analysis in pesos: value at the start (cash and holdings at purchase price),
-    /// money in, money out, value at the end (cash and holdings at the last price) and the result.
+    /// The range's analysis in pesos: value at the start (holdings at purchase price and cash),
+    /// money in, money out, value at the end (holdings at the last price and cash) and the result;
+    /// each line's rows add up to it.
     /// </summary>
     public static object InvestmentAnalysis(Store store, Account account, DateTime from, DateTime to)
     {
@@ -113,6 +114,7 @@ public static class Queries
         var flows = account.Movements.Where(m => m.Ticker == null && m.Date >= from && m.Date <= to).ToList();
         object Flow(Movement m) => new { IMPO = (decimal?)InPesos(store, m.Amount, m.Currency), ESPE = m.Ticker, CANT = m.Quantity, PCIO = m.Price, DETA = m.Detail, FEC1 = m.Date.ToString("dd/MM/yy"), CPTE = Symbol(m.Currency), NUME = m.Number };
         object Position(Holding h, decimal price) => new { IMPO = (decimal?)InPesos(store, h.Quantity * price * store.Multiplier(h.Ticker), h.Currency), ESPE = h.Ticker, CANT = (decimal?)h.Quantity, PCIO = (decimal?)price, DETA = store.Quote(h.Ticker).Name, FEC1 = "", CPTE = Symbol(h.Currency), NUME = 0 };
+        object Available(DateTime until) => new { IMPO = (decimal?)Cash(until), DETA = "Disponible", FEC1 = until.ToString("dd/MM/yy"), CPTE = "Disponible", NUME = 0 };
         var heldBefore = account.Holdings.Where(h => !account.Movements.Any(m => m.Ticker == h.Ticker && m.Quantity != null && m.Date >= from)).ToList();
         var start = Cash(from.AddDays(-1)) + heldBefore.Sum(h => InPesos(store, h.Quantity * h.BuyPrice * store.Multiplier(h.Ticker), h.Currency));
         var income = flows.Where(m => m.Amount > 0).ToList();
@@ -127,10 +129,10 @@ public static class Queries
             {
                 Resultado = new[]
                 {
-                    Line("Valor inicial", start, from, heldBefore.Select(h => Position(h, h.BuyPrice))),
+                    Line("Valor inicial", start, from, heldBefore.Select(h => Position(h, h.BuyPrice)).Append(Available(from.AddDays(-1)))),
                     Line("Ingresos", incomeTotal, from, income.Select(Flow)),
                     Line("Egresos", outgoTotal, from, outgo.Select(Flow)),
-                    Line("Valor final", end, to, account.Holdings.Select(h => Position(h, store.Quote(h.Ticker).Last))),
+                    Line("Valor final", end, to, account.Holdings.Select(h => Position(h, store.Quote(h.Ticker).Last)).Append(Available(to))),
                     Line("Resultado", end - start - incomeTotal - outgoTotal, to, new object[0])
                 }
             }

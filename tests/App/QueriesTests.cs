@@ -7,6 +7,7 @@ using Belroza.Mobile.UI.Forms.Queries.AccountBrief;
 using Belroza.Mobile.UI.Forms.Queries.AccountStatement;
 using Belroza.Mobile.UI.Forms.Queries.Results;
 using Belroza.Mobile.UI.Forms.User.StockAccount;
+using Belroza.Mobile.UI.Models.Queries;
 using Belroza.Mobile.UI.Models.User;
 using Xamarin.Forms;
 using Xunit;
@@ -73,13 +74,16 @@ namespace Belroza.Tests.Ui
             Screen.Tap(statement, "Buscar");
             Screen.Until(() => Screen.Texts(statement).Contains("Saldo al 31/08/2026"), "the requery");
             var texts = Screen.Texts(statement);
-            Assert.Contains("$" + 5000000m.ToString("#,##0"), texts);
-            Assert.Contains("$" + 1880000m.ToString("#,##0"), texts);
+            Assert.Contains("$" + 11300000m.ToString("#,##0"), texts);
+            Assert.Contains("$" + 8180000m.ToString("#,##0"), texts);
             Assert.DoesNotContain("11/09/2026", texts);
 
             Screen.TapView(Screen.All<View>(statement).First(v => v.GestureRecognizers.Any() && Screen.Texts(v) == "11/07/2026"));
             var movement = Screen.WaitFor<AccountStatementDetail>();
             Assert.Contains("GGAL", Screen.Texts(movement));
+            var shown = statement.Content;
+            Screen.Tap(movement, "Volver");
+            Screen.Until(() => statement.Content != shown && Screen.Texts(statement).Contains("Saldo al 31/08/2026"), "the same range after back");
         }
 
         [Fact]
@@ -94,10 +98,14 @@ namespace Belroza.Tests.Ui
             Assert.Contains(Money(36000m - 20000m + 50000m + 15m * 1180m), Screen.Texts(day));
 
             App.SetPage("StockResult");
-            Screen.WaitFor<StockResult>();
-            Screen.Until(() => StockPrices.Stocks.Count(s => s.Quantity > 0) == 4 && StockPrices.Totals.StockDayTotalVariationAmount != 0, "the holdings at purchase price");
-            var ggal = StockPrices.Stocks.Single(s => s.Ticker == "GGAL");
+            var list = Screen.All<ListView>(Screen.WaitFor<StockResult>()).Single();
+            Screen.Until(() => list.TemplatedItems.Count == 4, "the holdings at purchase price");
+            // In pesos: AL30D's result of 305 U$S at the dollar buy rate.
+            Screen.Until(() => StockPrices.Totals.StockDayTotalVariationAmount == 276000m + 100000m + 850000m + 305m * 1180m, "the total in pesos");
+            var ggal = list.ItemsSource.Cast<DiaryResultModel>().Single(s => s.Ticker == "GGAL");
             Assert.Equal(5200m, ggal.BuyPrice);
+            list.SelectedItem = ggal;
+            Assert.Equal("GGAL", Screen.WaitFor<OrdersPage>().Model.Order.Ticker);
 
             App.SetPage("InvestmentAnalysis");
             var analysis = Screen.WaitFor<InvestmentAnalysis>();

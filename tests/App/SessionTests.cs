@@ -31,14 +31,14 @@ namespace Belroza.Tests.Ui
             var titles = ((IEnumerable<BelrozaMenuItem>)((Belroza.Mobile.UI.Forms.Main.Menu.MainMenuPage)master.Master).Menu.Single().ItemsSource).Select(i => i.Title).ToList();
             Assert.Equal(new[] { "Contactos", "Salir", "Ordenes", "Estado de Ordenes", "Precios" }, titles.Skip(titles.Count - 5));
 
-            Screen.Menu("Ordenes");
-            Screen.WaitFor<OrdersPage>();
             Screen.Menu("Cuenta Corriente U$S");
             Assert.False(Screen.WaitFor<AccountStatement>()._pesos);
-            Assert.Equal(new[] { "AccountBrief", "OrdersPage", "AccountStatementDollar" }, App.Pages.Select(p => p.Name));
+            Screen.Menu("Ordenes");
+            Screen.WaitFor<OrdersPage>();
+            Assert.Equal(new[] { "AccountBrief", "AccountStatementDollar", "OrdersPage" }, App.Pages.Select(p => p.Name));
 
             App.GoBack();
-            Screen.WaitFor<OrdersPage>();
+            Assert.False(Screen.WaitFor<AccountStatement>()._pesos);
             App.GoBack();
             Screen.WaitFor<AccountBrief>();
             App.GoBack();

@@ -85,13 +85,13 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
         #endregion
 
         /// <summary>
-        /// Runs on every appearance, so param is rebuilt and the end date is reset to today even if
-        /// the user had picked another.
+        /// Runs on every appearance: param is rebuilt from the dates already chosen, or the
+        /// defaults on the first appearance.
         /// </summary>
         protected override async void OnAppearing()
         {
             var fromDate = GetStartDate().ToString(DateFormat);
-            var toDate = DateTime.Now.ToString(DateFormat);
+            var toDate = GetEndDate().ToString(DateFormat);
 
             // Index 0 is unused here; indexes 1 and 2 are the from and to dates read by
             // GetStartDate and GetEndDate.

@@ -26,6 +26,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
     /// </summary>
     public class StockResult : BaseContentPage
     {
+        readonly ListView holdingResultListView;
 
         public StockResult()
         {
@@ -36,9 +37,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             Title = "Resultado a Precio de Compra";
             BackgroundColor = Belroza.Mobile.UI.BaseHelpers.UIHelper.GetUIColor("backgroundColor");
 
-            // The Where is deferred. The quantity > 0 filter runs each time the ListView
-            // enumerates StockPrices.Stocks, so rows with zero or negative quantity never appear.
-            var holdingResultListView = new ListView
+            // The list takes the rows with a quantity above zero when its source is set, and hears
+            // of no later row, so UpdateHolding sets it again once the holdings are in.
+            holdingResultListView = new ListView
             {
                 BackgroundColor = Xamarin.Forms.Color.Default,
                 ItemTemplate = new DataTemplate(typeof(StockResultsTableCustomCell)),
@@ -191,7 +192,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 });
             }
 
-            // Runs only after every join has been awaited, so the totals cover all holdings.
+            // Runs only after every join has been awaited, so the list and the totals cover all
+            // holdings.
+            holdingResultListView.ItemsSource = StockPrices.Stocks.Where(x => x.Quantity > 0);
             StockPrices.CalculateTotals();
         }
 
