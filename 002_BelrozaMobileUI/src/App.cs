@@ -350,6 +350,8 @@ namespace Belroza.Mobile.UI
 
 		public void SetSessionEnd()
 		{
+			// As after "Salir", the next login starts with an empty history.
+			App.Pages = new List<PageHistory>();
 			MainPage = new LoginPage(true);
 		}
 

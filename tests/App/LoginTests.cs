@@ -60,17 +60,21 @@ namespace Belroza.Tests.Ui
             App.Token = "expired";
             App.SetPage("OrderStatus");
             Screen.Until(() => Screen.Shown is LoginPage login && Screen.Texts(login).Contains("Su sesión ha finalizado"), "the session end");
+            Assert.Empty(App.Pages);
         }
 
         [Fact]
-        public void Demo_opens_the_demo_account()
+        public void Demo_after_a_session_opens_the_demo_account_with_nothing_of_the_previous_user()
         {
-            Screen.Boot(StandInServer.SettingsUrl);
+            LogIn("mgomez", "clave456", "27333444");
+            Screen.Menu("Salir");
             Screen.Tap(Screen.WaitFor<LoginPage>(), "Ver Demo");
             var brief = Screen.WaitFor<AccountBrief>();
             Screen.Until(() => Screen.Texts(brief).Contains("Saldo en Pesos"), "the demo brief");
             Assert.Equal(999999, App.AppInfo.AccountNumber);
             Assert.Contains(500000m.ToString("#,##0.00"), Screen.Texts(brief));
+            Screen.Menu("Contactos");
+            Assert.DoesNotContain("Laura Méndez", Screen.Texts(Screen.WaitFor<ContactInformationPage>()));
         }
     }
 }

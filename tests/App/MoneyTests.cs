@@ -26,6 +26,7 @@ namespace Belroza.Tests.Ui
         public void A_dollar_purchase_is_quoted_verified_and_sent_within_the_countdown()
         {
             var page = OpenExchange();
+            Assert.False(Screen.Button(page, "Enviar").IsEnabled);
             Assert.Contains(Money(1180m), Screen.Texts(page));
             Screen.Tap(page, "Comprar");
             Screen.Fill(page, "Importe en Pesos", "12300");
@@ -84,6 +85,7 @@ namespace Belroza.Tests.Ui
             picker.SelectedIndex = 0;
             Screen.Tap(page, "Enviar");
             var resume = Screen.WaitFor<AccountMovementsResumePage>();
+            Assert.StartsWith("Moneda: | Pesos | Monto: | 1,000.00 | Cuenta Bancaria: | BBVA", Screen.Texts(resume));
             Screen.Tap(resume, "Enviar");
             Screen.Until(() => Screen.Texts(resume).Contains("a BBVA registrado"), "the registered withdrawal");
         }
@@ -113,9 +115,19 @@ namespace Belroza.Tests.Ui
             LoginTests.LogIn();
             var model = new FundOrderModel { Symbol = "$", Funds = { new Fund { Name = "Belroza Ahorro Pesos" }, new Fund { Name = "Belroza Renta Fija" } } };
             var page = new FundSuscriptionOrderPage(model);
-            Assert.Equal(new[] { "Belroza Ahorro Pesos", "Belroza Renta Fija" }, Screen.All<Picker>(page).Single().ItemsSource.Cast<string>());
+            var picker = Screen.All<Picker>(page).Single();
+            Assert.Equal(new[] { "Belroza Ahorro Pesos", "Belroza Renta Fija" }, picker.ItemsSource.Cast<string>());
+            picker.SelectedIndex = 1;
+            Assert.Equal("1", model.Symbol);
             Screen.Tap(page, "Enviar");
-            Assert.False(page.IsBusy);
+            Assert.Contains("Debe ingresar una cantidad o un importe.", Screen.Texts(page));
+
+            Screen.Fill(page, "Monto", "5000");
+            Screen.Tap(page, "Enviar");
+            Assert.DoesNotContain("Debe ingresar", Screen.Texts(page));
+            Screen.Tap(page, "Limpiar");
+            Assert.Equal(-1, picker.SelectedIndex);
+            Assert.Equal(0m, model.Amount);
         }
     }
 }

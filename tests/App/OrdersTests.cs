@@ -29,12 +29,14 @@ namespace Belroza.Tests.Ui
         public void An_order_is_verified_priced_sent_and_then_shows_in_the_order_status_where_it_is_cancelled()
         {
             var page = OpenOrders();
+            Screen.Fill(page, "Especie", "GFGC6000JU");
             Fill(page, "ggal", "10", "6100");
             Screen.Until(() => page.StockPrice.Price > 0, "the live quote of the typed ticker");
             Screen.Tap(page, "Comprar");
             Send(page, "Comprar");
             var resume = Screen.WaitFor<OrderResumePage>();
             Assert.Equal(61000m, page.Model.Order.Import);
+            Assert.Equal("48 hs", page.Model.Order.Term);
             Assert.Contains(61000m.ToString(Belroza.Mobile.Services.Settings.SysVar.DecimalFormat), Screen.Texts(resume));
 
             Screen.Tap(resume, "Enviar");

@@ -132,6 +132,8 @@ namespace Belroza.Tests.Ui
             var page = Screen.WaitFor<ContactInformationPage>();
             Assert.Contains("Laura Méndez", Screen.Texts(page));
             Assert.Contains("Manager", Screen.Texts(page));
+            Screen.Tap(page, "Volver");
+            Screen.WaitFor<AccountBrief>();
         }
 
         [Fact]

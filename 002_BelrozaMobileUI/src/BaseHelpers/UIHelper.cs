@@ -199,6 +199,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
         {
             var picker = new BasePicker<string>(placeHolder, items);
             picker.SetBinding(Picker.SelectedIndexProperty, property, BindingMode.TwoWay);
+            picker.BindingContext = bindContext;
             if (selectedIndex != null)
                 picker.SelectedIndex = selectedIndex.Value;
 

@@ -37,7 +37,7 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
                 _result,
                 FormActivityIndicator,
                 UIHelper.CreateSideBySideGrid(_sendBtn, _returnBtn)
-            }));
+            }, true));
         }
 
         private async Task Send(AccountMovementModel model)

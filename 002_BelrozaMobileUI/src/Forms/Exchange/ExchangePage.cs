@@ -152,7 +152,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 var response = await HttpRequestHelper.PostAsync<ExchangePriceResponse>(SysVar.GetUrl("DollarPrice"), formContent);
 
                 IsBusy = false;
-                _sendBtn.IsEnabled = true;
+                _sendBtn.IsEnabled = Model.Order.Operacion != 0;
 
                 if (response == null)
                     return null;
@@ -405,7 +405,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 
         internal override async Task Connection()
         {
-            _sendBtn.IsEnabled = true;
+            _sendBtn.IsEnabled = Model.Order.Operacion != 0;
         }
     }
 }

@@ -43,12 +43,15 @@ namespace Belroza.Mobile.UI.Forms.Funds
                 // Turning IsBusy on before the service call lets the form's activity indicator
                 // show while the order is validated.
                 IsBusy = true;
-                _ = OrderService.ValidateFundOrder(new FundOrder()).IsValid;
+                // Only the amount is validated; nothing is sent, since no request names it.
+                var validation = OrderService.ValidateFundOrder(new FundOrder { Quantity = Model.Amount });
+                _errorLabel.Text = validation.ErrorMessage.Aggregate(string.Empty, (current, error) => current + $"\r\n {error}");
 
                         IsBusy = false;
             };
-            clearButton.Clicked += (sender, args) => {
-
+            cleanButton.Clicked += (sender, args) => {
+                fundPicker.SelectedIndex = -1;
+                amountEntry.Text = string.Empty;
             };
             #endregion
 

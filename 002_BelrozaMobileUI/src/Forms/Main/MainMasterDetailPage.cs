@@ -79,7 +79,7 @@ namespace Belroza.Mobile.UI.Forms.Main
         }
 
         /// <summary>
-        /// "Salir" and "PasswordChangePage" are handled by name; any other TypeString must resolve
+        /// "Salir" and the modal screens are handled by name; any other TypeString must resolve
         /// through TypeHelper to a Page type.
         /// </summary>
         private void NavigateTo(Services.Menu.BelrozaMenuItem customQueriesMenu)
@@ -90,11 +90,11 @@ namespace Belroza.Mobile.UI.Forms.Main
                 return;
             }
 
-            if (customQueriesMenu.TypeString == "PasswordChangePage")
+            if (customQueriesMenu.TypeString == "PasswordChangePage" || customQueriesMenu.TypeString == "ContactInformationPage")
             {
-                // The password screen opens modally and is not added to App.Pages, so the current
-                // detail stays in place.
-                Navigation.PushModalAsync(new Login.PasswordChangePage());
+                // The password and contacts screens open modally (their buttons pop them) and are
+                // not added to App.Pages, so the current detail stays in place.
+                Navigation.PushModalAsync((Page)Activator.CreateInstance(TypeHelper.GetType(customQueriesMenu.TypeString)));
             }
             else
             {

@@ -262,9 +262,8 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 }
                 else
                 {
-                    // When a non-option ticker was left on index 1, the model moves to 3 while the
-                    // picker keeps its own index. The SelectedIndexChanged handler further down is
-                    // what moves the picker off 1.
+                    // When a non-option ticker was left on index 1, the model moves to 3, and the
+                    // picker, bound to it, follows.
                     if (Model.Order.TermIndex == 1)
                         Model.Order.TermIndex = 3;
                     termDropDown.IsEnabled = true;
@@ -291,8 +290,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 if (!OrderService.IsOption(_tickerEntry.Text) && termDropDown.SelectedIndex == 1)
                 {
                     termDropDown.SelectedIndex = 2;
-                    // The model index is set to 3 while the picker shows 2, so the two are out of
-                    // step until the send handler copies the picker index back.
+                    // The model index is then set to 3, and the picker, bound to it, follows.
                     Model.Order.TermIndex = 3;
                     termDropDown.IsEnabled = true;
                 }

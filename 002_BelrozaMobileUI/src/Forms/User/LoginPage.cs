@@ -117,7 +117,7 @@ namespace Belroza.Mobile.UI.Forms.User
                 try
                 {
                     // Demo mode uses a fixed account number and a user with an empty token and no
-                    // stock accounts.
+                    // stock accounts; nothing of an earlier session is kept.
                     App.AppInfo.AccountNumber = 999999;
                     App.Demo = true;
                     App.CurrentUser = new Services.Security.User
@@ -126,6 +126,11 @@ namespace Belroza.Mobile.UI.Forms.User
                         Opera = true,
                         AvailableStockAccounts = new System.Collections.Generic.List<StockAccountInformation>()
                     };
+                    App.Token = App.CurrentUser.Token;
+                    App.AvailableStockAccounts = App.CurrentUser.AvailableStockAccounts;
+                    App.Contacts = new Models.User.ContactsModel { Result = new Models.User.Contacts() };
+                    App.Holdings = new System.Collections.Generic.List<Models.General.Holding>();
+                    StockPrices.Stocks = new System.Collections.ObjectModel.ObservableCollection<Models.Queries.DiaryResultModel>();
 
                     Xamarin.Forms.Application.Current.MainPage = new MainMasterDetailPage();
                 }
