@@ -7,8 +7,8 @@ public static class Queries
     static string Symbol(string currency) => currency == "USD" ? "U$S" : "$";
     static string Date(DateTime date) => date.ToString("dd/MM/yyyy");
 
-    static decimal Value(Store store, Holding h) => h.Quantity * store.Quote(h.Ticker).Last * store.Multiplier(h.Ticker);
     static decimal InPesos(Store store, decimal amount, string currency) => currency == "USD" ? amount * store.Dollar.Buy : amount;
+    static decimal InPesos(Store store, Holding h, decimal price) => InPesos(store, h.Quantity * price * store.Multiplier(h.Ticker), h.Currency);
 
     /// <summary>
     /// Balance and holdings valued at the last prices: totals by asset type and currency and each
@@ -18,7 +18,7 @@ public static class Queries
     {
         var details = account.Holdings
             .GroupBy(h => h.AssetType)
-            .Select(g => new { IMPO = (decimal?)g.Sum(h => InPesos(store, Value(store, h), h.Currency)), DETA = g.Key, MONE = "$", TIPO = AssetTypes.GetValueOrDefault(g.Key, 4) })
+            .Select(g => new { IMPO = (decimal?)g.Sum(h => InPesos(store, h, store.Quote(h.Ticker).Last)), DETA = g.Key, MONE = "$", TIPO = AssetTypes.GetValueOrDefault(g.Key, 4) })
             .ToList();
         details.Add(new { IMPO = (decimal?)account.Cash("ARS"), DETA = "Saldo en Pesos", MONE = "$", TIPO = 10 });
         details.Add(new { IMPO = (decimal?)account.Cash("USD"), DETA = "Saldo en Dólares", MONE = "U$S", TIPO = 11 });
@@ -31,10 +31,10 @@ public static class Queries
                 Totales = new { TotalPosicion = total, Detalle = details },
                 Activos = account.Holdings.Select((h, i) => new
                 {
-                    MONE = Symbol(h.Currency), ESPE = (int?)(i + 1), CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, Value(store, h), h.Currency),
+                    MONE = Symbol(h.Currency), ESPE = (int?)(i + 1), CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, h, store.Quote(h.Ticker).Last),
                     PCIO = store.Quote(h.Ticker).Last, TICK = h.Ticker, TESP = 1, TIPOACTIVO = h.AssetType, NERE = store.Quote(h.Ticker).Name,
                     DIVI = store.Multiplier(h.Ticker),
-                    Detalle = new[] { new { DETA = "Precio de compra", CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, h.Quantity * h.BuyPrice * store.Multiplier(h.Ticker), h.Currency), PCIO = h.BuyPrice } }
+                    Detalle = new[] { new { DETA = "Precio de compra", CANT = (decimal?)h.Quantity, IMPO = (decimal?)InPesos(store, h, h.BuyPrice), PCIO = h.BuyPrice } }
                 })
             }
         };
@@ -113,13 +113,13 @@ public static class Queries
         decimal Cash(DateTime until) => account.Cash("ARS", until) + InPesos(store, account.Cash("USD", until), "USD");
         var flows = account.Movements.Where(m => m.Ticker == null && m.Date >= from && m.Date <= to).ToList();
         object Flow(Movement m) => new { IMPO = (decimal?)InPesos(store, m.Amount, m.Currency), ESPE = m.Ticker, CANT = m.Quantity, PCIO = m.Price, DETA = m.Detail, FEC1 = m.Date.ToString("dd/MM/yy"), CPTE = Symbol(m.Currency), NUME = m.Number };
-        object Position(Holding h, decimal price) => new { IMPO = (decimal?)InPesos(store, h.Quantity * price * store.Multiplier(h.Ticker), h.Currency), ESPE = h.Ticker, CANT = (decimal?)h.Quantity, PCIO = (decimal?)price, DETA = store.Quote(h.Ticker).Name, FEC1 = "", CPTE = Symbol(h.Currency), NUME = 0 };
+        object Position(Holding h, decimal price) => new { IMPO = (decimal?)InPesos(store, h, price), ESPE = h.Ticker, CANT = (decimal?)h.Quantity, PCIO = (decimal?)price, DETA = store.Quote(h.Ticker).Name, FEC1 = "", CPTE = Symbol(h.Currency), NUME = 0 };
         object Available(DateTime until) => new { IMPO = (decimal?)Cash(until), DETA = "Disponible", FEC1 = until.ToString("dd/MM/yy"), CPTE = "Disponible", NUME = 0 };
         var heldBefore = account.Holdings.Where(h => !account.Movements.Any(m => m.Ticker == h.Ticker && m.Quantity != null && m.Date >= from)).ToList();
-        var start = Cash(from.AddDays(-1)) + heldBefore.Sum(h => InPesos(store, h.Quantity * h.BuyPrice * store.Multiplier(h.Ticker), h.Currency));
+        var start = Cash(from.AddDays(-1)) + heldBefore.Sum(h => InPesos(store, h, h.BuyPrice));
         var income = flows.Where(m => m.Amount > 0).ToList();
         var outgo = flows.Where(m => m.Amount < 0).ToList();
-        var end = Cash(to) + account.Holdings.Sum(h => InPesos(store, Value(store, h), h.Currency));
+        var end = Cash(to) + account.Holdings.Sum(h => InPesos(store, h, store.Quote(h.Ticker).Last));
         var incomeTotal = income.Sum(m => InPesos(store, m.Amount, m.Currency));
         var outgoTotal = outgo.Sum(m => InPesos(store, m.Amount, m.Currency));
         return new
