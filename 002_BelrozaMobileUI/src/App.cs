@@ -242,10 +242,8 @@ namespace Belroza.Mobile.UI
 
 		public static void SetPage(string typeString)
 		{
-			// The dollar statement is the statement page built with false, as the menu builds it.
-			if (typeString == "AccountStatementDollar") { SetPage(typeString, false); return; }
 			var master = App.Current.MainPage as MainMasterDetailPage;
-			var page = (Page)Activator.CreateInstance(TypeHelper.GetType(typeString));
+			var page = TypeHelper.CreatePage(typeString);
 			App.SetPageHistory(typeString, page);
 			master.Detail = new NavigationPage(page);
 		}

@@ -16,5 +16,13 @@ namespace Belroza.Mobile.UI.BaseHelpers
             return typeof(TypeHelper).Assembly.GetTypes()
                 .FirstOrDefault(t => t.Name == typeName && typeof(Page).IsAssignableFrom(t));
         }
+
+        /// <summary>
+        /// A new page of the class named typeName: "AccountStatementDollar" is the only page built
+        /// with a constructor argument, false; every other type needs a parameterless constructor.
+        /// </summary>
+        public static Page CreatePage(string typeName) => typeName == "AccountStatementDollar"
+            ? (Page)Activator.CreateInstance(GetType(typeName), new object[] { false })
+            : (Page)Activator.CreateInstance(GetType(typeName));
     }
 }

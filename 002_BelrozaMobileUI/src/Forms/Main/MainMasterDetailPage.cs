@@ -94,17 +94,11 @@ namespace Belroza.Mobile.UI.Forms.Main
             {
                 // The password and contacts screens open modally (their buttons pop them) and are
                 // not added to App.Pages, so the current detail stays in place.
-                Navigation.PushModalAsync((Page)Activator.CreateInstance(TypeHelper.GetType(customQueriesMenu.TypeString)));
+                Navigation.PushModalAsync(TypeHelper.CreatePage(customQueriesMenu.TypeString));
             }
             else
             {
-                var type = TypeHelper.GetType(customQueriesMenu.TypeString);
-
-                // "AccountStatementDollar" is the only page built with a constructor argument,
-                // false; every other type needs a parameterless constructor.
-                var pageInst = customQueriesMenu.TypeString == "AccountStatementDollar"
-                    ? (Page) Activator.CreateInstance(type, new object[] { false })
-                    : (Page) Activator.CreateInstance(type);
+                var pageInst = TypeHelper.CreatePage(customQueriesMenu.TypeString);
 
                 App.Pages.Add(new PageHistory(customQueriesMenu.TypeString, pageInst));
                 // Each selection builds a new NavigationPage, so the back stack of the previous

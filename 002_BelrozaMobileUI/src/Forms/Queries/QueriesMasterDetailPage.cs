@@ -22,9 +22,8 @@ namespace Belroza.Mobile.UI.Forms.Queries
                     ((Xamarin.Forms.ListView)sender).SelectedItem = null;
                     IsPresented = false;
                     var chosen = (Services.Menu.BelrozaMenuItem)e.Item;
-                    var type = TypeHelper.GetType(chosen.TypeString);
-                    if (type != null)
-                        Detail = new NavigationPage((Page)(chosen.TypeString == "AccountStatementDollar" ? System.Activator.CreateInstance(type, new object[] { false }) : System.Activator.CreateInstance(type)));
+                    if (TypeHelper.GetType(chosen.TypeString) != null)
+                        Detail = new NavigationPage(TypeHelper.CreatePage(chosen.TypeString));
                 };
             }
 
