@@ -81,6 +81,7 @@ namespace Belroza.Tests.Ui
             Screen.TapView(Screen.All<View>(statement).First(v => v.GestureRecognizers.Any() && Screen.Texts(v) == "11/07/2026"));
             var movement = Screen.WaitFor<AccountStatementDetail>();
             Assert.Contains("GGAL", Screen.Texts(movement));
+            Assert.Contains("Fecha Liquidacion", Screen.Texts(movement));
             var shown = statement.Content;
             Screen.Tap(movement, "Volver");
             Screen.Until(() => statement.Content != shown && Screen.Texts(statement).Contains("Saldo al 31/08/2026"), "the same range after back");

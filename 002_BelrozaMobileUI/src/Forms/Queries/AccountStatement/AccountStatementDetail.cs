@@ -45,7 +45,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
                     {
                         await Navigation.PopModalAsync();
                     })
-                }));
+                }, true));
 
             this.Content = FlowLayout;
         }
