@@ -164,7 +164,8 @@ namespace Belroza.Mobile.UI
             }
             catch (Exception ex)
             {
-                
+                // Settings that can't be read or a failed login leave the retry page on screen.
+                MainPage = new NoConnectionPage();
             }
         }
 

@@ -106,7 +106,7 @@ app.MapPost("/api/consultas", ForUser((user, form, context) =>
         // The multiplier turns price times quantity into pesos, as the other results are.
         "TenenciaPrecioCompra" => Reply(new { Success = true, result = account.Holdings.Select(h => new { h.Ticker, h.Quantity, h.BuyPrice, Price = store.Quote(h.Ticker).Last, Multiplier = store.Multiplier(h.Ticker) * (h.Currency == "USD" ? store.Dollar.Buy : 1), Type = 1 }) }),
         "AnalisisInversionGlobal" => Reply(Queries.InvestmentAnalysis(store, account, Param(1, new DateTime(DateTime.Today.Year, 1, 1)), to)),
-        "StopLossQuery" => Reply(new { Success = true, result = account.Alerts.Select(a => new { a.Ticker, EndPrice = a.Down ?? 0, StartPrice = a.Up ?? 0, EndDate = Date(a.Created.AddMonths(1)) }) }),
+        "StopLossQuery" => Reply(new { Success = true, result = account.Alerts.Select(a => new { a.Ticker, EndPrice = a.Down ?? 0, StartPrice = a.Up ?? 0, EndDate = Date(a.Due ?? a.Created.AddMonths(1)) }) }),
         var other => Error($"La consulta {other} no existe.")
     };
 }));
@@ -167,7 +167,8 @@ app.MapPost("/api/alertas", ForUser((user, form, context) =>
     if (quote == null) return Error($"La especie {datos.Text("ticker")} no existe.");
     if (up == null && down == null) return Error("Debe indicar un precio.");
     if (up != null && up <= quote.Last || down != null && down >= quote.Last) return Error($"Los precios deben quedar por encima y por debajo del último ({Store.Money(quote.Last)}).");
-    account.Alerts.Add(new Alert { Ticker = quote.Ticker, Up = up, Down = down });
+    account.Alerts.Add(new Alert { Ticker = quote.Ticker, Up = up, Down = down,
+        Due = DateTime.TryParseExact(datos.Text("FeVto"), "yyyyMMdd", es, DateTimeStyles.None, out var due) ? due : null });
     return Answer(true, "Alerta creada.");
 }));
 
@@ -243,8 +244,7 @@ app.MapPost("/api/dolar/orden", ForUser((user, form, context) =>
     if (account == null) return Error("La cuenta comitente no pertenece al usuario.");
     var buy = datos.Number("Operacion") == 2;
     var quote = buy ? store.Dollar.Sell : store.Dollar.Buy;
-    var typed = datos.Number("ImporteDolares") ?? 0;
-    var dollars = form["isDolar"] == "True" ? typed : Math.Round(typed / quote, 2);
+    var dollars = Math.Round(datos.Number("ImporteDolares") ?? 0, 2);
     var pesos = Math.Round(dollars * quote, 2);
     string problem = dollars <= 0 ? "El importe debe ser mayor a cero."
         : buy && pesos > account.Cash("ARS") ? "Saldo en pesos insuficiente."

@@ -68,6 +68,7 @@ public class Alert
     public decimal? Up { get; set; }
     public decimal? Down { get; set; }
     public DateTime Created { get; set; } = DateTime.Now;
+    public DateTime? Due { get; set; }
 }
 
 public class Account

@@ -28,8 +28,14 @@ namespace Belroza.Tests.Ui
             Screen.Tap(form, "Enviar");
             Screen.Until(() => Screen.Texts(form).Contains("Debe digitar un precio de alza o uno de baja"), "the missing price message");
 
+            entries[1].Text = "25 mil";
+            Screen.Tap(form, "Enviar");
+            Screen.Until(() => Screen.Texts(form).Contains("Debe digitar un precio válido"), "the unreadable price message");
+
             entries[1].Text = "25000";
-            entries[2].Text = "18000,5";
+            entries[2].Text = "18.000,5";
+            var limit = System.DateTime.Today.AddDays(10);
+            Screen.All<DatePicker>(form).Single().Date = limit;
             Screen.Tap(form, "Enviar");
             Screen.Until(() => Screen.Texts(form).Contains("Alerta creada con exito"), "the created alert");
 
@@ -38,6 +44,7 @@ namespace Belroza.Tests.Ui
             Screen.Until(() => Screen.Texts(list).Contains("MIRG"), "the alert in the list");
             Assert.Contains(25000m.ToString("#,##0.00"), Screen.Texts(list));
             Assert.Contains(18000.5m.ToString("#,##0.00"), Screen.Texts(list));
+            Assert.Contains(limit.ToString("dd/MM/yyyy"), Screen.Texts(list));
 
             Screen.Tap(list, "Eliminar");
             Screen.Until(() => !Screen.Texts(list).Contains("MIRG"), "the alert gone");

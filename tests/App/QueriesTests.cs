@@ -8,6 +8,7 @@ using Belroza.Mobile.UI.Forms.Queries.AccountStatement;
 using Belroza.Mobile.UI.Forms.Queries.Results;
 using Belroza.Mobile.UI.Forms.User.StockAccount;
 using Belroza.Mobile.UI.Models.Queries;
+using Belroza.Mobile.UI.Models.Queries.Results;
 using Belroza.Mobile.UI.Models.User;
 using Xamarin.Forms;
 using Xunit;
@@ -114,6 +115,8 @@ namespace Belroza.Tests.Ui
             Screen.TapView(Tappable(analysis, "Ingresos"));
             var line = Screen.WaitFor<InvestmentAnalisisDetail>();
             Assert.Contains("15/11/26", Screen.Texts(line));
+            var noAmount = new InvestmentAnalisisDetail(new ResultsDetailModel { Details = new List<InvestmentTotals> { new InvestmentTotals { Name = "Ingresos" } } });
+            Assert.Contains("Ingresos", Screen.Texts(noAmount));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belroza.Mobile.Services.Menu;
+using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Connectivity;
@@ -119,6 +120,13 @@ namespace Belroza.Tests.Ui
             Screen.Fill(contact, "Teléfono", "1155550000");
             Screen.Fill(contact, "Correo electrónico", "ana@correo.com");
             Screen.All<Editor>(contact).Single().Text = "Quiero abrir una cuenta";
+            var contactUrl = SysVar.GetUrl("ContactUrl");
+            SysVar.Vars["urls"]["ContactUrl"] = "http://127.0.0.1:9/";
+            Screen.Tap(contact, "Enviar");
+            Screen.Until(() => Screen.Texts(contact).Contains("No se pudo enviar el mensaje."), "the failed send");
+            Assert.Empty(Screen.Phone.Alerts);
+
+            SysVar.Vars["urls"]["ContactUrl"] = contactUrl;
             Screen.Tap(contact, "Enviar");
             Screen.WaitFor<LoginPage>();
             Screen.Until(() => new System.Net.Http.HttpClient().GetStringAsync(StandInServer.Url + "api/contacto/mensajes").Result.Contains("Quiero abrir una cuenta"), "the message on the server");
@@ -156,6 +164,10 @@ namespace Belroza.Tests.Ui
             Application.Current.MainPage = page;
             Screen.Tap(page, "load data");
             Screen.Until(() => Screen.Texts(page).Contains("Todo"), "the loaded data");
+
+            SysVar.Vars["urls"]["login"] = "http://127.0.0.1:9/";
+            Screen.Tap(page, "load data");
+            Screen.Until(() => Screen.Texts(page).Contains("No se pudo obtener la información") && !page.IsBusy, "the failed load");
         }
 
         [Fact]

@@ -28,6 +28,10 @@ namespace Belroza.Tests.Ui
 
             Screen.Boot("http://127.0.0.1:9/nothing/", data);
             Screen.WaitFor<LoginPage>();
+
+            settingsServer.Respond = form => FirestoreDocument("{}");
+            Screen.Boot(settingsServer.Url + "Routes/");
+            Screen.WaitFor<NoConnectionPage>();
         }
     }
 }

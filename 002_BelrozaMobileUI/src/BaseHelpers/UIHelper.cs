@@ -3,6 +3,7 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.Xamarin.Forms;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -217,6 +218,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
         {
             var s = new Switch();
             s.SetBinding(Switch.IsToggledProperty, property, BindingMode.TwoWay);
+            s.BindingContext = bindContext;
 
             if (backgroundColor != null)
                 s.BackgroundColor = backgroundColor.Value;
@@ -454,10 +456,11 @@ namespace Belroza.Mobile.UI.BaseHelpers
             {
                 if (e.PropertyName == "Text" && variation.Text != null)
                 {
-                    // The text must parse as a decimal once any "%" is removed, using the current
-                    // culture, or Convert.ToDecimal throws FormatException inside the handler. For
-                    // example, "-3.5%" parses to -3.5 and shows red.
-                    decimal value = Convert.ToDecimal(variation.Text.Replace("%", ""));
+                    // The text is read as a decimal in the current culture once any "%" or "$" is
+                    // removed, separators and currency sign allowed; text that doesn't read keeps
+                    // its colour. For example, "-3.5%" parses to -3.5 and shows red.
+                    if (!decimal.TryParse(variation.Text.Replace("%", "").Replace("$", ""), NumberStyles.Currency, CultureInfo.CurrentCulture, out var value))
+                        return;
 
                     if (value == 0)
                     {
@@ -690,17 +693,18 @@ namespace Belroza.Mobile.UI.BaseHelpers
 
         /// <summary>
         /// Builds a chart of the figures. With NotSet the type is chosen from the data: any
-        /// negative value gives a pie, otherwise bars. For bars, data must hold at least one item,
-        /// because Max on an empty sequence throws InvalidOperationException.
+        /// negative value gives bars, since a pie has no negative slice, otherwise a pie. For bars,
+        /// data must hold at least one item, because Max on an empty sequence throws
+        /// InvalidOperationException.
         /// </summary>
         public static PlotView GetChart(string chartTitle, List<ChartData> data, ChartType chartType = ChartType.NotSet)
         {
             var model = new PlotModel { Title = chartTitle };
 
-            // The choice only depends on the sign of the values. For example {5, -2} gives a pie
-            // and {5, 2} gives bars.
+            // The choice only depends on the sign of the values. For example {5, -2} gives bars
+            // and {5, 2} gives a pie.
             if (chartType == ChartType.NotSet)
-                chartType = data.Any(x => x.Value < 0) ? ChartType.PieChart : ChartType.BarChart;
+                chartType = data.Any(x => x.Value < 0) ? ChartType.BarChart : ChartType.PieChart;
 
             ItemsSeries series;
 
@@ -739,10 +743,10 @@ namespace Belroza.Mobile.UI.BaseHelpers
         private static ColumnSeries GetColumnSeries(List<ChartData> data, out CategoryAxis categories, out LinearAxis yAxis)
         {
             categories = new CategoryAxis { Position = AxisPosition.Bottom, Key = "categories", LabelField = "" };
-            // The axis top is 30% above the largest value so the outside labels have room. For
-            // example, a largest value of 100 gives a maximum of 130. A y-axis font size of zero
-            // hides the tick labels.
-            yAxis = new LinearAxis { Position = AxisPosition.Left, Maximum = Convert.ToDouble(data.Max(x => x.Value) * 1.3M), FontSize = 0 };
+            // The axis top is 30% above the tallest bar so the outside labels have room. For
+            // example, a largest absolute value of 100 gives a maximum of 130. A y-axis font size
+            // of zero hides the tick labels.
+            yAxis = new LinearAxis { Position = AxisPosition.Left, Maximum = Convert.ToDouble(data.Max(x => Math.Abs(x.Value)) * 1.3M), FontSize = 0 };
 
             var barSeries = new ColumnSeries
             {

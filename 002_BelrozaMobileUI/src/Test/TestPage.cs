@@ -38,10 +38,17 @@ namespace Belroza.Mobile.UI.Test
             // IsBusy drives the indicator bound in the base page.
             IsBusy = true;
 
-            await LoadFromWebServer();
+            // A failed request or an answer that can't be read shows the query error instead.
+            try
+            {
+                await LoadFromWebServer();
 
-            lb.Text = "Todo";
-            // If the load throws, this line is skipped and IsBusy stays true.
+                lb.Text = "Todo";
+            }
+            catch (System.Exception)
+            {
+                lb.Text = GetGeneralText("queryError");
+            }
             IsBusy = false;
 
         }

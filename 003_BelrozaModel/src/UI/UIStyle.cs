@@ -24,7 +24,6 @@ namespace Belroza.Model.UI
 		NORMAL,
 		None,
 		Quaternary,
-		SECONDARY,
 		Secondary,
 		SecondaryButton,
 		SelectedOption,

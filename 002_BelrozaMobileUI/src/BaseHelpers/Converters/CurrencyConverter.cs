@@ -15,7 +15,8 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Every non-digit is dropped and the last two digits are taken as cents: "$12.34"
-            // becomes 1234, then 12.34.
+            // becomes 1234, then 12.34; a minus sign makes it negative.
+            var negative = value.ToString().Contains("-");
             var val = Regex.Replace(value.ToString(), @"\D", String.Empty);
 
             if (val.Length <= 0)
@@ -30,7 +31,7 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
             if (outputNumber <= 0)
                 return (decimal) 0.0;
 
-            return ((decimal)outputNumber) / 100;
+            return ((decimal)outputNumber) / 100 * (negative ? -1 : 1);
         }
     }
 }

@@ -24,8 +24,8 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Group separators are removed before parsing.
-            return int.Parse((value as string).Replace(SysVar.GroupSeparator, ""));
+            // Group separators are removed before parsing; empty or unreadable text reads as 0.
+            return int.TryParse((value as string)?.Replace(SysVar.GroupSeparator, ""), out var number) ? number : 0;
         }
     }
 }

@@ -168,8 +168,8 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
                 _errorLabel.Text = string.Empty;
                 var url = SysVar.GetUrl("GetBankAccounts");
                 var result = await HttpRequestHelper.PostAsync<AccountMovementsBankAccountsModel>(url, formContent);
-                // The button is re-enabled only when the request returns. If it throws, the catch
-                // returns null and the send button stays disabled.
+                // The button is re-enabled when the request returns, or in the catch, which also
+                // shows the failure.
                 IsBusy = false;
                 _sendBtn.IsEnabled = true;
 
@@ -180,6 +180,9 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
             }
             catch (Exception)
             {
+                IsBusy = false;
+                _sendBtn.IsEnabled = true;
+                _errorLabel.Text = GetGeneralText("queryError");
                 return null;
             }
 

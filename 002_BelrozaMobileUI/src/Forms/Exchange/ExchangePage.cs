@@ -82,9 +82,13 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             IsBusy = true;
             _sendBtn.IsEnabled = false;
 
-            var data = $"Comitente:{App.AppInfo.AccountNumber}, Fecha: \"{DateTime.Today:yyyyMMdd}\", " + 
-                       $"ImportePesos:{Model.Order.Quantity}, ImporteDolares: {Model.Order.Quantity}, " +
-                       $"Cotizacion: {Model.Order.Cotizacion}, " +
+            // Quantity is in the currency the user types in; the other amount is converted at the
+            // quote, as the page shows it. Numbers are written with a dot whatever the culture.
+            var pesos = Model.Order.IsDolar ? Model.Order.Quantity * Model.Order.Cotizacion : Model.Order.Quantity;
+            var dollars = Model.Order.IsDolar ? Model.Order.Quantity : Model.Order.Cotizacion == 0 ? 0 : Math.Round(Model.Order.Quantity / Model.Order.Cotizacion, 2);
+            var data = FormattableString.Invariant($"Comitente:{App.AppInfo.AccountNumber}, Fecha: \"{DateTime.Today:yyyyMMdd}\", ") + 
+                       FormattableString.Invariant($"ImportePesos:{pesos}, ImporteDolares: {dollars}, ") +
+                       FormattableString.Invariant($"Cotizacion: {Model.Order.Cotizacion}, ") +
                        $"Operacion: {Model.Order.Operacion}, Verified: false";
 
             // The order data goes as a brace-wrapped "key: value" text in the "datos" field, next
@@ -105,8 +109,11 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 IsBusy = false;
                 _sendBtn.IsEnabled = true;
 
-                if (response == null)
+                if (response?.Result == null)
+                {
+                    errorLabel.Text = response?.Error?.Descripcion ?? GetGeneralText("queryError");
                     return;
+                }
 
                 // On success the server's amounts and quote replace the local ones, so the summary
                 // page shows what the server priced.
@@ -127,12 +134,15 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             }
             catch (Exception)
             {
+                IsBusy = false;
+                _sendBtn.IsEnabled = true;
+                errorLabel.Text = GetGeneralText("queryError");
             }
         }
 
         /// <summary>
-        /// Returns null on a failed request, a null response or a missing Result. The caller swaps
-        /// null for zero prices.
+        /// Returns null on a failed request, a null response or a missing Result, and shows the
+        /// failure. The caller swaps null for zero prices.
         /// </summary>
         private async Task<ExchangePriceResponse> GetPrices()
         {
@@ -155,15 +165,23 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 _sendBtn.IsEnabled = Model.Order.Operacion != 0;
 
                 if (response == null)
+                {
+                    errorLabel.Text = GetGeneralText("queryError");
                     return null;
+                }
 
                 if (response.Result != null)
                     return response;
                 else
+                {
+                    errorLabel.Text = response.Error?.Descripcion ?? GetGeneralText("queryError");
                     return null;
+                }
             }
             catch (Exception)
             {
+                IsBusy = false;
+                errorLabel.Text = GetGeneralText("queryError");
                 return null;
             }
         }
@@ -204,7 +222,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             // typed in the bound entry.
             MultipliedQuantityEntry = new Entry { Text = "0", IsEnabled = false, HorizontalTextAlignment = TextAlignment.End };
             var MultipliedQuantityEntryLabel = UIHelper.EntryLabel(MultipliedQuantityEntry, hidded: false);
-            MultipliedQuantityEntryLabel.Text = GetText("amountDollar");
+            MultipliedQuantityEntryLabel.Text = ResolvePlaceHolder(true);
 
             var exchangeImage = new Image { Source = "exchangeChange.png", HorizontalOptions = LayoutOptions.End, WidthRequest = 40, HeightRequest = 40 };
 

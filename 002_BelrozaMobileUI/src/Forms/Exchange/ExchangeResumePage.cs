@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Belroza.Mobile.Services.Settings;
 using Xamarin.Forms;
 using System.Net.Http;
@@ -186,9 +187,11 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 			IsBusy = true;
 			_sendBtn.IsEnabled = false;
 
+			// The amounts are the verified ones this page shows, written with a dot whatever the
+			// culture.
 			var datos = string.Format("Comitente:{0}, Fecha: \"{1:yyyyMMdd}\", ", App.AppInfo.AccountNumber, DateTime.Today)
-				+ string.Format("ImportePesos:{0}, ImporteDolares: {1}, ", Model.Order.Quantity, Model.Order.Quantity)
-				+ string.Format("Cotizacion: {0}, ", Model.Order.Cotizacion)
+				+ string.Format(CultureInfo.InvariantCulture, "ImportePesos:{0}, ImporteDolares: {1}, ", Model.Order.ImporteEnPesos, Model.Order.ImporteEnDolares)
+				+ string.Format(CultureInfo.InvariantCulture, "Cotizacion: {0}, ", Model.Order.Cotizacion)
 				+ string.Format("Operacion: {0}, Verified: true", Model.Order.Operacion);
 
 			//Datos que recibe el servicio
@@ -223,9 +226,14 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 					result = await HttpRequestHelper.PostAsync<ResponseOrden>(SysVar.GetUrl("DollarOrder"), content);
 				}
 
-				// Without a response the result area stays hidden and the return button is the
-				// only way out.
-				if(result == null) return;
+				// Without a response only the failure is shown, and the return button is the way
+				// out.
+				if(result?.Result == null)
+				{
+					_message.Text = result?.Error?.Descripcion ?? GetGeneralText("queryError");
+					_message.IsVisible = true;
+					return;
+				}
 
 				_message.IsVisible = true;
 				_result.IsVisible = true;
@@ -235,7 +243,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 				// server message to avoid repeating it.
 				if (result.Result.Accepted)
 				{
-					_message.Text = result.Result.AcceptMessage.Replace("ORDEN ACEPTADA ", "").Replace("[]","");
+					_message.Text = result.Result.AcceptMessage?.Replace("ORDEN ACEPTADA ", "").Replace("[]","");
 					_result.Text = "ORDEN ACEPTADA";
 					_icon.Source = "ok.png";
 					ClearOrder();
@@ -244,18 +252,22 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 				{
 					_icon.Source = "rejected.png";
 					_result.Text = "ORDEN RECHAZADA";
-					_message.Text = result.Result.ErrorMessage.Replace("ORDEN RECHAZADA\n", "").Replace("[]","");
+					_message.Text = result.Result.ErrorMessage?.Replace("ORDEN RECHAZADA\n", "").Replace("[]","");
 				}
 
 			}
-			catch (Exception) {}
+			catch (Exception)
+			{
+				_message.Text = GetGeneralText("queryError");
+				_message.IsVisible = true;
+			}
 			finally
 			{
 				// The return button is re-enabled whatever the outcome, so the user can always
-				// leave the page. The send button stays disabled.
+				// leave the page. The send button stays disabled: the quote is verified anew.
 				_returnBtn.IsEnabled = true;
+				IsBusy = false;
 			}
-			IsBusy = false;
 		}
 
 

@@ -35,7 +35,7 @@ namespace Belroza.Mobile.UI.Forms.Login
 
 
 
-            _acceptButton = new BaseButton(GetText("recoverButton"), UIStyle.SECONDARY, true, null, true, new LayoutOptions(LayoutAlignment.Fill, true), null, async (sender, args) => 
+            _acceptButton = new BaseButton(GetText("recoverButton"), UIStyle.Secondary, true, null, true, new LayoutOptions(LayoutAlignment.Fill, true), null, async (sender, args) => 
             {
                 // The request is sent only when both fields are filled; otherwise the tap does
                 // nothing and shows no message.

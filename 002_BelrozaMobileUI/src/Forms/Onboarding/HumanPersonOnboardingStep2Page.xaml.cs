@@ -98,11 +98,11 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             // Every PEP detail field follows this one toggle. It sets the relationship-type entry
             // directly, overriding whatever the relationship picker last decided, until that
-            // picker changes again. The tax-country picker is also driven by the foreign-residence
-            // switch, so whichever toggle changed last decides whether it shows.
+            // picker changes again. The tax-country picker keeps following the foreign-residence
+            // switch, as the NIF entry does.
             var isUserPolitizedPerson = new BaseSwitch("¿Usted es PEP?", "No", "Si", 16, true, async (s, e) =>
             {
-                taxCountry.Visible((s as Switch).IsToggled);
+                taxCountry.Visible(isForeignCitizen.IsToggled());
                 pepCharge.Visible((s as Switch).IsToggled);
                 startDate.Visible((s as Switch).IsToggled);
                 endDate.Visible((s as Switch).IsToggled);

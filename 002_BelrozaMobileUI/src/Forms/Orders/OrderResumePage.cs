@@ -121,13 +121,15 @@ namespace Belroza.Mobile.UI.Forms.Orders
         {
             IsBusy = true;
 
+            // Numbers are written with a dot whatever the culture, and the ticker as a quoted
+            // JSON string.
             string data =
-                $"Comitente:{App.AppInfo.AccountNumber},Especie:null,Cantidad:{model.Quantity},Precio:{model.Price.ToString().Replace(",", ".")},"
+                FormattableString.Invariant($"Comitente:{App.AppInfo.AccountNumber},Especie:null,Cantidad:{model.Quantity},Precio:{model.Price.ToString().Replace(",", ".")},")
                     +
-                    $"Importe:{(model.Quantity != decimal.Zero && model.Price != decimal.Zero ? decimal.Zero : model.Import)}," +
+                    FormattableString.Invariant($"Importe:{(model.Quantity != decimal.Zero && model.Price != decimal.Zero ? decimal.Zero : model.Import)},") +
                     $"Plazo:{model.TermIndex + 1},FeVto:{model.OrderDueDate.ToString("yyyyMMdd")},Disparo:false,EsCompra:{model.Buy.ToString().ToLower()}," +
                     $"NroOrden:{model.OrderNumber},Anula:{"false"}," +
-                    $"Ticker:\"{model.Ticker.ToUpper()}\",Hao:true,Mger:0,Verified:true";
+                    $"Ticker:{JsonConvert.ToString(model.Ticker.ToUpper())},Hao:true,Mger:0,Verified:true";
             
             try
             {
@@ -155,9 +157,13 @@ namespace Belroza.Mobile.UI.Forms.Orders
                     result = await HttpRequestHelper.PostAsync<ResponseOrden>(SysVar.GetUrl("EnviarOrden"), values);
 
                 }
-                // On a null result the page shows no outcome, and IsBusy stays true because the
-                // reset below is skipped by the return.
-                if (result == null) return;
+                // Without a result only the failure is shown.
+                if (result?.Result == null)
+                {
+                    _message.Text = result?.Error?.Descripcion ?? GetGeneralText("queryError");
+                    _message.IsVisible = true;
+                    return;
+                }
 
                 _message.IsVisible = true;
                 _result.IsVisible = true;
@@ -169,7 +175,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 {
                     // The fixed "ORDEN ACEPTADA " prefix and any "[]" are removed because the
                     // result label already shows the status.
-                    _message.Text = result.Result.AcceptMessage.Replace("ORDEN ACEPTADA ", "").Replace("[]", "");
+                    _message.Text = result.Result.AcceptMessage?.Replace("ORDEN ACEPTADA ", "").Replace("[]", "");
                     _result.Text = "ORDEN ACEPTADA";
                     _icon.Source = "ok.png";
 
@@ -180,20 +186,21 @@ namespace Belroza.Mobile.UI.Forms.Orders
                     _icon.Source = "rejected.png";
                     _result.Text = "ORDEN RECHAZADA";
                     // Same trimming as above for rejections, where the prefix ends in a newline.
-                    _message.Text = result.Result.ErrorMessage.Replace("ORDEN RECHAZADA\n", "").Replace("[]", "");
+                    _message.Text = result.Result.ErrorMessage?.Replace("ORDEN RECHAZADA\n", "").Replace("[]", "");
                 }
             }
             catch (Exception)
             {
+                _message.Text = GetGeneralText("queryError");
+                _message.IsVisible = true;
             }
             finally
             {
                 // Only the return button is re-enabled, so a sent order cannot be sent again from
                 // this page.
                 _returnBtn.IsEnabled = true;
+                IsBusy = false;
             }
-
-            IsBusy = false;
         }
 
         /// <summary>

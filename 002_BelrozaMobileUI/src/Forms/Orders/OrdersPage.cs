@@ -1,6 +1,7 @@
 #region
 
 using System;
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -104,14 +105,14 @@ namespace Belroza.Mobile.UI.Forms.Orders
             IsBusy = true;
             _sendBtn.IsEnabled = false;
             var o = Model.Order;
-            // The payload is a hand-built, JSON-like object string, not a serialized model. Price
-            // has ',' swapped for '.' so a comma-decimal culture still sends e.g. "12.5". A zero
-            // price goes out empty, and Importe goes out as 0 whenever price and quantity are both
-            // set, so the server derives the amount itself.
+            // The payload is a hand-built, JSON-like object string, not a serialized model. Numbers
+            // are written with a dot whatever the culture, e.g. "12.5", and the ticker as a quoted
+            // JSON string. A zero price goes out empty, and Importe goes out as 0 whenever price
+            // and quantity are both set, so the server derives the amount itself.
             var data =
-                $"Comitente:{App.AppInfo.AccountNumber},Especie:null,Cantidad:{o.Quantity},Precio:{(o.Price == decimal.Zero ? string.Empty : o.Price.ToString().Replace(",", "."))}," +
-                $"Importe:{((o.Price != decimal.Zero && o.Quantity != decimal.Zero) ? 0 : o.Import)},Plazo:{o.TermIndex + 1},FeVto:{o.OrderDueDate.ToString("yyyyMMdd")},Disparo:false,EsCompra:{o.Buy.ToString().ToLower()}," +
-                $"NroOrden:{o.OrderNumber},Anula:{"false"},Ticker:\"{o.Ticker}\",Hao:true,Mger:0,Verified:false";
+                FormattableString.Invariant($"Comitente:{App.AppInfo.AccountNumber},Especie:null,Cantidad:{o.Quantity},Precio:{(o.Price == decimal.Zero ? string.Empty : o.Price.ToString().Replace(",", "."))},") +
+                FormattableString.Invariant($"Importe:{((o.Price != decimal.Zero && o.Quantity != decimal.Zero) ? 0 : o.Import)},Plazo:{o.TermIndex + 1},FeVto:{o.OrderDueDate.ToString("yyyyMMdd")},Disparo:false,EsCompra:{o.Buy.ToString().ToLower()},") +
+                $"NroOrden:{o.OrderNumber},Anula:{"false"},Ticker:{JsonConvert.ToString(o.Ticker)},Hao:true,Mger:0,Verified:false";
             var contentData = new FormUrlEncodedContent(new[]
             {
                 new KeyValuePair<string, string>("id", App.CurrentUser.IdNumber),
@@ -127,14 +128,15 @@ namespace Belroza.Mobile.UI.Forms.Orders
                         BaseHelpers.HttpRequestHelper.PostAsync<ResponseOrden>(
                             SysVar.GetUrl("EnviarOrden"),
                             contentData);
-                // Busy and the send button are restored only after the call returns; an exception
-                // skips these lines.
+                // Busy and the send button are restored once the call returns, or in the catch.
                 IsBusy = false;
                 _sendBtn.IsEnabled = true;
-                // A null response means nothing was shown to the user; the page is simply left
-                // editable.
+                // A null response shows the failure and leaves the page editable.
                 if (verifyOrderResponse == null)
+                {
+                    errorLabel.Text = GetGeneralText("queryError");
                     return;
+                }
                 if (verifyOrderResponse.Result.ErrorMessage == null)
                 {
 
@@ -147,7 +149,12 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 else
                     errorLabel.Text = verifyOrderResponse.Result.ErrorMessage ?? verifyOrderResponse.Result.AcceptMessage;
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                IsBusy = false;
+                _sendBtn.IsEnabled = true;
+                errorLabel.Text = GetGeneralText("queryError");
+            }
         }
 
         private void CreateForm()

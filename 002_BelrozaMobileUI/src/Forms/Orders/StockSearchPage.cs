@@ -139,6 +139,9 @@ namespace Belroza.Mobile.UI.Forms.Orders
             }
             catch (Exception)
             {
+                // A failed search clears the earlier results and says so.
+                StockListView.ItemsSource = null;
+                await DisplayAlert("Error", GetGeneralText("queryError"), "Aceptar");
             }
             finally
             {

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.BaseHelpers;
 using Belroza.Mobile.UI.Models.Orders;
 using Belroza.Model.UI;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 
 namespace Belroza.Mobile.UI.Forms.Prices
@@ -142,28 +144,24 @@ namespace Belroza.Mobile.UI.Forms.Prices
             // left empty, but not both.
             if (string.IsNullOrEmpty(_lowPriceText.Text) && string.IsNullOrEmpty(_raisePriceText.Text)) { SetError("Debe digitar un precio de alza o uno de baja"); return; }
 
+            // A price is read in the local format ("1.234,5" is 1234.5); a blank price is null.
+            if (!ReadPrice(_lowPriceText.Text, out var lowPriceParsed) || !ReadPrice(_raisePriceText.Text, out var raisePriceParsed)) { SetError("Debe digitar un precio válido"); return; }
+
             // IsBusy drives the activity indicator through the binding set up in the constructor.
             IsBusy = true;
-            // A decimal comma is turned into a dot so the number stays a single token in the
-            // comma-separated payload. For example, "1.234,5" becomes "1.234.5", because only
-            // commas are replaced.
-            var lowPriceParsed = !string.IsNullOrEmpty(_lowPriceText.Text) ? _lowPriceText.Text.Replace(",", ".") : "null";
-            var raisePriceParsed = !string.IsNullOrEmpty(_raisePriceText.Text) ? _raisePriceText.Text.Replace(",", ".") : "null";
 
             var url = SysVar.GetUrl("StopLoss");
-            // The payload is a hand-built object literal, not serialized JSON. The ticker goes
-            // inside single quotes, and the prices go in unquoted, so a blank price becomes the
-            // bare literal null. For example, upper "12,5" with an empty lower field gives
-            // priceUp:12.5,isJson:true,priceDown:null.
-            var data = string.Format("comitente:{0},especie:null,ticker:'{1}',priceUp:{2},isJson:true,priceDown:{3}", App.AppInfo.AccountNumber,
-                _stockText.Text, raisePriceParsed, lowPriceParsed);
+            // The payload is serialized, so the typed ticker stays one string value. For example,
+            // upper "12,5" with an empty lower field gives "priceUp":12.5,"isJson":true,"priceDown":null.
+            // The limit date goes as FeVto (yyyyMMdd), as an order's due date does.
+            var data = JsonConvert.SerializeObject(new { comitente = App.AppInfo.AccountNumber, especie = (string)null, ticker = _stockText.Text,
+                priceUp = raisePriceParsed, isJson = true, priceDown = lowPriceParsed, FeVto = _dateText.Date.ToString("yyyyMMdd") });
 
-            // The server receives two form fields: the user id, and the payload wrapped in braces
-            // under "datos".
+            // The server receives two form fields: the user id, and the payload under "datos".
             var postData = new FormUrlEncodedContent(new[]
             {
                             new KeyValuePair<String, String>("id", App.CurrentUser.IdNumber),
-                            new KeyValuePair<String, String>("datos", "{"+data+"}")
+                            new KeyValuePair<String, String>("datos", data)
                         });
 
             try
@@ -172,9 +170,8 @@ namespace Belroza.Mobile.UI.Forms.Prices
                            await HttpRequestHelper.PostAsync<ResponseOrden>(url, postData);
                 IsBusy = false;
                 sendBtn.IsEnabled = true;
-                // A null response leaves the result label unchanged. The busy state and the button
-                // have already been restored above.
-                if (response == null) return;
+                // A null response is a failed call, shown as such.
+                if (response == null) { SetError(GetGeneralText("queryError")); return; }
 
                 // A non-null Result is the only success signal. The text fields are cleared, but
                 // the date keeps its current value.
@@ -189,17 +186,27 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 }
 
                 // Any other response is treated as a server error, and its description is shown.
-                SetError(response.Error.Descripcion);
+                SetError(response.Error?.Descripcion ?? GetGeneralText("queryError"));
 
             }
             catch (Exception)
             {
-                // An exception only restores the indicator and the button. No message is shown, so
-                // the label keeps whatever it last displayed.
+                // An exception restores the indicator and the button and shows the failure.
                 IsBusy = false;
-                sendBtn.IsEnabled = true;
+                SetError(GetGeneralText("queryError"));
             }
 
+        }
+
+        static bool ReadPrice(string text, out decimal? price)
+        {
+            price = null;
+            if (string.IsNullOrEmpty(text)) return true;
+            // A comma is the decimal mark, so the dots before it group thousands.
+            if (text.Contains(",")) text = text.Replace(".", "").Replace(",", ".");
+            if (!decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number)) return false;
+            price = number;
+            return true;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Belroza.Model;
@@ -151,9 +152,8 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
                 var deleteButton = new BaseButton(GetText("deleteButton"), UIStyle.Primary, true, null, true, LayoutOptions.EndAndExpand, 10) { HeightRequest = 20 };
                 deleteButton.Clicked += (sender, args) => {
-                    // The order's EndPrice is passed as priceUp and its StartPrice as priceDown;
-                    // the lower (red) box shows EndPrice and the upper (green) box shows
-                    // StartPrice, so the swap here mirrors the display mapping.
+                    // The upper (green) box shows StartPrice and the lower (red) box EndPrice, so
+                    // StartPrice is passed as priceUp and EndPrice as priceDown.
                     AnulaStopLoss(deleteButton,order.Ticker,order.StartPrice,order.EndPrice);                    
                 };
 
@@ -210,9 +210,8 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
             // The payload is a brace-less JSON-like body wrapped in braces below; the ticker is
             // single-quoted but not escaped, so a quote inside a ticker would change the body.
-            // Decimals use the current culture's ToString, so a comma separator would split the
-            // value.
-            string data = string.Format("comitente:{0},especie:null,ticker:'{1}',Anula:true,priceUp:{2},isJson:true,priceDown:{3}", 
+            // Decimals are written with a dot whatever the culture, so no comma splits a value.
+            string data = string.Format(CultureInfo.InvariantCulture, "comitente:{0},especie:null,ticker:'{1}',Anula:true,priceUp:{2},isJson:true,priceDown:{3}", 
                 App.AppInfo.AccountNumber,
                 ticker,
                 priceUp,
@@ -227,18 +226,22 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
             try
             {
-                // A null result returns early, and any exception is swallowed, so a failed cancel
-                // leaves the list as it was with no message to the user.
+                // A null result returns early; a failed post or an answer without a result shows
+                // the failure and leaves the list as it was.
                 var result = await HttpRequestHelper.PostAsync<ResponseOrden>(SysVar.GetUrl("StopLoss"), values);
 
-                // IsBusy is cleared only on the success path; when PostAsync throws, the catch
-                // returns without clearing it.
                 IsBusy = false;
                 // Re-enables the button passed in; nothing in this page disables it beforehand.
                 btn.IsEnabled = true;
 
                 if (result == null)
                 {
+                    return;
+                }
+
+                if (result.Result == null)
+                {
+                    await DisplayAlert("Error", result.Error?.Descripcion ?? GetGeneralText("queryError"), "Aceptar");
                     return;
                 }
 
@@ -249,7 +252,9 @@ namespace Belroza.Mobile.UI.Forms.Prices
             }
             catch (Exception)
             {
-                return;
+                IsBusy = false;
+                btn.IsEnabled = true;
+                await DisplayAlert("Error", GetGeneralText("queryError"), "Aceptar");
             }
         }
 

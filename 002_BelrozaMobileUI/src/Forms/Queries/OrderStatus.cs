@@ -107,7 +107,7 @@ namespace Belroza.Mobile.UI.Forms.Queries
                 row++;
 
                 grid.Children.Add(CreateLabel("Estado: " + OrderStatusParser.ConvertStatus(order.Status),
-                                    textAlignment: TextAlignment.Start, fontSize: 10, textColor: GetColor(order.Status), tapGestureRecognizer: gestureStatus, padding: new Thickness(5, 2, 5, 2)),
+                                    textAlignment: TextAlignment.Start, fontSize: 10, textColor: GetColor(OrderStatusParser.ConvertStatus(order.Status)), tapGestureRecognizer: gestureStatus, padding: new Thickness(5, 2, 5, 2)),
                                  0, 11, row, row + 1);
                 row++;
 
@@ -285,14 +285,14 @@ namespace Belroza.Mobile.UI.Forms.Queries
         }
 
         /// <summary>
-        /// Matching uses exact, case-sensitive raw status values. Any other status falls back to
-        /// the default colour.
+        /// Matching uses exact, case-sensitive status names as ConvertStatus gives them. Any other
+        /// status falls back to the default colour.
         /// </summary>
         private Color GetColor(string status)
         {
             switch (status)
             {
-                case "Recibido":
+                case "Recibida":
                     return UIHelper.GetPrimaryColor();
                 case "Anulada":
                     return UIHelper.GetUIColor("dangerRed");

@@ -39,9 +39,8 @@ namespace Belroza.Mobile.UI.Forms.Queries
                 var btnCancel = new BaseButton(GetText("cancelButton"), UIStyle.BlueButtonRoundCorners, true, null, true, LayoutOptions.FillAndExpand, 15, null);
                 btnCancel.Clicked += (s, e) => 
                 {
-                    // StockNumber is nullable and read with .Value, so tapping cancel throws if
-                    // the order has no stock number.
-                    ShowCancelOrder(model.Ticker, model.Order.Id, model.Order.StockNumber.Value);
+                    // StockNumber is nullable; an order without one is cancelled with Especie null.
+                    ShowCancelOrder(model.Ticker, model.Order.Id, model.Order.StockNumber);
                 };
                 // Cancelling is offered only while the status code is "R" or "Pa"; every other
                 // status hides the button.
@@ -224,32 +223,30 @@ namespace Belroza.Mobile.UI.Forms.Queries
             return cv;
         }
 
-        private async void ShowCancelOrder(string ticker, int orderNumber, int stockNumber)
+        private async void ShowCancelOrder(string ticker, int orderNumber, int? stockNumber)
         {
-            // The continuation can run off the UI thread, so IsBusy and the follow-up call inside
-            // it are not guaranteed to start on the main thread.
-            await DisplayAlert("Anular", 
+            // The answer is awaited, so IsBusy and the follow-up call start on the main thread.
+            var r = await DisplayAlert("Anular", 
                 String.Format("Esta seguro que desea anular la orden? \r\nNúmero: {0} \r\nEspecie: {1}",
                     orderNumber, ticker),
-                   "Aceptar", "Cancelar").ContinueWith((r) => {
-                       // The boolean result is true only when the user taps "Aceptar"; "Cancelar"
-                       // leaves the order untouched.
-                       if (r.Result)
-                       {
-                           IsBusy = true;
-                           SendCancelOrder(ticker, orderNumber, stockNumber);
-                       }
-                   });
+                   "Aceptar", "Cancelar");
+            // The boolean result is true only when the user taps "Aceptar"; "Cancelar" leaves the
+            // order untouched.
+            if (r)
+            {
+                IsBusy = true;
+                SendCancelOrder(ticker, orderNumber, stockNumber);
+            }
         }
 
-        private async void SendCancelOrder(string ticker, int orderNumber, int stockNumber)
+        private async void SendCancelOrder(string ticker, int orderNumber, int? stockNumber)
         {
             // The back office receives a full order record even for a cancellation; Anula:true and
             // NroOrden select the order, while quantity, price, amount and term carry fixed
             // placeholder values and the due date is today's local date as yyyyMMdd.
             string jsonOrden =
                 "Comitente:"+ App.AppInfo.AccountNumber +
-                ",Especie:" + stockNumber +
+                ",Especie:" + (stockNumber?.ToString() ?? "null") +
                 ",Cantidad:" + 1 +
                 ",Precio:" + 1 +
                 ",Importe:" + 0 +

@@ -1,5 +1,7 @@
 using System;
 using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 using Belroza.Mobile.Services;
 using Belroza.Mobile.UI.BaseHelpers;
@@ -132,35 +134,42 @@ namespace Belroza.Mobile.UI.Forms.User
 
                 // The setting is read as a boolean text, "True" or "False"; a null setting
                 // converts to false and takes the GET path.
+                bool sent;
                 if(Convert.ToBoolean(SysVar.GetClient("messageIsPost")))
                 {
-                    // Post and Get are async void and are not awaited, so the success alert
-                    // appears without waiting for the request to finish or fail.
-                    Post(name, lastname, telephone, email, message);
+                    // Post and Get are awaited, so the success alert shows only once the request
+                    // went through.
+                    sent = await Post(name, lastname, telephone, email, message);
                 }
                 else
                 {
-                    Get(name, lastname, telephone, email, message);
+                    sent = await Get(name, lastname, telephone, email, message);
+                }
+
+                IsBusy = false;
+                _sendButton.IsEnabled = true;
+                if (!sent)
+                {
+                    _resultLabel.Text = "No se pudo enviar el mensaje.";
+                    return;
                 }
 
                 await DisplayAlert("Exito", "Mensaje enviado exitosamente.", "Volver");
                 Navigation.PopModalAsync();
-
-                // Reached only when no exception is thrown; after a failure the button stays
-                // disabled and IsBusy stays true.
-                IsBusy = false;
-                _sendButton.IsEnabled = true;
             }
             catch (Exception)
             {
+                IsBusy = false;
+                _sendButton.IsEnabled = true;
+                _resultLabel.Text = "No se pudo enviar el mensaje.";
             }
         }
 
-        async void Post(string name, string lastname, string telephone, string email, string message)
+        async Task<bool> Post(string name, string lastname, string telephone, string email, string message)
         {
             // The "ContactUrl" template may take placeholders {0} to {4}, filled in the order
-            // name, lastname, telephone, email, message.
-            string auth = string.Format(SysVar.GetUrl("ContactUrl"), name, lastname, telephone, email, message);
+            // name, lastname, telephone, email, message, each escaped for the URL.
+            string auth = string.Format(SysVar.GetUrl("ContactUrl"), Uri.EscapeDataString(name), Uri.EscapeDataString(lastname), Uri.EscapeDataString(telephone), Uri.EscapeDataString(email), Uri.EscapeDataString(message));
 
             var content = new FormUrlEncodedContent(new[]
             {
@@ -175,25 +184,27 @@ namespace Belroza.Mobile.UI.Forms.User
 
             _resultLabel.Text = string.Empty;
 
-            await ConnectionService.PostAsync(auth, App.Token, content);
+            // An empty answer is a failed request.
+            return !string.IsNullOrEmpty(await ConnectionService.PostAsync(auth, App.Token, content));
 
         }
-        async void Get(string name, string lastname, string telephone, string email, string message)
+        async Task<bool> Get(string name, string lastname, string telephone, string email, string message)
         {
             // Started without awaiting, so Token may still be unset when the request below runs.
             GetProviderToken();
 
             string auth = SysVar.GetUrl("ContactUrl");
 
-            // Builds JSON text by hand with no escaping, so a quote or backslash in any field
-            // changes the structure of the text. Name is "lastname name", for example "Perez Ana".
-            var data = "\"Name\":\"" + $"{lastname} {name}" + "\", \"Telephone\":\"" + telephone+"\", \"Email\":\""+email+"\", \"Body\":\""+message+"\"" ;
+            // The JSON text is serialized, so no field changes its structure. Name is
+            // "lastname name", for example "Perez Ana".
+            var data = JsonConvert.SerializeObject(new { Name = $"{lastname} {name}", Telephone = telephone, Email = email, Body = message });
 
             // The "ContactUrl" template must contain a {0} placeholder; it receives the whole
-            // object, braces included.
-            auth = string.Format(auth, "{"+data+"}");
+            // object, braces included, escaped for the URL.
+            auth = string.Format(auth, Uri.EscapeDataString(data));
 
             var httpResult = await HttpRequestHelper.RunAsync<ContactModel>(auth, (int)RequestType.Get);
+            return httpResult != null;
         }
 
         public async void GetProviderToken(bool forceToken = false)

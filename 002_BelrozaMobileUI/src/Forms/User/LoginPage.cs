@@ -156,7 +156,7 @@ namespace Belroza.Mobile.UI.Forms.User
                 Text = "Teléfono",
                 TextColor = GetUIColor("logInButtonTextColor"),
                 BackgroundColor = GetUIColor("logInButtonBackColor"),
-                IsVisible = !string.IsNullOrEmpty(Services.Settings.SysVar.GetUrl("ContactUrl")),
+                IsVisible = !string.IsNullOrEmpty(Services.Settings.SysVar.GetUrl("CallPhone")),
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
 
@@ -164,17 +164,20 @@ namespace Belroza.Mobile.UI.Forms.User
                 Device.OpenUri(new Uri(Services.Settings.SysVar.GetUrl("CallPhone")));
             };
             
-            loginButton.Clicked += (s, e) =>
+            loginButton.Clicked += async (s, e) =>
 			{
                 // Disabled before the attempt to block repeated taps; SetError or a failed login
                 // re-enables it.
                 loginButton.IsEnabled = false;
                 IsBusy = true;
-				// OnLoginButtonClicked is not awaited, so exceptions thrown after its first await
-				// are not caught here.
-				try { OnLoginButtonClicked(); }
+				// OnLoginButtonClicked is awaited, so a failure of the login call is shown here
+				// and the button comes back.
+				try { await OnLoginButtonClicked(); }
                 catch (Exception exc)
-                {}
+                {
+                    IsBusy = false;
+                    SetError("Ha ocurrido un error, por favor intente nuevamente.");
+                }
 			};
 
 			BaseButton scanButton = new BaseButton("Scan", UIStyle.File, true)
@@ -338,10 +341,11 @@ namespace Belroza.Mobile.UI.Forms.User
                 toggled = _rememberPassword.IsToggled;
             }
 
-            // Shows the error but does not return, so the login call still runs with the empty
-            // values.
+            // Shows the error and sends nothing with empty values.
             if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(pass)) {
+                IsBusy = false;
                 SetError("Usuario y/o contraseña incorrecto.");
+                return;
             }
 
             Services.Security.User user = await App.LogInAsync(username, pass, idNumber);
@@ -370,7 +374,9 @@ namespace Belroza.Mobile.UI.Forms.User
 				}
                 catch (Exception ex)
                 {
+                    IsBusy = false;
                     SetError("Ha ocurrido un error, por favor intente nuevamente.");
+                    return;
                 }
 
                 IsBusy = false;

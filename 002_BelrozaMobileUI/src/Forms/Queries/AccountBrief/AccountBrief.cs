@@ -77,11 +77,11 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
 
             };
 
-            // When the model has an error description, the alert is shown and only the bare layout
-            // is returned, with no panels or chart.
-            if (acountBrief.Error != null && !string.IsNullOrEmpty(acountBrief.Error.Descripcion))
+            // When the model has an error description or no header, the alert is shown and only
+            // the bare layout is returned, with no panels or chart.
+            if (acountBrief.Error != null && !string.IsNullOrEmpty(acountBrief.Error.Descripcion) || acountBrief.Header == null)
             {
-                ShowDialog(acountBrief.Error.Descripcion);
+                ShowDialog(string.IsNullOrEmpty(acountBrief.Error?.Descripcion) ? GetGeneralText("queryError") : acountBrief.Error.Descripcion);
                 return mainLayout;
             }
 

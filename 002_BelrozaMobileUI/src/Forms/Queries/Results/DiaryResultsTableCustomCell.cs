@@ -80,8 +80,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 var TapAction = new TapGestureRecognizer();
                 TapAction.Tapped += (s, e) =>
                     {
-                        OfferTap((StockModel)BindingContext);
+                        OfferTap((DiaryResultModel)BindingContext);
                     };
+                group.GestureRecognizers.Add(TapAction);
             }
             View = group;
             // The counter is advanced only after this cell's colour is chosen, so each constructed
@@ -89,9 +90,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"] = (SctockCellRowIndex + 1);
         }
 
-        private void OfferTap(StockModel model)
+        private void OfferTap(DiaryResultModel model)
         {
-            App.SetOrderPage(model.Ticker, 0, model.BuyQuantity, model.BuyPrice, null, true, Convert.ToInt16(model.Term));
+            App.SetOrderPage(model.Ticker, 0);
         }
     }
 }

@@ -30,8 +30,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
 
             BackgroundColor = UIHelper.GetBackground();
 
-            // Any exception while building leaves Content unset, so the page shows only its title
-            // and background instead of crashing navigation.
+            // Any exception while building shows the query error instead of crashing navigation.
             try {
 
             StackLayout info = new StackLayout
@@ -80,8 +79,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                         },
                         new Label
                         {
-                            Text = totals.Amount.Value.ToString(SysVar.IntegerFormat),
-                            TextColor = totals.Amount.Value < 0 ? UIHelper.GetDangerRed() : Xamarin.Forms.Color.Default,
+                            // A null amount is shown as 0.
+                            Text = (totals.Amount ?? 0).ToString(SysVar.IntegerFormat),
+                            TextColor = totals.Amount < 0 ? UIHelper.GetDangerRed() : Xamarin.Forms.Color.Default,
                             FontSize = 20,
                             HorizontalOptions = LayoutOptions.Center,
                             FontAttributes = FontAttributes.Bold
@@ -134,7 +134,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             Content = content;
             }catch(Exception)
             {
-                
+                Content = new Label { Text = GetGeneralText("queryError"), TextColor = UIHelper.GetDangerRed(), HorizontalTextAlignment = TextAlignment.Center };
             }
         }
 
@@ -232,7 +232,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                                     new Label {
                                         HorizontalOptions = LayoutOptions.EndAndExpand,
                                         TextColor = Xamarin.Forms.Color.White,
-                                        Text = string.Format("${0}",amount.Value.ToString(SysVar.IntegerFormat))
+                                        Text = string.Format("${0}",(amount ?? 0).ToString(SysVar.IntegerFormat))
                                     }
                                 }
                             }

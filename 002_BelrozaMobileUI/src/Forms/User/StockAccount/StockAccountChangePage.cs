@@ -44,7 +44,7 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
             var searchButton = new BaseButton("Buscar", UIStyle.Primary);
             // Enabled only while the current account number is below 1000000; tapping it closes
             // this modal without changing the account.
-            var cancelButton = new BaseButton("Buscar", UIStyle.Secondary, isEnabled: App.AppInfo.AccountNumber < 1000000);
+            var cancelButton = new BaseButton("Cancelar", UIStyle.Secondary, isEnabled: App.AppInfo.AccountNumber < 1000000);
 
             cancelButton.Clicked += (sender, args) => { this.Navigation.PopModalAsync(); };
             searchButton.Clicked += (sender, args) => { this.FillList(); };
