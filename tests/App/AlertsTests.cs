@@ -1,4 +1,5 @@
 using System.Linq;
+using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.Forms.Prices;
 using Xamarin.Forms;
 using Xunit;
@@ -46,6 +47,12 @@ namespace Belroza.Tests.Ui
             Assert.Contains(18000.5m.ToString("#,##0.00"), Screen.Texts(list));
             Assert.Contains(limit.ToString("dd/MM/yyyy"), Screen.Texts(list));
 
+            var stopLoss = SysVar.GetUrl("StopLoss");
+            SysVar.Vars["urls"]["StopLoss"] = OrdersTests.Dead;
+            Screen.Tap(list, "Eliminar");
+            Screen.Until(() => Screen.Phone.Alerts.Contains("Error: " + OrdersTests.QueryError) && !list.IsBusy, "the failed cancel");
+
+            SysVar.Vars["urls"]["StopLoss"] = stopLoss;
             Screen.Tap(list, "Eliminar");
             Screen.Until(() => !Screen.Texts(list).Contains("MIRG"), "the alert gone");
         }
@@ -59,6 +66,10 @@ namespace Belroza.Tests.Ui
             entries[1].Text = "100";
             Screen.Tap(form, "Enviar");
             Screen.Until(() => Screen.Texts(form).Contains("Los precios deben quedar por encima y por debajo del último"), "the server's refusal");
+
+            SysVar.Vars["urls"]["StopLoss"] = OrdersTests.Dead;
+            Screen.Tap(form, "Enviar");
+            Screen.Until(() => Screen.Texts(form).Contains(OrdersTests.QueryError) && !form.IsBusy, "the failed call");
         }
     }
 }

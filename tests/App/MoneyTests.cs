@@ -59,6 +59,39 @@ namespace Belroza.Tests.Ui
             Assert.False(Screen.Button(resume, "Enviar").IsEnabled);
         }
 
+        [Fact]
+        public void Failed_exchange_calls_show_their_error_and_a_dollar_amount_converts_to_pesos()
+        {
+            LoginTests.LogIn("mgomez", "clave456", "27333444");
+            var dollarPrice = SysVar.GetUrl("DollarPrice");
+            SysVar.Vars["urls"]["DollarPrice"] = OrdersTests.Dead;
+            Screen.Menu("Compra/Venta Dólares");
+            var failed = Screen.WaitFor<ExchangePage>();
+            Screen.Until(() => Screen.Texts(failed).Contains(OrdersTests.QueryError) && !failed.IsBusy, "the failed quote");
+
+            SysVar.Vars["urls"]["DollarPrice"] = dollarPrice;
+            var page = OpenExchange();
+            var dollarOrder = SysVar.GetUrl("DollarOrder");
+            SysVar.Vars["urls"]["DollarOrder"] = OrdersTests.Dead;
+            Screen.Tap(page, "Comprar");
+            Screen.Fill(page, "Importe en Pesos", "12300");
+            var send = Screen.All<Button>(page).Last(b => b.Text == "Comprar");
+            send.SendClicked();
+            Screen.Until(() => Screen.Texts(page).Contains(OrdersTests.QueryError) && send.IsEnabled, "the failed verification");
+
+            SysVar.Vars["urls"]["DollarOrder"] = dollarOrder;
+            send.SendClicked();
+            var resume = Screen.WaitFor<ExchangeResumePage>();
+            SysVar.Vars["urls"]["DollarOrder"] = OrdersTests.Dead;
+            Screen.Tap(resume, "Enviar");
+            Screen.Until(() => Screen.Texts(resume).Contains(OrdersTests.QueryError) && !resume.IsBusy, "the failed order");
+
+            var dollars = new Belroza.Mobile.UI.Models.Exchange.ExchangeOrderModel();
+            dollars.Order.IsDolar = true;
+            var inDollars = new ExchangePage(dollars);
+            Screen.Until(() => Screen.Texts(inDollars).Contains("Importe en Pesos"), "the converted amount's caption");
+        }
+
         static AccountMovementsPage OpenWithdrawals(string user, string password, string dni)
         {
             LoginTests.LogIn(user, password, dni);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Belroza.Mobile.Services.Settings;
 using Belroza.Mobile.UI.Forms.Orders;
 using Belroza.Mobile.UI.Forms.Queries;
 using Xamarin.Forms;
@@ -9,6 +10,9 @@ namespace Belroza.Tests.Ui
 {
     public class OrdersTests
     {
+        public const string Dead = "http://127.0.0.1:9/";
+        public const string QueryError = "No se pudo obtener la información. Intente nuevamente.";
+
         static OrdersPage OpenOrders(string user = "jperez", string password = "clave123", string dni = "20111222")
         {
             LoginTests.LogIn(user, password, dni);
@@ -71,6 +75,10 @@ namespace Belroza.Tests.Ui
             Screen.Tap(page, "Vender");
             Send(page, "Vender");
             Screen.Until(() => Screen.Texts(page).Contains("No tiene tenencia suficiente de MIRG"), "the sale without holding");
+
+            SysVar.Vars["urls"]["EnviarOrden"] = Dead;
+            Send(page, "Vender");
+            Screen.Until(() => Screen.Texts(page).Contains(QueryError) && Screen.All<Button>(page).Last(b => b.Text == "Vender").IsEnabled, "the failed verification");
         }
 
         [Fact]
@@ -83,8 +91,12 @@ namespace Belroza.Tests.Ui
             Assert.Equal("1000.", Screen.All<Entry>(page).First(e => e.Placeholder == "Precio").Text);
             Screen.Tap(page, "Comprar");
             Send(page, "Comprar");
-            Screen.WaitFor<OrderResumePage>();
+            var resume = Screen.WaitFor<OrderResumePage>();
             Assert.Equal(5m, page.Model.Order.Quantity);
+
+            SysVar.Vars["urls"]["EnviarOrden"] = Dead;
+            Screen.Tap(resume, "Enviar");
+            Screen.Until(() => Screen.Texts(resume).Contains(QueryError) && !resume.IsBusy, "the failed send");
         }
 
         [Fact]
