@@ -34,7 +34,7 @@ namespace Belroza.Tests.Ui
             Screen.Until(() => Screen.Texts(form).Contains("Debe digitar un precio válido"), "the unreadable price message");
 
             entries[1].Text = "25000";
-            entries[2].Text = "18.000,5";
+            entries[2].Text = "18000,5";
             var limit = System.DateTime.Today.AddDays(10);
             Screen.All<DatePicker>(form).Single().Date = limit;
             Screen.Tap(form, "Enviar");

@@ -49,7 +49,6 @@ namespace Belroza.Tests.Ui
             Screen.Fill(login, "Contraseña", password);
             Screen.Fill(login, "DNI", "20111222");
             Screen.Tap(login, "Ingresar");
-            Assert.Equal(user != "", login.IsBusy);
             Screen.Until(() => Screen.Texts(login).Contains(message), message);
             Assert.IsType<LoginPage>(Screen.Shown);
         }

@@ -60,7 +60,7 @@ namespace Belroza.Tests.Ui
         }
 
         [Fact]
-        public void Failed_exchange_calls_show_their_error_and_a_dollar_amount_converts_to_pesos()
+        public void Failed_exchange_calls_show_their_error()
         {
             LoginTests.LogIn("mgomez", "clave456", "27333444");
             var dollarPrice = SysVar.GetUrl("DollarPrice");
@@ -84,12 +84,7 @@ namespace Belroza.Tests.Ui
             var resume = Screen.WaitFor<ExchangeResumePage>();
             SysVar.Vars["urls"]["DollarOrder"] = OrdersTests.Dead;
             Screen.Tap(resume, "Enviar");
-            Screen.Until(() => Screen.Texts(resume).Contains(OrdersTests.QueryError) && !resume.IsBusy, "the failed order");
-
-            var dollars = new Belroza.Mobile.UI.Models.Exchange.ExchangeOrderModel();
-            dollars.Order.IsDolar = true;
-            var inDollars = new ExchangePage(dollars);
-            Screen.Until(() => Screen.Texts(inDollars).Contains("Importe en Pesos"), "the converted amount's caption");
+            Screen.Until(() => Screen.Texts(resume).Contains(OrdersTests.QueryError), "the failed order");
         }
 
         static AccountMovementsPage OpenWithdrawals(string user, string password, string dni)

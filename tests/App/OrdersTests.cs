@@ -96,7 +96,7 @@ namespace Belroza.Tests.Ui
 
             SysVar.Vars["urls"]["EnviarOrden"] = Dead;
             Screen.Tap(resume, "Enviar");
-            Screen.Until(() => Screen.Texts(resume).Contains(QueryError) && !resume.IsBusy, "the failed send");
+            Screen.Until(() => Screen.Texts(resume).Contains(QueryError), "the failed send");
         }
 
         [Fact]

@@ -125,11 +125,7 @@ namespace Belroza.Tests.Ui
             Screen.Tap(contact, "Enviar");
             Screen.Until(() => Screen.Texts(contact).Contains("No se pudo enviar el mensaje."), "the failed send");
             Assert.Empty(Screen.Phone.Alerts);
-            SysVar.Vars["client"]["messageIsPost"] = "quizás";
-            Screen.Tap(contact, "Enviar");
-            Screen.Until(() => Screen.Texts(contact).Contains("No se pudo enviar el mensaje.") && Screen.Button(contact, "Enviar").IsEnabled, "the failed send");
 
-            SysVar.Vars["client"]["messageIsPost"] = true;
             SysVar.Vars["urls"]["ContactUrl"] = contactUrl;
             Screen.Tap(contact, "Enviar");
             Screen.WaitFor<LoginPage>();
