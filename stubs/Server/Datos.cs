@@ -1,5 +1,6 @@
 // Reads the form field "datos": JSON-like text with unquoted keys, values in single or double
-// quotes or bare, null or empty meaning no value, and numbers that may carry a decimal comma.
+// quotes or bare, null or empty meaning no value, numbers that may carry a decimal comma, and
+// days as yyyyMMdd.
 using System.Globalization;
 
 namespace Belroza.Stubs.Server;
@@ -42,6 +43,9 @@ public class Datos
         if (text.Contains(',')) text = text.Replace(".", "").Replace(',', '.');
         return decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : null;
     }
+
+    public DateTime? Day(string key) =>
+        DateTime.TryParseExact(Text(key), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) ? day : null;
 
     public bool Flag(string key) => string.Equals(Text(key), "true", StringComparison.OrdinalIgnoreCase);
 }

@@ -145,7 +145,7 @@ app.MapPost("/api/orden", ForUser((user, form, context) =>
     {
         Number = store.NextNumber(), Ticker = quote.Ticker, Buy = buy, Quantity = quantity, Price = price, Amount = amount,
         Term = (int)(datos.Number("Plazo") ?? 1),
-        Due = DateTime.TryParseExact(datos.Text("FeVto"), "yyyyMMdd", es, DateTimeStyles.None, out var due) ? due : DateTime.Today
+        Due = datos.Day("FeVto") ?? DateTime.Today
     };
     account.Orders.Add(order);
     return Answer(true, $"ORDEN ACEPTADA Nro. {order.Number}: {(buy ? "COMPRA" : "VENTA")} {quantity:0} {quote.Ticker} a $ {Store.Money(price)}");
@@ -167,8 +167,7 @@ app.MapPost("/api/alertas", ForUser((user, form, context) =>
     if (quote == null) return Error($"La especie {datos.Text("ticker")} no existe.");
     if (up == null && down == null) return Error("Debe indicar un precio.");
     if (up != null && up <= quote.Last || down != null && down >= quote.Last) return Error($"Los precios deben quedar por encima y por debajo del último ({Store.Money(quote.Last)}).");
-    account.Alerts.Add(new Alert { Ticker = quote.Ticker, Up = up, Down = down,
-        Due = DateTime.TryParseExact(datos.Text("FeVto"), "yyyyMMdd", es, DateTimeStyles.None, out var due) ? due : null });
+    account.Alerts.Add(new Alert { Ticker = quote.Ticker, Up = up, Down = down, Due = datos.Day("FeVto") });
     return Answer(true, "Alerta creada.");
 }));
 

@@ -164,19 +164,11 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 IsBusy = false;
                 _sendBtn.IsEnabled = Model.Order.Operacion != 0;
 
-                if (response == null)
-                {
-                    errorLabel.Text = GetGeneralText("queryError");
-                    return null;
-                }
-
-                if (response.Result != null)
+                if (response?.Result != null)
                     return response;
-                else
-                {
-                    errorLabel.Text = response.Error?.Descripcion ?? GetGeneralText("queryError");
-                    return null;
-                }
+
+                errorLabel.Text = response?.Error?.Descripcion ?? GetGeneralText("queryError");
+                return null;
             }
             catch (Exception)
             {
