@@ -35,12 +35,18 @@ namespace Belroza.Tests.Ui
             var page = OpenOrders();
             Screen.Fill(page, "Especie", "GFGC6000JU");
             Fill(page, "ggal", "10", "6100");
+            // A stock ticker put on "Opciones" moves picker and model, once, to one stock term.
+            var termChanges = 0;
+            page.termDropDown.SelectedIndexChanged += (s, e) => Assert.True(++termChanges < 10, "the term picker keeps changing");
+            page.termDropDown.SelectedIndex = 1;
+            Assert.Equal(3, page.termDropDown.SelectedIndex);
+            Assert.Equal(3, page.Model.Order.TermIndex);
             Screen.Until(() => page.StockPrice.Price > 0, "the live quote of the typed ticker");
             Screen.Tap(page, "Comprar");
             Send(page, "Comprar");
             var resume = Screen.WaitFor<OrderResumePage>();
             Assert.Equal(61000m, page.Model.Order.Import);
-            Assert.Equal("48 hs", page.Model.Order.Term);
+            Assert.Contains("Plazo | 48 HS", Screen.Texts(resume));
             Assert.Contains(61000m.ToString(Belroza.Mobile.Services.Settings.SysVar.DecimalFormat), Screen.Texts(resume));
 
             Screen.Tap(resume, "Enviar");

@@ -292,12 +292,10 @@ namespace Belroza.Mobile.UI.Forms.Orders
             termDropDown.SelectedIndexChanged += async (sender, args) =>
             {
                 IsBusy = true;
-                // A non-option cannot stay on index 1. Setting SelectedIndex here raises this
-                // handler again, and that nested pass runs with index 2.
+                // A non-option cannot stay on index 1. The model index is set to 3 and the picker,
+                // bound to it, follows once this pass ends; that later pass runs with index 3.
                 if (!OrderService.IsOption(_tickerEntry.Text) && termDropDown.SelectedIndex == 1)
                 {
-                    termDropDown.SelectedIndex = 2;
-                    // The model index is then set to 3, and the picker, bound to it, follows.
                     Model.Order.TermIndex = 3;
                     termDropDown.IsEnabled = true;
                 }
