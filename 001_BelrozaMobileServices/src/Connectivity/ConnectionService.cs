@@ -24,14 +24,11 @@ namespace Belroza.Mobile.Services.Connectivity
                     httpClient.DefaultRequestHeaders.Accept.Clear();
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                    var task = httpClient.GetAsync(url);
-                    var response = task.Result;
+                    var response = httpClient.GetAsync(url).Result;
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var task1 = response.Content.ReadAsStringAsync();
-                        var result = task1.Result;
-                        return result;
+                        return response.Content.ReadAsStringAsync().Result;
                     }
                 }
             }
@@ -43,9 +40,9 @@ namespace Belroza.Mobile.Services.Connectivity
         }
 
         /// <summary>
-        /// The user parameter is not used in the request.
+        /// The request type is not used: every request is a GET.
         /// </summary>
-        public async static Task<string> RunAsync(string url, int user, string token = "")
+        public async static Task<string> RunAsync(string url, int requestType, string token = "")
         {
             try
             {
@@ -70,7 +67,7 @@ namespace Belroza.Mobile.Services.Connectivity
             }
         }
 
-        public async static Task<string> PostAsync(string loginUrl, string token, HttpContent parameters)
+        public async static Task<string> PostAsync(string url, string token, HttpContent parameters)
         {
             try
             {
@@ -81,7 +78,7 @@ namespace Belroza.Mobile.Services.Connectivity
 
                     client.DefaultRequestHeaders.Add("Token", token);
 
-                    var response = await client.PostAsync(loginUrl, parameters);
+                    var response = await client.PostAsync(url, parameters);
                     if (response.IsSuccessStatusCode)
                         return await response.Content.ReadAsStringAsync();
                 }
@@ -105,15 +102,11 @@ namespace Belroza.Mobile.Services.Connectivity
                     client.DefaultRequestHeaders.Add("Token", token);
                     // Blocking on .Result can deadlock if called from a thread with a
                     // synchronization context, such as the UI thread; prefer PostAsync there.
-                    var task = client.PostAsync(url, content);
-                    var response = task.Result;
+                    var response = client.PostAsync(url, content).Result;
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var task1 = response.Content.ReadAsStringAsync();
-                        var result = task1.Result;
-                        return result;
-
+                        return response.Content.ReadAsStringAsync().Result;
                     }
                 }
                 return string.Empty;

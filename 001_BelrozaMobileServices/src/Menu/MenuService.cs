@@ -50,7 +50,6 @@ namespace Belroza.Mobile.Services.Menu
             Title = title;
             Visible = visible;
             TypeString = typeString;
-            TargetType = null;
             ImageSource = imageSource;
         }
     }
@@ -90,9 +89,8 @@ namespace Belroza.Mobile.Services.Menu
                     var itemResult = JsonConvert.DeserializeObject<T>(menuItem.ToString());
                     result.Add(itemResult);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    string message = ex.Message;
                 }
             }
             return result;

@@ -78,8 +78,8 @@ namespace Belroza.Mobile.Services.Orders
         /// </summary>
         public static OrderValidationResult SendOrder(Order order)
         {
-            var rdn = new System.Random();
-            order.OrderNumber = rdn.Next(1000, 5000);
+            var random = new System.Random();
+            order.OrderNumber = random.Next(1000, 5000);
             return new OrderValidationResult
             {
                 IsValid = true,

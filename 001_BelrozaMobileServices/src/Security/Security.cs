@@ -25,7 +25,7 @@ namespace Belroza.Mobile.Services.Security
                     new KeyValuePair<string, string>("usuario", user),
                     new KeyValuePair<string, string>("pass", password)
                 });
-            result = await ConnectionService.PostAsync(string.Format(SysVar.GetUrl("login")), string.Empty, content);
+            result = await ConnectionService.PostAsync(SysVar.GetUrl("login"), string.Empty, content);
             UserResponse response;
 
             try
@@ -52,7 +52,7 @@ namespace Belroza.Mobile.Services.Security
                 return new User
                 {
                     Error = response?.Error?.Descripcion ?? string.Empty,
-                    AvailableStockAccounts = new System.Collections.Generic.List<StockAccountInformation>(),
+                    AvailableStockAccounts = new List<StockAccountInformation>(),
                     Token = string.Empty
                 };
             }
@@ -66,7 +66,7 @@ namespace Belroza.Mobile.Services.Security
                 int userNumber;
                 int.TryParse(user, out userNumber);
 
-                userResponse.AvailableStockAccounts = new System.Collections.Generic.List<StockAccountInformation>
+                userResponse.AvailableStockAccounts = new List<StockAccountInformation>
                 {
                     new StockAccountInformation
                     {
@@ -92,7 +92,7 @@ namespace Belroza.Mobile.Services.Security
                     new KeyValuePair<string, string>("usuario", user),
                     new KeyValuePair<string, string>("pass", password)
                 });
-            result = ConnectionService.Post(string.Format(SysVar.GetUrl("login")), string.Empty, content);
+            result = ConnectionService.Post(SysVar.GetUrl("login"), string.Empty, content);
             UserResponse response;
 
             try
@@ -114,7 +114,7 @@ namespace Belroza.Mobile.Services.Security
                 return new User
                 {
                     Error = response?.Error?.Descripcion ?? string.Empty,
-                    AvailableStockAccounts = new System.Collections.Generic.List<StockAccountInformation>(),
+                    AvailableStockAccounts = new List<StockAccountInformation>(),
                     Token = string.Empty
                 };
             }
@@ -125,7 +125,7 @@ namespace Belroza.Mobile.Services.Security
                 int userNumber;
                 int.TryParse(user, out userNumber);
 
-                userResponse.AvailableStockAccounts = new System.Collections.Generic.List<StockAccountInformation>
+                userResponse.AvailableStockAccounts = new List<StockAccountInformation>
                 {
                     new StockAccountInformation
                     {

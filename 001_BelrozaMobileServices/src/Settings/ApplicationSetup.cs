@@ -23,7 +23,6 @@ namespace Belroza.Mobile.Services.Settings
 
 				static string FormatReplacer(string str)
 				{
-					var culture = System.Globalization.CultureInfo.CurrentCulture;
 					return str;
 				}
     }

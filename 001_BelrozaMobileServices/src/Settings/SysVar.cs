@@ -29,7 +29,7 @@ namespace Belroza.Mobile.Services.Settings
             }
             catch (System.Exception)
             { }
-					return value?.Value ?? null;
+					return value?.Value;
         }
 
         /// <summary>

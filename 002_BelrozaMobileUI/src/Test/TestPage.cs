@@ -66,7 +66,7 @@ namespace Belroza.Mobile.UI.Test
                                new KeyValuePair<string, string>("pass", "<PASSWORD>")});
 
                 var response = await ConnectionService.PostAsync(
-                    loginUrl: string.Format(SysVar.GetUrl("login")),
+                    url: SysVar.GetUrl("login"),
                     token: string.Empty,
                     parameters: postParams);
 
