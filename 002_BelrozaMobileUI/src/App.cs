@@ -56,24 +56,24 @@ namespace Belroza.Mobile.UI
             CrossConnectivity.Current.ConnectivityChanged += (sender, args) =>
             {
                 Page page = this.MainPage;
-                BaseContentPage model = null as BaseContentPage;
-                if (page is BaseContentPage) model = (BaseContentPage)page;
+                BaseContentPage contentPage = null;
+                if (page is BaseContentPage) contentPage = (BaseContentPage)page;
                 else
                 {
-                    model = Pages.LastOrDefault()?.Page as BaseContentPage;
+                    contentPage = Pages.LastOrDefault()?.Page as BaseContentPage;
                 }
-                if (model == null) return;
+                if (contentPage == null) return;
                 if (!args.IsConnected)
                 {
-                    model.noConnectionLayout.IsVisible = true;
-                    model.NoConnection();
+                    contentPage.noConnectionLayout.IsVisible = true;
+                    contentPage.NoConnection();
                 }
                 else
                 {
-                    model.noConnectionLayout.IsVisible = false;
+                    contentPage.noConnectionLayout.IsVisible = false;
                     // Reconnection is started and not awaited, so the handler returns before
                     // Connection finishes.
-                    model.Connection().ConfigureAwait(continueOnCapturedContext: true);
+                    contentPage.Connection().ConfigureAwait(continueOnCapturedContext: true);
 
                 }
             };
@@ -124,12 +124,10 @@ namespace Belroza.Mobile.UI
                    });
                 else
                 {
-                    var password = string.Empty;
-                    var username = string.Empty;
+                    var password = DependencyService.Get<ISaveAndLoad>().Password;
+                    var username = DependencyService.Get<ISaveAndLoad>().UserName;
                     var idNumber = string.Empty;
 
-                    password = DependencyService.Get<ISaveAndLoad>().Password;
-                    username = DependencyService.Get<ISaveAndLoad>().UserName;
                     // Errors reading the saved id number are ignored, which leaves it empty and
                     // sends the user to the login page.
                     try
@@ -238,7 +236,7 @@ namespace Belroza.Mobile.UI
 			var master = App.Current.MainPage as MainMasterDetailPage;
 			var page = new AccountBrief();
 			App.SetPageHistory("AccountBrief", page);
-			master.Detail = new NavigationPage((Page)page);
+			master.Detail = new NavigationPage(page);
 		}
 
 		public static void SetPage(string typeString)
@@ -306,8 +304,7 @@ namespace Belroza.Mobile.UI
                    {
                        Device.BeginInvokeOnMainThread((() =>
                        {
-                           var dep = DependencyService.Get<ICloseApp>();
-                           dep.ShutDown();
+                           DependencyService.Get<ICloseApp>().ShutDown();
                        }));
                    }
                }

@@ -142,19 +142,19 @@ namespace Belroza.Mobile.UI.BaseHelpers
         /// Genera un etiqueta para editar un entry que solo aparece
         /// cuando el entry está activo o focused
         /// </summary>
-        public static Label EntryLabel(this Entry entry, bool hidded = true, bool centered = false)
+        public static Label EntryLabel(this Entry entry, bool hidden = true, bool centered = false)
         {
             var label = new Label
             {
                 Text = entry.Placeholder,
-                IsVisible = !hidded
+                IsVisible = !hidden
             };
 
             // A centred label also expands vertically inside its parent.
             if (centered)
                 label.VerticalOptions = new LayoutOptions(LayoutAlignment.Center, true);
 
-            if (hidded)
+            if (hidden)
             {
                 //mostrar el label cuando el entry está focused
                 entry.PropertyChanged += (sender, args) =>

@@ -14,22 +14,22 @@ namespace Belroza.Mobile.UI.Test
     /// </summary>
     public class TestPage : BaseContentPage
     {
-        private Label lb = new Label();
+        private Label statusLabel = new Label();
         public TestPage()
         {
-            var def = new Button { Text = "load data" };
-            lb.Text = "nada";
+            var loadButton = new Button { Text = "load data" };
+            statusLabel.Text = "nada";
 
-            def.Clicked += async (sender, args) =>
+            loadButton.Clicked += async (sender, args) =>
             {
-                lb.Text = "pepe";
+                statusLabel.Text = "pepe";
                 await Load();
             };
 
             var stack = new StackLayout();
             stack.Children.Add(FormActivityIndicator);
-            stack.Children.Add(def);
-            stack.Children.Add(lb);
+            stack.Children.Add(loadButton);
+            stack.Children.Add(statusLabel);
             this.Content = stack;
         }
 
@@ -43,11 +43,11 @@ namespace Belroza.Mobile.UI.Test
             {
                 await LoadFromWebServer();
 
-                lb.Text = "Todo";
+                statusLabel.Text = "Todo";
             }
             catch (System.Exception)
             {
-                lb.Text = GetGeneralText("queryError");
+                statusLabel.Text = GetGeneralText("queryError");
             }
             IsBusy = false;
 

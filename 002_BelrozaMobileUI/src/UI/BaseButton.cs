@@ -59,21 +59,21 @@ namespace Belroza.Mobile.UI.UI
         public void SetStyle(UIStyle style)
         {
             InitialStyle = style;
-            var btBg = UIHelper.GetUIColor("buttons", "defaultBackground");
-            var clBg = UIHelper.GetUIColor("buttons", "defaultColor");
+            var borderColor = UIHelper.GetUIColor("buttons", "defaultBackground");
+            var textColor = UIHelper.GetUIColor("buttons", "defaultColor");
             switch (style)
             {
                 case UIStyle.Danger:
-                    btBg = UIHelper.GetUIColor("buttons", "dangerBackground");
-                    clBg = UIHelper.GetUIColor("buttons", "dangerColor");
+                    borderColor = UIHelper.GetUIColor("buttons", "dangerBackground");
+                    textColor = UIHelper.GetUIColor("buttons", "dangerColor");
                     break;
                 case UIStyle.Success:
-                    btBg = UIHelper.GetUIColor("buttons", "successBackground");
-                    clBg = UIHelper.GetUIColor("buttons", "successColor");
+                    borderColor = UIHelper.GetUIColor("buttons", "successBackground");
+                    textColor = UIHelper.GetUIColor("buttons", "successColor");
                     break;
                 case UIStyle.Primary:
-                    btBg = UIHelper.GetUIColor("buttons", "primaryBackground");
-                    clBg = UIHelper.GetUIColor("buttons", "primaryColor");
+                    borderColor = UIHelper.GetUIColor("buttons", "primaryBackground");
+                    textColor = UIHelper.GetUIColor("buttons", "primaryColor");
                     break;
                 // None returns before any colour is set, so the platform button look stays
                 // unchanged.
@@ -83,10 +83,10 @@ namespace Belroza.Mobile.UI.UI
 
             // Every styled button gets a white background; the style colour goes to the border and
             // text only.
-            this.BorderColor = btBg;
+            this.BorderColor = borderColor;
             this.BorderWidth = 2;
             this.BackgroundColor = Color.White;
-            this.TextColor = clBg;
+            this.TextColor = textColor;
         }
 
     }

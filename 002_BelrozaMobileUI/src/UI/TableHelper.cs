@@ -20,13 +20,13 @@ namespace Belroza.Mobile.UI.UI
             //Contador de vuelta de elementos en lista
             var i = 0;
 
-            // collCont is the next free column; each title takes collSpan columns starting there.
-            var collCont = 0;
+            // column is the next free column; each title takes columnSpan columns starting there.
+            var column = 0;
             foreach (var t in titles)
             {
                 // position, when given, must have at least as many entries as titles. For example,
                 // spans {2,1} place the titles at columns 0-1 and 2.
-                var collSpan = position != null ? position[i] : 1;
+                var columnSpan = position != null ? position[i] : 1;
 
                 grid.Children.Add(
                       CreateLabelTitle(
@@ -37,11 +37,11 @@ namespace Belroza.Mobile.UI.UI
                               Color.White,
                               null,
                               12),
-                          collCont,
-                          collCont + collSpan,
+                          column,
+                          column + columnSpan,
                           0,
                           1);
-                collCont += collSpan;
+                column += columnSpan;
                 i++;
             }
         }

@@ -20,16 +20,16 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
             var val = Regex.Replace(value.ToString(), @"\D", String.Empty);
 
             if (val.Length <= 0)
-                return (decimal)0.0;
+                return 0m;
 
             long outputNumber;
 
             // Digit runs too long for a long give 0 instead of throwing.
             if (!long.TryParse(val, out outputNumber))
-                return (decimal) 0.0;
+                return 0m;
 
             if (outputNumber <= 0)
-                return (decimal) 0.0;
+                return 0m;
 
             return ((decimal)outputNumber) / 100 * (negative ? -1 : 1);
         }

@@ -13,8 +13,7 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
             {
                 // The cast truncates toward zero: 12.9 gives 12 and -3.7 gives -3. Values outside
                 // the int range throw and are shown as a formatted 0.
-                var val = (int) ((decimal)value );
-                return val.ToString(SysVar.IntegerFormat);
+                return ((int)(decimal)value).ToString(SysVar.IntegerFormat);
             }
             catch (Exception)
             {

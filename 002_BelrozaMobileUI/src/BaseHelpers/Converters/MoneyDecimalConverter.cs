@@ -21,7 +21,7 @@ namespace Belroza.Mobile.UI.BaseHelpers.Converters
             string val = value as string;
             // The minus sign is removed before parsing and put back after, so "-$1,234.50" reads
             // as -1234.50; text that will not parse gives 0.
-            bool isNegative = val.IndexOf("-") > -1 ? true : false;
+            bool isNegative = val.IndexOf("-") > -1;
 
             decimal returnValue;
             decimal.TryParse(val.Replace("-", "").Replace(SysVar.GroupSeparator, "").Replace("$", ""), out returnValue);

@@ -199,8 +199,8 @@ namespace Belroza.Mobile.UI.Forms.AccountMovements
                 Margin = new Thickness(0, 4, 0, 0),
             };
 
-            _quantity = UIHelper.CreateBindedEntry<AccountMovementModel>("Monto", personalInfo => personalInfo.Amount, Model, true, Keyboard.Numeric, null, null, TextAlignment.Center, 35);
-            _account = UIHelper.CreateBindedPicker<AccountMovementModel>(personalInfo => personalInfo.BankAccountSelector, Model, new List<string>(), null, null, "Cuenta Bancaria");
+            _quantity = UIHelper.CreateBindedEntry<AccountMovementModel>("Monto", model => model.Amount, Model, true, Keyboard.Numeric, null, null, TextAlignment.Center, 35);
+            _account = UIHelper.CreateBindedPicker<AccountMovementModel>(model => model.BankAccountSelector, Model, new List<string>(), null, null, "Cuenta Bancaria");
 
             _sendBtn.Clicked += async (sender, args) => await VerifyTransfer();
 

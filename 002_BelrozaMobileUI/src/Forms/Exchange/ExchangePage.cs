@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Belroza.Model.Enums;
 using Belroza.Model.Orders;
 using Belroza.Mobile.Services.Orders;
 using Belroza.Mobile.Services.Settings;
@@ -97,7 +98,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             {
                 new KeyValuePair<string, string>("id", App.CurrentUser.IdNumber),
                 new KeyValuePair<string, string>("isDolar", $"{Model.Order.IsDolar}"),
-                new KeyValuePair<string, string>("datos", $"{"{" + data + "}"}"),
+                new KeyValuePair<string, string>("datos", "{" + data + "}"),
             });
 
             try
@@ -152,7 +153,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
             var formContent = new FormUrlEncodedContent(new[]
             {
                 new KeyValuePair<string, string>("id", App.CurrentUser.IdNumber),
-                new KeyValuePair<string, string>("moneda", "9000"),
+                new KeyValuePair<string, string>("moneda", ((int)Currency.USD).ToString()),
             });
 
             try
@@ -209,11 +210,11 @@ namespace Belroza.Mobile.UI.Forms.Exchange
                 Model,
                 keyboard: Keyboard.Numeric,
                 converter: new DecimalConverter());
-            var quantityLabel = UIHelper.EntryLabel(quantity, hidded: false);
+            var quantityLabel = UIHelper.EntryLabel(quantity, hidden: false);
             // Read-only result of the conversion. It always shows the other currency from the one
             // typed in the bound entry.
             MultipliedQuantityEntry = new Entry { Text = "0", IsEnabled = false, HorizontalTextAlignment = TextAlignment.End };
-            var MultipliedQuantityEntryLabel = UIHelper.EntryLabel(MultipliedQuantityEntry, hidded: false);
+            var MultipliedQuantityEntryLabel = UIHelper.EntryLabel(MultipliedQuantityEntry, hidden: false);
             MultipliedQuantityEntryLabel.Text = ResolvePlaceHolder(true);
 
             var exchangeImage = new Image { Source = "exchangeChange.png", HorizontalOptions = LayoutOptions.End, WidthRequest = 40, HeightRequest = 40 };
@@ -356,28 +357,28 @@ namespace Belroza.Mobile.UI.Forms.Exchange
         /// </summary>
         private string CalculateAmount()
         {
-            var amount = (decimal)0;
+            var amount = 0m;
 
             if (Model.Order.Operacion == 0) return string.Empty;
 
             // A purchase (2) uses SellPrice and a sale (1) uses BuyPrice.
-            var quotate = Model.Order.Operacion == 2 ? exchangeResult.Result.SellPrice : exchangeResult.Result.BuyPrice;
+            var quote = Model.Order.Operacion == 2 ? exchangeResult.Result.SellPrice : exchangeResult.Result.BuyPrice;
 
-            Model.Order.Cotizacion = quotate;
+            Model.Order.Cotizacion = quote;
             _cotizacion.Text = GetText("price") + ": " + Model.Order.Cotizacion.ToString(SysVar.DecimalFormat);
 
             // Dollars to pesos multiplies and pesos to dollars divides. Example: at a quote of
             // 100, 5 dollars gives 500 pesos, and 500 pesos gives 5 dollars.
             if (Model.Order.IsDolar)
             {
-                amount = Model.Order.Quantity * quotate;
+                amount = Model.Order.Quantity * quote;
             }
             else
             {
                 // A zero quote, as when prices could not be loaded, leaves the result at 0 instead
                 // of throwing DivideByZeroException.
-                if (quotate != 0)
-                    amount = Model.Order.Quantity / quotate;
+                if (quote != 0)
+                    amount = Model.Order.Quantity / quote;
             }
 
             return amount.ToString(SysVar.DecimalFormat);

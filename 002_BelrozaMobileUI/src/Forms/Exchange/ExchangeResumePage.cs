@@ -118,7 +118,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 				{
 					new StackLayout
 					{
-						Padding = new Thickness(00),
+						Padding = new Thickness(0),
 						BackgroundColor = Color.White,
 						Children =
 						{
@@ -131,7 +131,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 								{
 									new Label
 									{
-										Text = string.Format("{0}",isBuy ? GetText("buy"): GetText("sell")),
+										Text = isBuy ? GetText("buy"): GetText("sell"),
 										TextColor = Color.White,
 										FontSize = 25,
 										HorizontalTextAlignment = TextAlignment.Center,
@@ -144,7 +144,7 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 							CreateLabelText("Comitente", App.AppInfo.AccountNumber.ToString()),
 							
 							//OperationBuySell
-							CreateLabelText(GetText("operation"),string.Format("{0}",isBuy ? "Compra" : "Venta")),
+							CreateLabelText(GetText("operation"),isBuy ? "Compra" : "Venta"),
 
 							//Price
 							CreateLabelText(GetText("price"),model.Order.Cotizacion.ToString(SysVar.DecimalFormat)),
@@ -184,7 +184,6 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 		async Task GetExternalData(ExchangeOrderModel Model)
 		{
 			IsBusy = true;
-			IsBusy = true;
 			_sendBtn.IsEnabled = false;
 
 			// The amounts are the verified ones this page shows, written with a dot whatever the
@@ -195,9 +194,6 @@ namespace Belroza.Mobile.UI.Forms.Exchange
 				+ string.Format("Operacion: {0}, Verified: true", Model.Order.Operacion);
 
 			//Datos que recibe el servicio
-			#region usuario
-			datos = string.Format(datos);
-			#endregion
 
 			try
 			{

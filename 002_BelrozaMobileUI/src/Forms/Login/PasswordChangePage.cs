@@ -79,7 +79,7 @@ namespace Belroza.Mobile.UI.Forms.Login
             ReturnButton.Clicked += (sender, args) => { Navigation.PopModalAsync(); };
 
             // The stored registration token is shown in an editable field on the form.
-            var registrationTokenLabel = new Entry
+            var registrationTokenEntry = new Entry
             {
                 FontSize = 8,
                 Text = DependencyService.Get<ISaveAndLoad>().LoadText(Const.RegistrationToken)
@@ -96,7 +96,7 @@ namespace Belroza.Mobile.UI.Forms.Login
                         VerticalOptions = new LayoutOptions(LayoutAlignment.Center, true),
                         Children =
                         {
-                            registrationTokenLabel,
+                            registrationTokenEntry,
                             new Image
                             {
                                 Source = "logo.png"

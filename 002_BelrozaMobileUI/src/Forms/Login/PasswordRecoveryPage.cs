@@ -27,8 +27,7 @@ namespace Belroza.Mobile.UI.Forms.Login
             FormActivityIndicator.SetBinding(ActivityIndicator.IsVisibleProperty, "IsBusy");
             var recoveryLabel = new BaseLabel(GetText("recoveryText"),UIStyle.NORMAL);
 
-            // Numeric keyboard; the third argument is presumably a length limit, though this is
-            // not shown here.
+            // Numeric keyboard, at most 10 digits.
             var idNumberEntry = new BaseEntry(GetText("idNumberEntryPlaceHolder"), Keyboard.Numeric, 10);
             var emailEntry = new BaseEntry(GetText("emailEntryPlaceHolder"), Keyboard.Email);
 
@@ -65,7 +64,7 @@ namespace Belroza.Mobile.UI.Forms.Login
             var container = new BaseContainer{ HorizontalOptions = LayoutOptions.FillAndExpand } .
                 AddChild(new BaseCard(new List<View> { new StackLayout { Orientation = StackOrientation.Horizontal, HeightRequest = 80, VerticalOptions = LayoutOptions.Center, BackgroundColor = UIHelper.GetPrimaryColor(), Children = { new BaseLabel(GetText("title"), UIStyle.NORMAL, 20, null, UIHelper.GetBackgroundHeaderContrast()) { Padding = new Thickness(5), Margin = Device.OS == TargetPlatform.iOS ? new Thickness(10, 5, 10, 5) : new Thickness(10), HorizontalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.CenterAndExpand }, new AbsoluteLayout {Children = { new Frame { CornerRadius = Device.OS == TargetPlatform.iOS ? 40 : 100, HeightRequest = Device.OS == TargetPlatform.iOS ? 80 : 100, WidthRequest = Device.OS == TargetPlatform.iOS ? 80 : 100, HorizontalOptions = LayoutOptions.Center, IsClippedToBounds = true, BackgroundColor = UIHelper.GetPrimaryColor(), HasShadow = false, Margin = new Thickness(30,0), Padding = new Thickness(0), Content = new Image { Source = "lock.png", IsVisible = true, Aspect = Aspect.AspectFit, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center } } } } } } ,new StackLayout { Children = { recoveryLabel, idNumberEntry, emailEntry, _resultLabel, UIHelper.CreateSideBySideGrid(_acceptButton, backButton)}, Margin = new Thickness(0,20,0,0)} }, false));
 
-            Content = container as View;
+            Content = container;
         }
 
         /// <summary>

@@ -82,25 +82,25 @@ namespace Belroza.Mobile.UI.Forms.Main
         /// "Salir" and the modal screens are handled by name; any other TypeString must resolve
         /// through TypeHelper to a Page type.
         /// </summary>
-        private void NavigateTo(Services.Menu.BelrozaMenuItem customQueriesMenu)
+        private void NavigateTo(Services.Menu.BelrozaMenuItem menuItem)
         {
-            if (customQueriesMenu.TypeString == "Salir")
+            if (menuItem.TypeString == "Salir")
             {
                 App.LogOut();
                 return;
             }
 
-            if (customQueriesMenu.TypeString == "PasswordChangePage" || customQueriesMenu.TypeString == "ContactInformationPage")
+            if (menuItem.TypeString == "PasswordChangePage" || menuItem.TypeString == "ContactInformationPage")
             {
                 // The password and contacts screens open modally (their buttons pop them) and are
                 // not added to App.Pages, so the current detail stays in place.
-                Navigation.PushModalAsync(TypeHelper.CreatePage(customQueriesMenu.TypeString));
+                Navigation.PushModalAsync(TypeHelper.CreatePage(menuItem.TypeString));
             }
             else
             {
-                var pageInst = TypeHelper.CreatePage(customQueriesMenu.TypeString);
+                var pageInst = TypeHelper.CreatePage(menuItem.TypeString);
 
-                App.Pages.Add(new PageHistory(customQueriesMenu.TypeString, pageInst));
+                App.Pages.Add(new PageHistory(menuItem.TypeString, pageInst));
                 // Each selection builds a new NavigationPage, so the back stack of the previous
                 // detail is dropped.
                 Detail = new NavigationPage(pageInst);

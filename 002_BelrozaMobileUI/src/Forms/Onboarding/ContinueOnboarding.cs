@@ -18,9 +18,9 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
             var codeEntry = new BaseEntry("Código de Ingreso");
 
             // No click handler is passed, so the button currently has no action.
-            var continueTraffic = new BaseButton("Continuar Tramite", UIStyle.Secondary, true, new Thickness(5), true, LayoutOptions.FillAndExpand, null, null);
+            var continueButton = new BaseButton("Continuar Tramite", UIStyle.Secondary, true, new Thickness(5), true, LayoutOptions.FillAndExpand, null, null);
 
-            var container = new BaseContainer().AddChild(new BaseCard(new List<View> { cuitEntry, codeEntry, continueTraffic }, true));
+            var container = new BaseContainer().AddChild(new BaseCard(new List<View> { cuitEntry, codeEntry, continueButton }, true));
             Content = container;
         }
     }

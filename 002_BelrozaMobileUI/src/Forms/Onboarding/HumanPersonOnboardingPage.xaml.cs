@@ -61,7 +61,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             // Visibility follows the switch state on every change, so turning it off hides the
             // recommender email again. Any text already typed stays in the entry.
-            var asesorMail = new BaseSwitch("¿Llegó a nosotros recomendado por alguien?", "No", "Si", 16, true, async (s, e) =>
+            var asesorMailSwitch = new BaseSwitch("¿Llegó a nosotros recomendado por alguien?", "No", "Si", 16, true, async (s, e) =>
             {
                 asesorEmail.Visible((s as Switch).IsToggled);
             });
@@ -86,7 +86,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
                 cellphone,
                 email,
                 phone,
-                asesorMail,
+                asesorMailSwitch,
                 asesorEmail,
                 btnContinue,
             });

@@ -58,7 +58,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             // One toggle drives both the tax-country picker and the NIF entry, so the two always
             // show or hide together.
-            var isForeignCitizen = new BaseSwitch("¿Tiene residencia fiscal en otro país?", "Si", "No", 16, false, async (s, e) =>
+            var hasForeignTaxResidence = new BaseSwitch("¿Tiene residencia fiscal en otro país?", "Si", "No", 16, false, async (s, e) =>
             {
                 nif.Visible((s as Switch).IsToggled);
                 taxCountry.Visible((s as Switch).IsToggled);
@@ -100,9 +100,9 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
             // directly, overriding whatever the relationship picker last decided, until that
             // picker changes again. The tax-country picker keeps following the foreign-residence
             // switch, as the NIF entry does.
-            var isUserPolitizedPerson = new BaseSwitch("¿Usted es PEP?", "No", "Si", 16, true, async (s, e) =>
+            var isPoliticallyExposed = new BaseSwitch("¿Usted es PEP?", "No", "Si", 16, true, async (s, e) =>
             {
-                taxCountry.Visible(isForeignCitizen.IsToggled());
+                taxCountry.Visible(hasForeignTaxResidence.IsToggled());
                 pepCharge.Visible((s as Switch).IsToggled);
                 startDate.Visible((s as Switch).IsToggled);
                 endDate.Visible((s as Switch).IsToggled);
@@ -125,10 +125,10 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
                 ingresosBrutos,
                 ingresosBrutosNumber,
                 isReported,
-                isForeignCitizen,
+                hasForeignTaxResidence,
                 taxCountry,
                 nif,
-                isUserPolitizedPerson,
+                isPoliticallyExposed,
                 pepRelation,
                 parentType,
                 pepCharge,

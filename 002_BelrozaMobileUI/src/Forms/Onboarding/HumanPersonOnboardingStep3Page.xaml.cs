@@ -61,7 +61,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             
 
-            var asesorMail = new BaseSwitch("¿Llegó a nosotros recomendado por alguien?", "No", "Si", 16, true, async (s, e) =>
+            var asesorMailSwitch = new BaseSwitch("¿Llegó a nosotros recomendado por alguien?", "No", "Si", 16, true, async (s, e) =>
             {
                 // Visibility follows the switch state on every change, so turning it back off
                 // hides the field again. Any text already typed stays in the entry.
@@ -89,7 +89,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
                 cellphone,
                 email,
                 phone,
-                asesorMail,
+                asesorMailSwitch,
                 asesorEmail,
                 btnContinue,
             });

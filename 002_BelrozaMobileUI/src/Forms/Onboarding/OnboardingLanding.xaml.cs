@@ -11,11 +11,11 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
     {
         public OnboardingLanding()
         {
-            var startNewOnboardinNavPage = new NavigationPage(new StartNewOnboarding()) { Title = "Iniciar Trámite"};
-            var startOnboardinNavPage = new NavigationPage(new ContinueOnboarding()) { Title = "Continuar Trámite" };
+            var startNewOnboardingNavPage = new NavigationPage(new StartNewOnboarding()) { Title = "Iniciar Trámite"};
+            var continueOnboardingNavPage = new NavigationPage(new ContinueOnboarding()) { Title = "Continuar Trámite" };
 
-            Children.Add(startNewOnboardinNavPage);
-            Children.Add(startOnboardinNavPage);
+            Children.Add(startNewOnboardingNavPage);
+            Children.Add(continueOnboardingNavPage);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             // Tapping the button pushes the personal-data page onto this tab's navigation stack,
             // so the back button returns here.
-            var btnSumit = new BaseButton("Iniciar Tramite", UIStyle.Secondary, true, new Thickness(5), true, LayoutOptions.FillAndExpand,
+            var btnSubmit = new BaseButton("Iniciar Tramite", UIStyle.Secondary, true, new Thickness(5), true, LayoutOptions.FillAndExpand,
                                           null,
                                           async (s, e) => await Navigation.PushAsync(new HumanPersonOnboarding()));
 
@@ -28,7 +28,7 @@ namespace Belroza.Mobile.UI.Forms.Onboarding
 
             var card = new BaseCard(new List<View>
             {
-                documentNumber,tramiteDni,sex,btnSumit
+                documentNumber,tramiteDni,sex,btnSubmit
             });
 
 

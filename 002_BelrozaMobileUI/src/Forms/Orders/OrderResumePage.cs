@@ -86,7 +86,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                                             BackgroundColor = model.Buy? UIHelper.GetUIColor("successGreen"): UIHelper.GetUIColor("dangerRed"),
                                             Children = {
                                                 new Label{
-                                                    Text = $"{((model.Buy) ? GetText("buy") : GetText("sell"))}",
+                                                    Text = model.Buy ? GetText("buy") : GetText("sell"),
                                                     TextColor = Color.White,
                                                     FontSize = 25,
                                                     HorizontalTextAlignment=TextAlignment.Center,
@@ -128,7 +128,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                     +
                     FormattableString.Invariant($"Importe:{(model.Quantity != decimal.Zero && model.Price != decimal.Zero ? decimal.Zero : model.Import)},") +
                     $"Plazo:{model.TermIndex + 1},FeVto:{model.OrderDueDate.ToString("yyyyMMdd")},Disparo:false,EsCompra:{model.Buy.ToString().ToLower()}," +
-                    $"NroOrden:{model.OrderNumber},Anula:{"false"}," +
+                    $"NroOrden:{model.OrderNumber},Anula:false," +
                     $"Ticker:{JsonConvert.ToString(model.Ticker.ToUpper())},Hao:true,Mger:0,Verified:true";
             
             try
@@ -208,15 +208,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
         /// </summary>
         private void ClearOrder()
         {
-            string ticker = string.Empty;
-            int index = default(int);
-            decimal? quantity = default(decimal);
-            decimal? price = default(decimal);
-            decimal? amount = default(decimal);
-            bool? buy = default(bool?);
-            int? term = default(int?);
-
-            App.SetOrderPage(ticker, index, quantity, price, amount, buy, term);
+            App.SetOrderPage(string.Empty, quantity: 0, price: 0, amount: 0);
         }
 
         /// <summary>
@@ -227,7 +219,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
 
             var size = 18;
 
-            var lb = new Label
+            var labelText = new Label
             {
                 Text = label,
                 FontSize = size,
@@ -235,7 +227,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 HorizontalTextAlignment = TextAlignment.Start,
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
-            var lb2 = new Label
+            var valueText = new Label
             {
                 Text = value.ToUpper(),
                 FontSize = size,
@@ -245,7 +237,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 HorizontalOptions = LayoutOptions.StartAndExpand
             };
 
-            return UIHelper.CreateSideBySideGrid(lb,lb2, new Thickness(10, 2), new Thickness(10, 2));
+            return UIHelper.CreateSideBySideGrid(labelText,valueText, new Thickness(10, 2), new Thickness(10, 2));
         }
     }
 }

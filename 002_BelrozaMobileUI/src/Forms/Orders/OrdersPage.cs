@@ -32,14 +32,13 @@ namespace Belroza.Mobile.UI.Forms.Orders
         private BaseButton _sendBtn;
         public Picker termDropDown;
         private Label errorLabel = new Label { TextColor = Color.Red };
-        private string lastPanel = string.Empty;
+        private string lastGroup = string.Empty;
 
         public OrdersPage(OrderModel model = null)
         {
             Model = model ?? new OrderModel();
-            // StockPrice is always null at this point, so a new model is always created here, and
-            // the price labels bind to that instance.
-            StockPrice = StockPrice ?? new StockModel();
+            // The price labels bind to this instance.
+            StockPrice = new StockModel();
             _sendBtn = new BaseButton(GetText("sendButton"), UIStyle.Accent);
             CreateForm();
         }
@@ -47,7 +46,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
         public OrdersPage()
         {
             Model = new OrderModel();
-            StockPrice = StockPrice ?? new StockModel();
+            StockPrice = new StockModel();
             _sendBtn = new BaseButton(GetText("sendButton"), UIStyle.Accent);
             CreateForm();
         }
@@ -71,13 +70,13 @@ namespace Belroza.Mobile.UI.Forms.Orders
                     // becomes "NAME*" instead of "NAME*2".
                     term = term == "2" ? string.Empty : term;
                     // Leave the previous group before joining the new one so only one ticker/term
-                    // feed reaches this page. On the first call lastPanel is still empty and that
+                    // feed reaches this page. On the first call lastGroup is still empty and that
                     // empty name is what gets sent.
-                    await SignalRClient.Invoke("quitGroup", lastPanel);
+                    await SignalRClient.Invoke("quitGroup", lastGroup);
                     // Group names are ticker and term joined by '*', e.g. "GGAL" with index 2
                     // gives "GGAL*3".
-                    lastPanel = $"{name}*{term}";
-                    await SignalRClient.Invoke("joinGroup", lastPanel);
+                    lastGroup = $"{name}*{term}";
+                    await SignalRClient.Invoke("joinGroup", lastGroup);
                 }
             }
             catch (Exception) { }
@@ -112,7 +111,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
             var data =
                 FormattableString.Invariant($"Comitente:{App.AppInfo.AccountNumber},Especie:null,Cantidad:{o.Quantity},Precio:{(o.Price == decimal.Zero ? string.Empty : o.Price.ToString().Replace(",", "."))},") +
                 FormattableString.Invariant($"Importe:{((o.Price != decimal.Zero && o.Quantity != decimal.Zero) ? 0 : o.Import)},Plazo:{o.TermIndex + 1},FeVto:{o.OrderDueDate.ToString("yyyyMMdd")},Disparo:false,EsCompra:{o.Buy.ToString().ToLower()},") +
-                $"NroOrden:{o.OrderNumber},Anula:{"false"},Ticker:{JsonConvert.ToString(o.Ticker)},Hao:true,Mger:0,Verified:false";
+                $"NroOrden:{o.OrderNumber},Anula:false,Ticker:{JsonConvert.ToString(o.Ticker)},Hao:true,Mger:0,Verified:false";
             var contentData = new FormUrlEncodedContent(new[]
             {
                 new KeyValuePair<string, string>("id", App.CurrentUser.IdNumber),
@@ -192,7 +191,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
             termDropDown = UIHelper.CreateBindedPicker<OrderModel>(model => model.Order.TermIndex,
                 Model, terms, terms.Count - 1);
 
-            BaseButton ticketButton = new BaseButton(GetText("searchButton"), UIStyle.Accent, true, padding: new Thickness(2));
+            BaseButton searchButton = new BaseButton(GetText("searchButton"), UIStyle.Accent, true, padding: new Thickness(2));
             BaseButton cleanButton = new BaseButton(GetText("clean"), UIStyle.Accent, true);
 
             var pricesLayout = CreatePricesPanel();
@@ -231,7 +230,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 IsBusy = true;
                 // Term text and index are copied from the picker just before validation, because
                 // the picker may have been changed after the binding last updated.
-                Model.Order.Term = terms[Convert.ToInt32(termDropDown.SelectedIndex)];
+                Model.Order.Term = terms[termDropDown.SelectedIndex];
                 Model.Order.TermIndex = termDropDown.SelectedIndex;
                 OrderValidationResult orderValidation = OrderService.ValidateOrder(Model.Order);
 
@@ -285,7 +284,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 {
                     pricesLayout.IsVisible = true;
                     await JoinGroup(_tickerEntry.Text,
-                        (Convert.ToInt32(termDropDown.SelectedIndex) + 1).ToString());
+                        (termDropDown.SelectedIndex + 1).ToString());
                 }
                 IsBusy = false;
             };
@@ -308,7 +307,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 {
                     pricesLayout.IsVisible = true;
                     await JoinGroup(_tickerEntry.Text,
-                        (Convert.ToInt32(termDropDown.SelectedIndex) + 1).ToString());
+                        (termDropDown.SelectedIndex + 1).ToString());
                 }
                 IsBusy = false;
             };
@@ -317,7 +316,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
             UIHelper.SetNextEntry(quantityEntry, priceEntry);
             UIHelper.SetNextEntry(priceEntry, amountEntry);
 
-            ticketButton.Clicked += async (sender, args) =>
+            searchButton.Clicked += async (sender, args) =>
             {
                 IsBusy = true;
                 await Navigation.PushModalAsync(new StockSearchPage(_tickerEntry.Text));
@@ -362,7 +361,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                             VerticalOptions = new LayoutOptions(LayoutAlignment.Center, true)
                         },
                         termDropDown,new Thickness(20,0,0,0)),
-                    UIHelper.CreateSideBySideGrid(tickerLabel,new StackLayout(){ Orientation = StackOrientation.Horizontal, Children = {_tickerEntry,ticketButton}}, new Thickness(20,0,0,0)),
+                    UIHelper.CreateSideBySideGrid(tickerLabel,new StackLayout(){ Orientation = StackOrientation.Horizontal, Children = {_tickerEntry,searchButton}}, new Thickness(20,0,0,0)),
                     UIHelper.CreateSideBySideGrid(quantityLabel,quantityEntry,new Thickness(20,0,0,0)),
                     UIHelper.CreateSideBySideGrid(priceLabel,priceEntry,new Thickness(20,0,0,0)),
                     UIHelper.CreateSideBySideGrid(amountLabel,amountEntry,new Thickness(20,0,0,0)),
@@ -409,7 +408,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
             SignalRClient.On<Price>("sendStock", UpdateStock);
             SignalRClient.On<Price>("sendStartStock", UpdateStock);
 
-            var buyPrice = UIHelper.CreateLabel<StockModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, StockPrice);
+            var lastPrice = UIHelper.CreateLabel<StockModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, StockPrice);
             var variationPrice = UIHelper.CreateLabel<StockModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.End, StockPrice, 20, false, null, LayoutOptions.EndAndExpand);
             var ticker = UIHelper.CreateLabel<StockModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, StockPrice, 20, false, null, LayoutOptions.StartAndExpand);
             var buyQuantity = UIHelper.CreateLabel<StockModel>(x => x.BuyQuantity, FormatType.Integer, Color.FromHex(SysVar.GetUI("buyPricesBackgroundColor")), TextAlignment.Center, StockPrice, 12);
@@ -474,7 +473,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(2),
                 Spacing = 5,
-                Children = { ticker, buyPrice, variationPrice }
+                Children = { ticker, lastPrice, variationPrice }
             });
             pricesView.Add(pricesGrid);
             return new BaseCard(pricesView, false);

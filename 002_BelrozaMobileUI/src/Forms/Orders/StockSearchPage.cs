@@ -39,8 +39,8 @@ namespace Belroza.Mobile.UI.Forms.Orders
             var textbox = new Entry { Placeholder = "Especie", HorizontalOptions = LayoutOptions.FillAndExpand, Text = ticker };
 
 
-            var return_btn = new BaseButton("Volver", UIStyle.Warning);
-            return_btn.Clicked += (sender, args) =>
+            var returnBtn = new BaseButton("Volver", UIStyle.Warning);
+            returnBtn.Clicked += (sender, args) =>
             {
                 Navigation.PopModalAsync();
             };
@@ -94,7 +94,7 @@ namespace Belroza.Mobile.UI.Forms.Orders
 
                           
 
-                            return_btn
+                            returnBtn
 
                         }
                     }
@@ -114,8 +114,8 @@ namespace Belroza.Mobile.UI.Forms.Orders
         /// <summary>
         /// Gets the external data.
         /// </summary>
-        /// <param name="str">The string.</param>
-        private async void GetExternalData(string str)
+        /// <param name="ticker">The ticker.</param>
+        private async void GetExternalData(string ticker)
         {
             // IsBusy is reset in the finally block, so the indicator hides even when the request
             // fails or returns nothing.
@@ -123,19 +123,19 @@ namespace Belroza.Mobile.UI.Forms.Orders
 
             var values = new FormUrlEncodedContent(new[] {
               new System.Collections.Generic.KeyValuePair<string, string>("id", App.CurrentUser.IdNumber),
-              new System.Collections.Generic.KeyValuePair<string, string>("ticker", str)
+              new System.Collections.Generic.KeyValuePair<string, string>("ticker", ticker)
             });
 
             try
             {
-                var request = await HttpRequestHelper.PostAsync<StockSearchModel>(SysVar.GetUrl("BuscarEspecie"), values);
+                var response = await HttpRequestHelper.PostAsync<StockSearchModel>(SysVar.GetUrl("BuscarEspecie"), values);
 
                 // A null response or result leaves the previous list in place rather than clearing
                 // it.
-                if (request == null || request.Result == null) return;
+                if (response == null || response.Result == null) return;
 
                 // Each item is a display string, which the tap handler parses back into a ticker.
-                StockListView.ItemsSource = request.Result.Select(x => $"{x.Ticker} - {x.Description}");
+                StockListView.ItemsSource = response.Result.Select(x => $"{x.Ticker} - {x.Description}");
             }
             catch (Exception)
             {

@@ -22,7 +22,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
         public StockModel StockPrice;
         readonly string Term = string.Empty;
         readonly string Ticker = string.Empty;
-        string lastPanel = string.Empty;
+        string lastGroup = string.Empty;
         /// <summary>
         /// The URL template takes the ticker as {0} and the period as {1}. It is not used in the
         /// code shown; the chart button opens a modal instead.
@@ -54,14 +54,14 @@ namespace Belroza.Mobile.UI.Forms.Prices
             {
                 name = name.ToUpper();
                 // Only tickers longer than two characters, or exactly "TS", join a live-update
-                // group; any other short name gets no server push, and lastPanel keeps its earlier
+                // group; any other short name gets no server push, and lastGroup keeps its earlier
                 // value.
                 if (name.Length > 2 || name == "TS")
                 {
                     // The group key is the upper-cased ticker and the term joined by '*', so the
                     // same ticker under two terms lands in two separate groups.
-                    this.lastPanel = string.Format("{0}*{1}", name, term);
-                    await SignalRClient.Invoke("joinGroup", this.lastPanel);
+                    this.lastGroup = string.Format("{0}*{1}", name, term);
+                    await SignalRClient.Invoke("joinGroup", this.lastGroup);
                 }
             }
             catch (Exception ex) { }
@@ -83,7 +83,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
             var stockIsInPortfolio = StockPrices.Portfolio.Any(x => x.Ticker == Ticker);
             var btnAddRemove = new Image
             {
-                Source = (ImageSource)this.GetIconPortfolio(stockIsInPortfolio),
+                Source = this.GetIconPortfolio(stockIsInPortfolio),
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 30,
                 HeightRequest = 30,
@@ -275,7 +275,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 // Selling fills the order page with the buy side of the book (best bid quantity
                 // and price). A missing term defaults to 2. Convert.ToInt16 throws on a
                 // non-numeric term or one outside the 16-bit range.
-                Belroza.Mobile.UI.App.SetOrderPage(Ticker, 0, StockPrice.BuyQuantity, StockPrice.BuyPrice, null, true, (int)Convert.ToInt16(String.IsNullOrEmpty(Term) ? "2" : Term));
+                Belroza.Mobile.UI.App.SetOrderPage(Ticker, 0, StockPrice.BuyQuantity, StockPrice.BuyPrice, null, true, Convert.ToInt16(String.IsNullOrEmpty(Term) ? "2" : Term));
             };
 
             var buyBtn = new BaseButton(GetText("buyButton"), UIStyle.Secondary, true, null, App.Opera(), LayoutOptions.FillAndExpand, 20);
@@ -284,7 +284,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 Navigation.PopModalAsync();
                 // Buying mirrors selling and uses the sell side (best ask). The false flag marks
                 // the order as a buy, and the true flag on the sell button marks a sale.
-                Belroza.Mobile.UI.App.SetOrderPage(Ticker, 0, StockPrice.SellQuantity, StockPrice.SellPrice, null, false, (int)Convert.ToInt16(String.IsNullOrEmpty(Term) ? "2" : Term));
+                Belroza.Mobile.UI.App.SetOrderPage(Ticker, 0, StockPrice.SellQuantity, StockPrice.SellPrice, null, false, Convert.ToInt16(String.IsNullOrEmpty(Term) ? "2" : Term));
             };
             var orderButton = UIHelper.CreateSideBySideGrid(sellBtn, buyBtn, new Thickness(2), new Thickness(2));
             orderButton.RowSpacing = 0;
@@ -410,12 +410,12 @@ namespace Belroza.Mobile.UI.Forms.Prices
         /// </summary>
         private ObservableCollection<OfferBook> CreateEmptyOffer()
         {
-            var response = new ObservableCollection<OfferBook>();
+            var offers = new ObservableCollection<OfferBook>();
             for (int i = 0; i < 5; i++)
             {
-                response.Add(new OfferBook { Position = i + 1, Price = "0", Quantity = "0" });
+                offers.Add(new OfferBook { Position = i + 1, Price = "0", Quantity = "0" });
             }
-            return response;
+            return offers;
         }
         private async Task AddRemovePortfolioStock(bool add, string ticker, Image changeBtn)
         {

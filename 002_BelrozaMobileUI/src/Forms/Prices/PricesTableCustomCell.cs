@@ -86,7 +86,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 App.PopStockDetailModal(new Models.General.StockDetailModal
                 {
                     Ticker = vm.Ticker,
-                    Term =                                  App.Panel != "opciones"?App.Term:string.Empty,
+                    Term = App.Panel != "opciones"?App.Term:string.Empty,
                     Model = vm
                 });
             };

@@ -27,99 +27,92 @@ namespace Belroza.Mobile.UI.Forms.Prices
         {
             BackgroundColor = UIHelper.GetBackground();
 
-            try
+            FormActivityIndicator.IsRunning = true;
+            FormActivityIndicator.IsEnabled = true;
+            FormActivityIndicator.BindingContext = this;
+            FormActivityIndicator.Color = UIHelper.GetPrimaryColor();
+            // The indicator's visibility follows this page's IsBusy, because the page is its
+            // binding context.
+            FormActivityIndicator.SetBinding(IsVisibleProperty, "IsBusy");
+
+            _stockText = new Entry { Placeholder = "Especie", Margin = new Thickness(0, 0, 20, 0) };
+
+            _raisePriceText = new Entry
             {
-                FormActivityIndicator.IsRunning = true;
-                FormActivityIndicator.IsEnabled = true;
-                FormActivityIndicator.BindingContext = this;
-                FormActivityIndicator.Color = UIHelper.GetPrimaryColor();
-                // The indicator's visibility follows this page's IsBusy, because the page is its
-                // binding context.
-                FormActivityIndicator.SetBinding(IsVisibleProperty, "IsBusy");
+                Placeholder = "Precio",
+                Keyboard = Keyboard.Numeric,
+                VerticalOptions = LayoutOptions.Center,
+                Margin = new Thickness(0, 0, 20, 0),
+            };
 
-                _stockText = new Entry { Placeholder = "Especie", Margin = new Thickness(0, 0, 20, 0) };
+            _lowPriceText = new Entry
+            {
+                Placeholder = "Precio",
+                Keyboard = Keyboard.Numeric,
+                Margin = new Thickness(0, 0, 20, 0),
+            };
 
-                _raisePriceText = new Entry
+            _dateText = new DatePicker { Format = "dd/MM/yyyy", Margin = new Thickness(0, 0, 20, 0) };
+            // The limit date defaults to 30 days after today.
+            _dateText.Date = DateTime.Today.AddDays(30);
+
+            sendBtn = new UI.BaseButton(GetText("sendButton"),UIStyle.Secondary,true)
+            {
+                BackgroundColor = UIHelper.GetUIColor("successGreen"),
+                TextColor = Color.White
+            };
+            sendBtn.Clicked += (sender, args) =>
+            {
+                // Disabling the button first stops a second tap from sending a duplicate alert
+                // while one is in flight. Every exit path of SendStopLoss turns it back on:
+                // SetError, the post-response step and the catch block.
+                sendBtn.IsEnabled = false;
+                SendStopLoss();
+            };
+
+
+            Title = GetText("title");
+
+            Content = new StackLayout
+            {
+                VerticalOptions = LayoutOptions.Start,
+                Children =
                 {
-                    Placeholder = "Precio",
-                    Keyboard = Keyboard.Numeric,
-                    VerticalOptions = LayoutOptions.Center,
-                    Margin = new Thickness(0, 0, 20, 0),
-                };
-
-                _lowPriceText = new Entry
-                {
-                    Placeholder = "Precio",
-                    Keyboard = Keyboard.Numeric,
-                    Margin = new Thickness(0, 0, 20, 0),
-                };
-
-                _dateText = new DatePicker { Format = "dd/MM/yyyy", Margin = new Thickness(0, 0, 20, 0) };
-                // The limit date defaults to 30 days after today.
-                _dateText.Date = DateTime.Today.AddDays(30);
-
-                sendBtn = new UI.BaseButton(GetText("sendButton"),UIStyle.Secondary,true)
-                {
-                    BackgroundColor = UIHelper.GetUIColor("successGreen"),
-                    TextColor = Color.White
-                };
-                sendBtn.Clicked += (sender, args) =>
-                {
-                    // Disabling the button first stops a second tap from sending a duplicate alert
-                    // while one is in flight. Every exit path of SendStopLoss turns it back on:
-                    // SetError, the post-response step and the catch block.
-                    sendBtn.IsEnabled = false;
-                    SendStopLoss();
-                };
-
-
-                Title = GetText("title");
-
-                Content = new StackLayout
-                {
-                    VerticalOptions = LayoutOptions.Start,
-                    Children =
+                    UIHelper.CreatePanelSelector(String.Format("Comitente Nro. {0}", App.AppInfo.AccountNumber), (s, e) => Navigation.PopAsync(), true),
+                    new StackLayout
                     {
-                        UIHelper.CreatePanelSelector(String.Format("Comitente Nro. {0}", App.AppInfo.AccountNumber), (s, e) => Navigation.PopAsync(), true),
-                        new StackLayout
+                        Margin = new Thickness(20, 20),
+                        Padding = new Thickness(3, 3),
+                        BackgroundColor = Color.White,
+                        HorizontalOptions = new LayoutOptions(LayoutAlignment.Center, true),
+                        Children =
                         {
-                            Margin = new Thickness(20, 20),
-                            Padding = new Thickness(3, 3),
-                            BackgroundColor = Color.White,
-                            HorizontalOptions = new LayoutOptions(LayoutAlignment.Center, true),
-                            Children =
+                            new StackLayout
                             {
-                                new StackLayout
-                                {
-                                    Padding = new Thickness(0, 10),
-                                    Children = {new Label {HorizontalTextAlignment = TextAlignment.Center,Text = "Alertas de Precios", FontSize = 25, TextColor = Color.Black}}
-                                },
-                                UIHelper.CreateSideBySideGrid(
-                                    UIHelper.CreateLabel("Especie:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
-                                    _stockText,new Thickness(20,0,0,0)),
-                                UIHelper.CreateSideBySideGrid(
-                                    UIHelper.CreateLabel("Precio Alza:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
-                                    _raisePriceText,new Thickness(20,0,0,0)),
-                                UIHelper.CreateSideBySideGrid(
-                                    UIHelper.CreateLabel("Precio Baja:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
-                                    _lowPriceText,new Thickness(20,0,0,0)),
-                                UIHelper.CreateSideBySideGrid(
-                                    UIHelper.CreateLabel("Fecha Limite:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
-                                    _dateText,new Thickness(20,0,0,0)),
-                                sendBtn,
-                                FormActivityIndicator,
-                                _resultLabel,
-                                UIHelper.CreateLabel(GetText("firstDisclaimer"),TextAlignment.Center,false,Color.Black,null,null,12),
-                                UIHelper.CreateLabel(GetText("secondDisclaimer"),TextAlignment.Center,false,Color.Black,null,null,12)
-                            }
-                        },
-                    }
-                };
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+                                Padding = new Thickness(0, 10),
+                                Children = {new Label {HorizontalTextAlignment = TextAlignment.Center,Text = "Alertas de Precios", FontSize = 25, TextColor = Color.Black}}
+                            },
+                            UIHelper.CreateSideBySideGrid(
+                                UIHelper.CreateLabel("Especie:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
+                                _stockText,new Thickness(20,0,0,0)),
+                            UIHelper.CreateSideBySideGrid(
+                                UIHelper.CreateLabel("Precio Alza:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
+                                _raisePriceText,new Thickness(20,0,0,0)),
+                            UIHelper.CreateSideBySideGrid(
+                                UIHelper.CreateLabel("Precio Baja:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
+                                _lowPriceText,new Thickness(20,0,0,0)),
+                            UIHelper.CreateSideBySideGrid(
+                                UIHelper.CreateLabel("Fecha Limite:", TextAlignment.End, true, null, null, null, 12,TextAlignment.Center),
+                                _dateText,new Thickness(20,0,0,0)),
+                            sendBtn,
+                            FormActivityIndicator,
+                            _resultLabel,
+                            UIHelper.CreateLabel(GetText("firstDisclaimer"),TextAlignment.Center,false,Color.Black,null,null,12),
+                            UIHelper.CreateLabel(GetText("secondDisclaimer"),TextAlignment.Center,false,Color.Black,null,null,12)
+                        }
+                    },
+                }
+            };
         }
 
         /// <summary>

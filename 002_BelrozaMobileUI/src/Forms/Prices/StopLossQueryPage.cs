@@ -42,10 +42,10 @@ namespace Belroza.Mobile.UI.Forms.Prices
             await Initialize();
         }
 
-        internal async override Task<View> CreateView(StopLossHeaderModel orderStatusModel)
+        internal async override Task<View> CreateView(StopLossHeaderModel model)
         {
-            var nuevaPAtButton = new BaseButton(GetText("newButton"), UIStyle.Secondary, true, null, true, LayoutOptions.CenterAndExpand, 15);
-            nuevaPAtButton.Clicked += (sender, args) =>
+            var newAlertButton = new BaseButton(GetText("newButton"), UIStyle.Secondary, true, null, true, LayoutOptions.CenterAndExpand, 15);
+            newAlertButton.Clicked += (sender, args) =>
             {
                 Navigation.PushAsync(new StopLossPage());
             };
@@ -63,7 +63,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
             // With no alerts, the layout holds only the activity indicator and the new-alert
             // button.
-            foreach (var order in orderStatusModel.OrderStatusHeaders)
+            foreach (var alert in model.StopLossHeaders)
             {
 
                 var basicDataGrid = new Grid
@@ -89,7 +89,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                         new Label
                         {
                             TextColor = Color.White,
-                            Text = order.EndPrice == decimal.Zero ? "-" : order.EndPrice.ToString(SysVar.DecimalFormat),
+                            Text = alert.EndPrice == decimal.Zero ? "-" : alert.EndPrice.ToString(SysVar.DecimalFormat),
                             HorizontalTextAlignment = TextAlignment.End
                         }
                     }
@@ -112,7 +112,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                         new Label
                         {
                             TextColor = Color.White,
-                            Text = order.StartPrice == decimal.Zero ? "-" : order.StartPrice.ToString(SysVar.DecimalFormat),
+                            Text = alert.StartPrice == decimal.Zero ? "-" : alert.StartPrice.ToString(SysVar.DecimalFormat),
                             HorizontalTextAlignment = TextAlignment.End
                         }
                     }
@@ -134,7 +134,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                         new Label
                         {
                             TextColor = Color.Gray,
-                            Text = order.EndDate,
+                            Text = alert.EndDate,
                             HorizontalTextAlignment = TextAlignment.End
                         }
                     }
@@ -154,7 +154,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                 deleteButton.Clicked += (sender, args) => {
                     // The upper (green) box shows StartPrice and the lower (red) box EndPrice, so
                     // StartPrice is passed as priceUp and EndPrice as priceDown.
-                    AnulaStopLoss(deleteButton,order.Ticker,order.StartPrice,order.EndPrice);                    
+                    AnulaStopLoss(deleteButton,alert.Ticker,alert.StartPrice,alert.EndPrice);                    
                 };
 
                 var cancelStack = new StackLayout
@@ -170,7 +170,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
                             HorizontalOptions =LayoutOptions.FillAndExpand,
                             Children =
                             {
-                                createTickerLabel(order.Ticker),
+                                CreateTickerLabel(alert.Ticker),
                                 deleteButton
                             }
                         },
@@ -182,12 +182,12 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
                 layout.Children.Add(cancelStack);
             }
-            layout.Children.Add(nuevaPAtButton);
+            layout.Children.Add(newAlertButton);
 
             return layout;
         }
 
-        private Label createTickerLabel(string ticker)
+        private Label CreateTickerLabel(string ticker)
         {
             var label = new Label
             {
@@ -202,7 +202,7 @@ namespace Belroza.Mobile.UI.Forms.Prices
 
         /// <summary>
         /// priceUp and priceDown arrive as the caller passes them; see the call above for which
-        /// order field feeds each.
+        /// alert field feeds each.
         /// </summary>
         async void AnulaStopLoss(Button btn, string ticker, decimal priceUp, decimal priceDown)
         {
@@ -258,13 +258,12 @@ namespace Belroza.Mobile.UI.Forms.Prices
             }
         }
 
-        internal override View CreateHeader(StopLossHeaderModel acountBrief)
+        internal override View CreateHeader(StopLossHeaderModel model)
         {
-            var grid = new StackLayout();
-            return grid;
+            return new StackLayout();
         }
 
-        internal override View CreateFooter(StopLossHeaderModel acountBrief)
+        internal override View CreateFooter(StopLossHeaderModel model)
         {
             var grid = new Grid();
             grid.HorizontalOptions = LayoutOptions.FillAndExpand;

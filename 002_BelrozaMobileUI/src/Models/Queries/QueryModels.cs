@@ -34,7 +34,7 @@ namespace Belroza.Mobile.UI.Models.Queries
     public class StopLossHeaderModel : BaseModel
     {
         [JsonProperty("result")]
-        public List<StopLossHeader> OrderStatusHeaders { get; set; } = new List<StopLossHeader>();
+        public List<StopLossHeader> StopLossHeaders { get; set; } = new List<StopLossHeader>();
     }
 
     /// <summary>

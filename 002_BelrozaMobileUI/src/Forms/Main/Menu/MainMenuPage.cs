@@ -131,9 +131,7 @@ namespace Belroza.Mobile.UI.Forms.Main.Menu
     {
         public MainMenuPageMenuListView(List<BelrozaMenuItem> menuItems)
         {
-            var data = menuItems;
-
-            ItemsSource = data;
+            ItemsSource = menuItems;
             VerticalOptions = LayoutOptions.FillAndExpand;
             BackgroundColor = Color.Gray;
             // This overrides the gray set on the previous line.

@@ -37,7 +37,7 @@ namespace Belroza.Mobile.Services.Prices
                 model.BuyOfferBook = new System.Collections.ObjectModel.ObservableCollection<OfferBook>(stock.StockDepthBox.PriceDepthBox.BuySide.Select(buyOffer => new OfferBook { Quantity = buyOffer.BuyQuantity, Price = buyOffer.BuyPrice, Position = buyOffer.Pos }));
                 // The sell side reads SellQuantity and SellPrice from each level; Pos is carried
                 // over as the position.
-                model.SellOfferBook = new System.Collections.ObjectModel.ObservableCollection<OfferBook>(stock.StockDepthBox.PriceDepthBox.SellSide.Select(buyOffer => new OfferBook { Quantity = buyOffer.SellQuantity, Price = buyOffer.SellPrice, Position = buyOffer.Pos }));
+                model.SellOfferBook = new System.Collections.ObjectModel.ObservableCollection<OfferBook>(stock.StockDepthBox.PriceDepthBox.SellSide.Select(sellOffer => new OfferBook { Quantity = sellOffer.SellQuantity, Price = sellOffer.SellPrice, Position = sellOffer.Pos }));
             }
         }
     }
