@@ -44,7 +44,7 @@ namespace Belroza.Mobile.UI.Forms.Queries
 
             foreach(var header in orderStatusModel.OrderStatusHeaders)
             {
-                var card = new BaseCard(new System.Collections.Generic.List<View>() { createTickerLabel(header.Ticker), CreateOrderGrid(header) });
+                var card = new BaseCard(new System.Collections.Generic.List<View>() { CreateTickerLabel(header.Ticker), CreateOrderGrid(header) });
                 container.Children.Add(card);
             }
 
@@ -206,7 +206,7 @@ namespace Belroza.Mobile.UI.Forms.Queries
             return ordBuySell;
         }
 
-        private Label createTickerLabel(string ticker)
+        private Label CreateTickerLabel(string ticker)
         {
             var label = new Label
             {
@@ -220,12 +220,12 @@ namespace Belroza.Mobile.UI.Forms.Queries
             return label;
         }
 
-        internal override View CreateHeader(OrderStatusModel acountBrief)
+        internal override View CreateHeader(OrderStatusModel model)
         {
             return new StackLayout();
         }
 
-        internal override View CreateFooter(OrderStatusModel acountBrief)
+        internal override View CreateFooter(OrderStatusModel model)
         {
             return new Grid { HorizontalOptions = LayoutOptions.FillAndExpand, RowSpacing = 0, ColumnSpacing = 0,
                 MinimumHeightRequest = 15, Padding = new Thickness(2, 2, 2, 2) };

@@ -159,26 +159,26 @@ namespace Belroza.Mobile.UI.Forms.Queries
         /// </summary>
         private StackLayout GetApplicationsLayout(List<OrderAplication> applications)
         {
-            var list = new Grid() { HorizontalOptions = LayoutOptions.FillAndExpand, RowSpacing = 0, ColumnSpacing = 0 };
+            var grid = new Grid() { HorizontalOptions = LayoutOptions.FillAndExpand, RowSpacing = 0, ColumnSpacing = 0 };
             int row = 0;
 
-            list.Children.Add(CreateLabel("Fecha", TextAlignment.Start, bold: true, fontSize: 12), 0, row);
-            list.Children.Add(CreateLabel("Hora", TextAlignment.Start, bold: true, fontSize: 12), 1, row);
-            list.Children.Add(CreateLabel("Cantidad", TextAlignment.End, bold: true, fontSize: 12), 2, row);
-            list.Children.Add(CreateLabel("Precio", TextAlignment.End, bold: true, fontSize: 12), 3, row);
-            list.Children.Add(CreateLabel("Importe", TextAlignment.End, bold: true, fontSize: 12), 4, row);
+            grid.Children.Add(CreateLabel("Fecha", TextAlignment.Start, bold: true, fontSize: 12), 0, row);
+            grid.Children.Add(CreateLabel("Hora", TextAlignment.Start, bold: true, fontSize: 12), 1, row);
+            grid.Children.Add(CreateLabel("Cantidad", TextAlignment.End, bold: true, fontSize: 12), 2, row);
+            grid.Children.Add(CreateLabel("Precio", TextAlignment.End, bold: true, fontSize: 12), 3, row);
+            grid.Children.Add(CreateLabel("Importe", TextAlignment.End, bold: true, fontSize: 12), 4, row);
 
             row++;
 
             foreach (var item in applications)
             {
-                list.Children.Add(CreateLabel(item.ExecutionDate, TextAlignment.Start, fontSize: 12), 0, row);
-                list.Children.Add(CreateLabel(item.Hour, TextAlignment.Start, fontSize: 12), 1, row);
-                list.Children.Add(CreateLabel(item.Quantity.ToString(SysVar.IntegerFormat), TextAlignment.End, fontSize: 12), 2, row);
-                list.Children.Add(CreateLabel(item.Price.ToString(SysVar.DecimalFormat), TextAlignment.End, fontSize: 12), 3, row);
+                grid.Children.Add(CreateLabel(item.ExecutionDate, TextAlignment.Start, fontSize: 12), 0, row);
+                grid.Children.Add(CreateLabel(item.Hour, TextAlignment.Start, fontSize: 12), 1, row);
+                grid.Children.Add(CreateLabel(item.Quantity.ToString(SysVar.IntegerFormat), TextAlignment.End, fontSize: 12), 2, row);
+                grid.Children.Add(CreateLabel(item.Price.ToString(SysVar.DecimalFormat), TextAlignment.End, fontSize: 12), 3, row);
                 // The amount uses the integer format with a leading dollar sign, while price keeps
                 // decimals.
-                list.Children.Add(CreateLabel(item.Amount.ToString("$" + SysVar.IntegerFormat), TextAlignment.End, fontSize: 12), 4, row);
+                grid.Children.Add(CreateLabel(item.Amount.ToString("$" + SysVar.IntegerFormat), TextAlignment.End, fontSize: 12), 4, row);
                 row++;
             }
 
@@ -199,7 +199,7 @@ namespace Belroza.Mobile.UI.Forms.Queries
                                             HorizontalTextAlignment = TextAlignment.Start
                                         }
                     },                    
-                    list 
+                    grid 
                 }};
         }
 
@@ -226,13 +226,13 @@ namespace Belroza.Mobile.UI.Forms.Queries
         private async void ShowCancelOrder(string ticker, int orderNumber, int? stockNumber)
         {
             // The answer is awaited, so IsBusy and the follow-up call start on the main thread.
-            var r = await DisplayAlert("Anular", 
+            var confirmed = await DisplayAlert("Anular", 
                 String.Format("Esta seguro que desea anular la orden? \r\nNúmero: {0} \r\nEspecie: {1}",
                     orderNumber, ticker),
                    "Aceptar", "Cancelar");
             // The boolean result is true only when the user taps "Aceptar"; "Cancelar" leaves the
             // order untouched.
-            if (r)
+            if (confirmed)
             {
                 IsBusy = true;
                 SendCancelOrder(ticker, orderNumber, stockNumber);

@@ -13,12 +13,12 @@ namespace Belroza.Mobile.UI.Forms.Test
 	{
 		public NoConnectionPage()
 		{
-			Button reTryButton = new Button
+			Button retryButton = new Button
 			{
 				Text = "Reintentar"
 			};
 
-			reTryButton.Clicked += (sender, args) => {
+			retryButton.Clicked += (sender, args) => {
 				// Navigation happens only when the settings load; otherwise this page stays and
 				// the user can retry.
 				if (App.GetSettings(BaseHelpers.Const.Company, BaseHelpers.Const.Version))
@@ -27,7 +27,7 @@ namespace Belroza.Mobile.UI.Forms.Test
 				}
 			};
 
-			var vars = new StackLayout
+			var layout = new StackLayout
 			{
 				Children = {
 					new Image
@@ -37,11 +37,11 @@ namespace Belroza.Mobile.UI.Forms.Test
 					new Label {
 						Text = "Necesita una conexion a internet para poder utilizar nuestra aplicacion."
 					},
-					reTryButton
+					retryButton
 				}
 			};
 
-			Content = vars;
+			Content = layout;
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Belroza.Mobile.UI.Forms.User
                 Navigation.PopModalAsync();
             };
 
-            StackLayout vars = new StackLayout
+            StackLayout layout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Padding = new Thickness(5),
@@ -108,7 +108,7 @@ namespace Belroza.Mobile.UI.Forms.User
                 }
             };
 
-            Content = vars;
+            Content = layout;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Belroza.Mobile.UI.Forms.User
         {
             // The "ContactUrl" template may take placeholders {0} to {4}, filled in the order
             // name, lastname, telephone, email, message, each escaped for the URL.
-            string auth = string.Format(SysVar.GetUrl("ContactUrl"), Uri.EscapeDataString(name), Uri.EscapeDataString(lastname), Uri.EscapeDataString(telephone), Uri.EscapeDataString(email), Uri.EscapeDataString(message));
+            string url = string.Format(SysVar.GetUrl("ContactUrl"), Uri.EscapeDataString(name), Uri.EscapeDataString(lastname), Uri.EscapeDataString(telephone), Uri.EscapeDataString(email), Uri.EscapeDataString(message));
 
             var content = new FormUrlEncodedContent(new[]
             {
@@ -185,7 +185,7 @@ namespace Belroza.Mobile.UI.Forms.User
             _resultLabel.Text = string.Empty;
 
             // An empty answer is a failed request.
-            return !string.IsNullOrEmpty(await ConnectionService.PostAsync(auth, App.Token, content));
+            return !string.IsNullOrEmpty(await ConnectionService.PostAsync(url, App.Token, content));
 
         }
         async Task<bool> Get(string name, string lastname, string telephone, string email, string message)
@@ -193,7 +193,7 @@ namespace Belroza.Mobile.UI.Forms.User
             // Started without awaiting, so Token may still be unset when the request below runs.
             GetProviderToken();
 
-            string auth = SysVar.GetUrl("ContactUrl");
+            string url = SysVar.GetUrl("ContactUrl");
 
             // The JSON text is serialized, so no field changes its structure. Name is
             // "lastname name", for example "Perez Ana".
@@ -201,9 +201,9 @@ namespace Belroza.Mobile.UI.Forms.User
 
             // The "ContactUrl" template must contain a {0} placeholder; it receives the whole
             // object, braces included, escaped for the URL.
-            auth = string.Format(auth, Uri.EscapeDataString(data));
+            url = string.Format(url, Uri.EscapeDataString(data));
 
-            var httpResult = await HttpRequestHelper.RunAsync<ContactModel>(auth, (int)RequestType.Get);
+            var httpResult = await HttpRequestHelper.RunAsync<ContactModel>(url, (int)RequestType.Get);
             return httpResult != null;
         }
 
@@ -212,7 +212,7 @@ namespace Belroza.Mobile.UI.Forms.User
             Token = await ConnectionService.RunAsync(SysVar.GetUrl("ProviderUrl"), (int)RequestType.Get);
         }
 
-        private void ll(object sender, EventArgs args)
+        private void Close(object sender, EventArgs args)
         {
             Navigation.PopModalAsync();
         }

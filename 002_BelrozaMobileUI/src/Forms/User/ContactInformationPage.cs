@@ -33,7 +33,7 @@ namespace Belroza.Mobile.UI.Forms.User
                 }, false));
 
             // Wrapped in a ScrollView because the contact list can grow past the screen height.
-            Content = new ScrollView { Content = container as View };
+            Content = new ScrollView { Content = container };
         }
 
         /// <summary>
@@ -43,21 +43,21 @@ namespace Belroza.Mobile.UI.Forms.User
         public List<View> CreateContact() 
         {
             var contacts = App.Contacts;
-            var _result = new List<View>();
+            var result = new List<View>();
             // Throws if App.Contacts or its Result is null; an empty list yields no rows.
             foreach (var contact in contacts.Result.ContactList)
             {
 
-                _result.Add(new BaseLabel(contact.Name, UIStyle.NORMAL, 25, null, Color.Black) { HorizontalOptions = LayoutOptions.Start });
-                _result.Add(new BaseLabel(contact.Figure, UIStyle.NORMAL, 22, null, Color.Black));
+                result.Add(new BaseLabel(contact.Name, UIStyle.NORMAL, 25, null, Color.Black) { HorizontalOptions = LayoutOptions.Start });
+                result.Add(new BaseLabel(contact.Figure, UIStyle.NORMAL, 22, null, Color.Black));
                 // A fixed 40-point icon width keeps the mail and phone texts aligned across
                 // contacts.
-                _result.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Image { Source = "mail.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, WidthRequest = 40 }, new BaseLabel(contact.Email, UIStyle.NORMAL, 16, null, Color.Black) { VerticalOptions = LayoutOptions.Center } } });
-                _result.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Image { Source = "tel.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, WidthRequest = 40 }, new BaseLabel(contact.Telephone, UIStyle.NORMAL, 16, null, Color.Black) { VerticalOptions = LayoutOptions.Center } } });
-                _result.Add(new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 2, BackgroundColor = UIHelper.GetPrimaryColor(), Margin = new Thickness(0, 10) });
+                result.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Image { Source = "mail.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, WidthRequest = 40 }, new BaseLabel(contact.Email, UIStyle.NORMAL, 16, null, Color.Black) { VerticalOptions = LayoutOptions.Center } } });
+                result.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new Image { Source = "tel.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, WidthRequest = 40 }, new BaseLabel(contact.Telephone, UIStyle.NORMAL, 16, null, Color.Black) { VerticalOptions = LayoutOptions.Center } } });
+                result.Add(new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 2, BackgroundColor = UIHelper.GetPrimaryColor(), Margin = new Thickness(0, 10) });
             }
 
-            return _result;
+            return result;
 
         }
     }

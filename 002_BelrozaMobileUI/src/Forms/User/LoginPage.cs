@@ -230,12 +230,12 @@ namespace Belroza.Mobile.UI.Forms.User
 				buttonSection.Children.Add(onboardingButton);
 			}
 
-			AbsoluteLayout al = new AbsoluteLayout
+			AbsoluteLayout layout = new AbsoluteLayout
 			{
 			};
-			al.Children.Add(image, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+			layout.Children.Add(image, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
-			al.Children.Add(new StackLayout
+			layout.Children.Add(new StackLayout
 			{
 				Padding = new Thickness(5, 2, 5, 2),
 				BackgroundColor = string.IsNullOrEmpty(GetUIProperty("backgroundColor")) ? Color.Transparent : Xamarin.Forms.Color.FromHex(GetUIProperty("backgroundColor")),
@@ -316,7 +316,7 @@ namespace Belroza.Mobile.UI.Forms.User
 				}
             }, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             
-            Content = al;
+            Content = layout;
 		}
 
         /// <summary>

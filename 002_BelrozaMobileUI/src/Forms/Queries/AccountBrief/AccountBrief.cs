@@ -50,14 +50,14 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
         /// <summary>
         /// Crea la vista del tema
         /// </summary>
-        internal override async Task<View> CreateView(AccountBriefModel acountBrief)
+        internal override async Task<View> CreateView(AccountBriefModel model)
         {
 
             // The holdings are refreshed before the error check, so an error response still
             // updates App.Holdings with any assets it carries.
-            if (acountBrief.Header != null)
+            if (model.Header != null)
             {
-                foreach (var item in acountBrief.Header.Assets)
+                foreach (var item in model.Header.Assets)
                 {
                     await UpdateHolding(item);
                 }
@@ -79,9 +79,9 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
 
             // When the model has an error description or no header, the alert is shown and only
             // the bare layout is returned, with no panels or chart.
-            if (acountBrief.Error != null && !string.IsNullOrEmpty(acountBrief.Error.Descripcion) || acountBrief.Header == null)
+            if (model.Error != null && !string.IsNullOrEmpty(model.Error.Descripcion) || model.Header == null)
             {
-                ShowDialog(string.IsNullOrEmpty(acountBrief.Error?.Descripcion) ? GetGeneralText("queryError") : acountBrief.Error.Descripcion);
+                ShowDialog(string.IsNullOrEmpty(model.Error?.Descripcion) ? GetGeneralText("queryError") : model.Error.Descripcion);
                 return mainLayout;
             }
 
@@ -89,11 +89,11 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
 
             // One tappable panel per total detail. Each panel's chart slice uses the same color as
             // its panel.
-            foreach (var item in acountBrief.Header.Totals.Details)
+            foreach (var item in model.Header.Totals.Details)
             {
                 var tapGesture = new TapGestureRecognizer();
 
-                var panelSettings = GetPanelSetting(item.Type, acountBrief);
+                var panelSettings = GetPanelSetting(item.Type, model);
 
                 tapGesture.Tapped += panelSettings.Event;
 
@@ -243,12 +243,12 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
 
 
 
-        internal override View CreateHeader(AccountBriefModel acountBrief)
+        internal override View CreateHeader(AccountBriefModel model)
         {
             return new StackLayout();
         }
 
-        internal override View CreateFooter(AccountBriefModel acountBrief)
+        internal override View CreateFooter(AccountBriefModel model)
         {
             var decimalFormat = SysVar.GetClient("decimalStringFormat");
 
@@ -273,7 +273,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
                         TextColor = UIHelper.GetBackgroundHeaderContrast(),
                         FontSize = 20,
                         HorizontalOptions = LayoutOptions.EndAndExpand,
-                        Text = acountBrief.Header.Totals.Total.ToString("$"+ decimalFormat),
+                        Text = model.Header.Totals.Total.ToString("$"+ decimalFormat),
                         FontAttributes = FontAttributes.Bold
                     }
                 }
@@ -311,7 +311,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
         private AccountBriefPanelSetting GetPanelSetting(int type, AccountBriefModel model)
         {
 
-            var def = new AccountBriefPanelSetting();
+            var setting = new AccountBriefPanelSetting();
 
             // Types above 11 all use the icon and color of code 12.
             int lastType = 12;
@@ -320,8 +320,8 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
 
 
 
-            def.Source = type <= 11 ? def.Source = string.Format(iconsFormat, type) : string.Format(iconsFormat, lastType);
-            def.Color = type > 11 ? AccountBriefHelper.GetColor(lastType) : AccountBriefHelper.GetColor(type);
+            setting.Source = type <= 11 ? string.Format(iconsFormat, type) : string.Format(iconsFormat, lastType);
+            setting.Color = type > 11 ? AccountBriefHelper.GetColor(lastType) : AccountBriefHelper.GetColor(type);
 
             // lastType is a local that is not read after this point, so this block changes no
             // result.
@@ -337,33 +337,33 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountBrief
             // arrow.
             if (type >= 1 && type <= 9)
             {
-                def.Event += (sender, args) =>
+                setting.Event += (sender, args) =>
                 {
                     App.SetPage("AccountBriefDetail", model);
                 };
 
-                def.DoAction = true;
+                setting.DoAction = true;
             }
 
             if (type == 10)
             {
-                def.Event += (sender, args) =>
+                setting.Event += (sender, args) =>
                 {
                     App.SetPage("AccountStatement");
                 };
-                def.DoAction = true;
+                setting.DoAction = true;
             }
 
             if (type >= 11)
             {
-                def.Event += (sender, args) =>
+                setting.Event += (sender, args) =>
                 {
                     App.SetPage("AccountStatementDollar", false);
                 };
-                def.DoAction = true;
+                setting.DoAction = true;
             }
 
-            return def;
+            return setting;
         }
 
     }

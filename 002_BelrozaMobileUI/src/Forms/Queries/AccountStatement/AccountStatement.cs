@@ -63,8 +63,8 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
         {
             if (param == null || param.Length != 3)
             {
-                DateTime startgDate = DateTime.Now.AddMonths(-1);
-                return new DateTime(startgDate.Year, startgDate.Month, 1);
+                DateTime lastMonth = DateTime.Now.AddMonths(-1);
+                return new DateTime(lastMonth.Year, lastMonth.Month, 1);
             }
 
             // Dates travel as dd/MM/yyyy strings, so picker values must be written back in that
@@ -169,24 +169,24 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
 
 
 
-        internal override async Task<View> CreateView(AccountStatementModel acountBrief)
+        internal override async Task<View> CreateView(AccountStatementModel model)
         {
             StackLayout containerStack = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Vertical, Padding = new Thickness(2) };
             var accountStatementCards = new List<BaseCard>();
             // A null item list produces no cards; the totals section is still built.
-            if (acountBrief.AccountStatementDetail.AccountStatementItems != null)
+            if (model.AccountStatementDetail.AccountStatementItems != null)
             {
                 // Pesos data is a flat list shown as one card; dollar data is a list of groups,
                 // one card per currency.
                 if (_pesos)
                 {
-                    accountStatementCards.Add(GetAccountStatementsCards(acountBrief.AccountStatementDetail.AccountStatementItems, "PESOS"));
+                    accountStatementCards.Add(GetAccountStatementsCards(model.AccountStatementDetail.AccountStatementItems, "PESOS"));
                 }
                 else
                 {
-                    foreach (var asi in acountBrief.AccountStatementDetail.AccountStatementItems)
+                    foreach (var currencyGroup in model.AccountStatementDetail.AccountStatementItems)
                     {
-                        accountStatementCards.Add(GetAccountStatementsCards(asi.Items, asi.Currency));  
+                        accountStatementCards.Add(GetAccountStatementsCards(currencyGroup.Items, currencyGroup.Currency));  
                     }
                 }
             }
@@ -196,14 +196,14 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
             var linesCounter = 0;
             // Brief must not be null here; each entry becomes one striped name and amount line
             // using the decimal format.
-            foreach (var item in acountBrief.AccountStatementDetail.Brief)
+            foreach (var item in model.AccountStatementDetail.Brief)
             {
                 var backgroundColor = linesCounter % 2 != 0 ? UIHelper.GetUIColor("unEvenRowBackgroundColor") : Color.Default;
-                var reParsedTotal = CreateLabel(item.Amount.ToString("$" + decimalFormat), TextAlignment.End, true, Color.Black, backgroundColor, null, 13);
-                reParsedTotal.HorizontalOptions = LayoutOptions.FillAndExpand;
+                var totalLabel = CreateLabel(item.Amount.ToString("$" + decimalFormat), TextAlignment.End, true, Color.Black, backgroundColor, null, 13);
+                totalLabel.HorizontalOptions = LayoutOptions.FillAndExpand;
                 var totalsStackInner = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = backgroundColor };
                 totalsStackInner.Children.Add(CreateLabel(item.Name, TextAlignment.Start, true, Color.Black, backgroundColor, null, 13));
-                totalsStackInner.Children.Add(reParsedTotal);
+                totalsStackInner.Children.Add(totalLabel);
 
                 containerStack.Children.Add(totalsStackInner);
                 ++linesCounter;
@@ -229,7 +229,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
             var toDate = new BaseDatePicker(GetEndDate(), dateSelected: (x, e) => { param[2] = e.NewDate.ToString(DateFormat); });
             // The button is disabled while the query runs so repeated taps do not start
             // overlapping loads.
-            var ok = new BaseButton("Buscar", UIStyle.BaseHorizontal, onClick: async (b, e) =>
+            var searchButton = new BaseButton("Buscar", UIStyle.BaseHorizontal, onClick: async (b, e) =>
             {
                 (b as BaseButton).IsEnabled = false;
                 await GetExternalData();
@@ -239,7 +239,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
             StackLayout innerStack = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing=2, HorizontalOptions = LayoutOptions.CenterAndExpand};
             innerStack.Children.Add(fromDate);
             innerStack.Children.Add(toDate);
-            innerStack.Children.Add(ok);
+            innerStack.Children.Add(searchButton);
             return new BaseCard(innerStack);
         }
 
@@ -266,12 +266,12 @@ namespace Belroza.Mobile.UI.Forms.Queries.AccountStatement
         /// <summary>
         /// Header and footer are empty; all content lives in CreateView.
         /// </summary>
-        internal override View CreateHeader(AccountStatementModel acountBrief)
+        internal override View CreateHeader(AccountStatementModel model)
         {
             return new StackLayout();
         }
 
-        internal override View CreateFooter(AccountStatementModel acountBrief)
+        internal override View CreateFooter(AccountStatementModel model)
         {
             return new StackLayout();
         }

@@ -8,9 +8,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Menu
     {
         public QueriesMenuListView(List<BelrozaMenuItem> menuItems)
         {
-            List<BelrozaMenuItem> data = menuItems;
-
-            ItemsSource = data;
+            ItemsSource = menuItems;
             VerticalOptions = LayoutOptions.FillAndExpand;
             BackgroundColor = Color.Transparent;
 

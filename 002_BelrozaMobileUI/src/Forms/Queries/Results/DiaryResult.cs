@@ -27,7 +27,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
         {
             Title = "Resultado del día";
             SysVarUrl = "DailyResult";
-            Icon = (FileImageSource)"@android:color/transparent";
+            Icon = "@android:color/transparent";
         }
 
         /// <summary>
@@ -54,13 +54,13 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             Title = "Resultado del Día";
 
 
-            // The top card holds the activity indicator and the "Actualizar" button wired to su.
+            // The top card holds the activity indicator and the "Actualizar" button wired to Refresh.
             var content = new BaseContainer
             {
                 Children = {
                     new BaseCard(new List<View> {
                         FormActivityIndicator,
-                        new BaseButton("Actualizar", UIStyle.Primary, true, null, true, null, null, su ),
+                        new BaseButton("Actualizar", UIStyle.Primary, true, null, true, null, null, Refresh ),
                     }, false),
                 }
             };
@@ -69,8 +69,8 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             {
                 // Symbols longer than 6 characters drop from size 25 to 17 so they fit the
                 // 100-wide label. For example, a 7-letter symbol gets 17.
-                var nemoNumer = item.Symbol.Length > 6 ? 17 : 25;
-                var tickerLabel = new BaseLabel(item.Symbol, UIStyle.Secondary, nemoNumer, null, Color.Black, FontAttributes.Bold) { VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand, WidthRequest = 100, HorizontalTextAlignment = TextAlignment.Center };
+                var symbolFontSize = item.Symbol.Length > 6 ? 17 : 25;
+                var tickerLabel = new BaseLabel(item.Symbol, UIStyle.Secondary, symbolFontSize, null, Color.Black, FontAttributes.Bold) { VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand, WidthRequest = 100, HorizontalTextAlignment = TextAlignment.Center };
                 // Only a positive variation is green. Zero and negative values both show red.
                 var colorCard = item.Variation > 0 ? UIHelper.GetSuccessGreen() : UIHelper.GetDangerRed();
                 var variationLabel = new BaseLabel(StringHelper.Format(item.Variation, "%"), UIStyle.Secondary, 20, null, colorCard, FontAttributes.Bold) { VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand, WidthRequest = 100, HorizontalTextAlignment = TextAlignment.End };
@@ -129,7 +129,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             };
 
             grid.CreateHeader(new[] { GetText("quantity"), GetText("price"), GetText("variationAmount") });
-            var grid2 = new StackLayout
+            var header = new StackLayout
             {
                 Spacing = 0,
                 Padding = new Thickness(2, 2),
@@ -139,7 +139,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 }
             };
 
-            return grid2;
+            return header;
         }
 
         public async Task UpdateHolding()
@@ -156,7 +156,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
         /// The button is hidden while GetExternalData runs so it cannot be tapped again
         /// mid-refresh. It is shown again once the reload finishes.
         /// </summary>
-        private async void su(object s, EventArgs e)
+        private async void Refresh(object s, EventArgs e)
         {
             var button = s as BaseButton;
             button.IsVisible = false;

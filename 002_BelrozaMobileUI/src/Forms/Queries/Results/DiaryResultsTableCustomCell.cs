@@ -16,7 +16,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
     {
         public DiaryResultsTableCustomCell()
         {
-            var FlowLayout = new Grid
+            var grid = new Grid
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 RowSpacing = 0,
@@ -28,46 +28,44 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             // "DiaryResultGridRowIndex". The key must be set to an int before the first cell is
             // built, or the lookup and cast throw. The same key is shared with
             // StockResultsTableCustomCell.
-            int SctockCellRowIndex = (int)Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"];
+            int rowIndex = (int)Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"];
 
             int FontSize = 12;
 
-            // Variable names don't match the bound fields (Tic shows Price, Cantidad shows
-            // Ticker), so go by the lambda when editing.
-            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.MoneyDecimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
-            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5));
-            var Compra = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
-            var Venta = UIHelper.CreateLabel<DiaryResultModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15);
+            var price = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.MoneyDecimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var ticker = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5));
+            var quantity = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var variation = UIHelper.CreateLabel<DiaryResultModel>(x => x.Variation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15);
             // The background layout is bound to VariationAmount. The label inside uses white text
             // so it stays readable on that background.
-            var Limite = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.VariationAmount);
-            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.VariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: FontSize, textColor: Color.White, thickness: new Thickness(5, 5)));
+            var variationAmount = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.VariationAmount);
+            variationAmount.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.VariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: FontSize, textColor: Color.White, thickness: new Thickness(5, 5)));
 
-            FlowLayout.Children.Add(Compra, 0, 0);
-            FlowLayout.Children.Add(Tic, 1, 0);
-            FlowLayout.Children.Add(Limite, 2, 0);
+            grid.Children.Add(quantity, 0, 0);
+            grid.Children.Add(price, 1, 0);
+            grid.Children.Add(variationAmount, 2, 0);
 
             // StartAndExpand and EndAndExpand push ticker and variation to opposite ends of the
             // top row.
-            Cantidad.HorizontalOptions = LayoutOptions.StartAndExpand;
-            Venta.HorizontalOptions = LayoutOptions.EndAndExpand;
+            ticker.HorizontalOptions = LayoutOptions.StartAndExpand;
+            variation.HorizontalOptions = LayoutOptions.EndAndExpand;
 
             var StockCell = new StackLayout
             {
                 Spacing = 0,
                 Padding = new Thickness(0, 0),
-                BackgroundColor = SctockCellRowIndex % 2 == 0 ? UIHelper.GetUIColor("unEvenRowBackgroundColor") : Color.White,
+                BackgroundColor = rowIndex % 2 == 0 ? UIHelper.GetUIColor("unEvenRowBackgroundColor") : Color.White,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Children = 
                 {
                     new StackLayout {Orientation = StackOrientation.Horizontal, 
                         Children = 
                         {
-                            Cantidad,
-                            Venta
+                            ticker,
+                            variation
                         }
                     },                            
-                    FlowLayout
+                    grid
                 }
             };
 
@@ -87,7 +85,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             View = group;
             // The counter is advanced only after this cell's colour is chosen, so each constructed
             // cell takes the next colour in order.
-            Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"] = (SctockCellRowIndex + 1);
+            Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"] = (rowIndex + 1);
         }
 
         private void OfferTap(DiaryResultModel model)

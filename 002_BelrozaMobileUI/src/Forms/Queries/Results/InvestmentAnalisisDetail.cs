@@ -33,7 +33,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             // Any exception while building shows the query error instead of crashing navigation.
             try {
 
-            StackLayout info = new StackLayout
+            StackLayout mainLayout = new StackLayout
             {
                 Margin = new Thickness(0, 10),
                 Orientation = StackOrientation.Vertical,
@@ -43,14 +43,13 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 Padding = new Thickness(10, 0)
             };
             // The shared no-connection banner goes first so it stays above the group cards.
-            info.Children.Add(noConnectionLayout);
+            mainLayout.Children.Add(noConnectionLayout);
 
-            var mainLayout = info;
             // Groups render in model order; each yields a header card and, when it has details, a
             // table right below it.
             foreach (InvestmentTotals totals in model.Details)
             {      
-                StackLayout responseLayout = new StackLayout
+                StackLayout headerLayout = new StackLayout
                 {
                     BackgroundColor = Xamarin.Forms.Color.White,
                     Orientation = StackOrientation.Horizontal,
@@ -58,14 +57,14 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                     Spacing = 5,
                 };
 
-                responseLayout.Children.Add(new Image
+                headerLayout.Children.Add(new Image
                 {
                     Source = string.Format("investmentAnalysis{0}.png", totals.IconNumber),
                     HorizontalOptions = LayoutOptions.Start,
                     HeightRequest = 60
                 });
 
-                responseLayout.Children.Add(new StackLayout {
+                headerLayout.Children.Add(new StackLayout {
                     Orientation = StackOrientation.Vertical,
                     VerticalOptions = LayoutOptions.Start,
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -89,7 +88,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                     }
                 });
 
-                mainLayout.Children.Add(responseLayout);
+                mainLayout.Children.Add(headerLayout);
 
                 if (totals.Details != null)
                 {
@@ -129,9 +128,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
 
             generalLayout.Children.Add(mainLayout);
 
-            var content = generalLayout;
-
-            Content = content;
+            Content = generalLayout;
             }catch(Exception)
             {
                 Content = new Label { Text = GetGeneralText("queryError"), TextColor = UIHelper.GetDangerRed(), HorizontalTextAlignment = TextAlignment.Center };

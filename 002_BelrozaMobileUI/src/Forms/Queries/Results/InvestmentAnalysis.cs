@@ -96,13 +96,13 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
         /// Builds one tappable panel per total, except entries 1 and 4. Entry 1 is shown inside
         /// panel 2, and entry 4 is shown by CreateFooter.
         /// </summary>
-        internal override async Task<View> CreateView(InvestmentAnalysisModel acountBrief)
+        internal override async Task<View> CreateView(InvestmentAnalysisModel model)
         {
-            var dateformat = CultureInfo.InvariantCulture;
+            var culture = CultureInfo.InvariantCulture;
             // ParseExact with "dd/MM/yy" throws if the service returns any other layout. For
             // example, "01/01/24" parses, but "01/01/2024" does not.
-            var startDummyDate = DateTime.ParseExact(acountBrief.Header.Totals[0].Date, "dd/MM/yy", dateformat);
-            var endDummyDate = DateTime.ParseExact(acountBrief.Header.Totals[4].Date, "dd/MM/yy", dateformat);
+            var startDate = DateTime.ParseExact(model.Header.Totals[0].Date, "dd/MM/yy", culture);
+            var endDate = DateTime.ParseExact(model.Header.Totals[4].Date, "dd/MM/yy", culture);
             // Any open DiaryResult pages are asked to refresh their holdings whenever this view is
             // rebuilt.
             if (App.Pages.Any(x => x.Name == "DiaryResult"))
@@ -132,7 +132,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             // The index tracks the position in Totals by hand. Each skipped entry must still
             // advance it so later panels keep their type number.
             var index = 0;
-            foreach (var detail in acountBrief.Header.Totals)
+            foreach (var detail in model.Header.Totals)
             {
                 var details = new List<InvestmentTotals> { detail };
                 // Entry 1 gets no panel of its own. Its value appears as the first line of panel
@@ -145,33 +145,33 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 // Panel 2 covers both increases and decreases, so its detail page receives
                 // Totals[2] followed by Totals[1].
                 if (index == 2)
-                    details.Add(acountBrief.Header.Totals[index-1]);
+                    details.Add(model.Header.Totals[index-1]);
 
                 var tapGesture = new TapGestureRecognizer();
-                var panelSetting = GetPanelSetting(index, details, startDummyDate, endDummyDate);
+                var panelSetting = GetPanelSetting(index, details, startDate, endDate);
                 tapGesture.Tapped += panelSetting.Event;
 
                 // A missing amount shows as zero.
-                var dummyDecimal = detail.Amount ?? decimal.Zero;
-                var dummyString = string.Empty;
+                var amount = detail.Amount ?? decimal.Zero;
+                var header = string.Empty;
                 View viewControl = null;
                 if (index == 0 || index == 3)
                 {
                     viewControl = new Label
                     {
-                        Text = dummyDecimal.ToString(SysVar.IntegerFormat),
-                        TextColor = dummyDecimal < 0
+                        Text = amount.ToString(SysVar.IntegerFormat),
+                        TextColor = amount < 0
                             ? UIHelper.GetDangerRed()
                             : Color.Default,
                         FontSize = 20,
                         HorizontalOptions = LayoutOptions.Center,
                         FontAttributes = FontAttributes.Bold
                     };
-                    dummyString = $"{detail.Name} {detail.Date}";
+                    header = $"{detail.Name} {detail.Date}";
                 }
                 if (index == 2)
                 {
-                    var dummyDecimal2 = acountBrief.Header.Totals[1].Amount ?? decimal.Zero;
+                    var increases = model.Header.Totals[1].Amount ?? decimal.Zero;
                     viewControl = new StackLayout
                     {
                         Orientation = StackOrientation.Vertical,
@@ -179,8 +179,8 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                         {
                             new Label
                             {
-                                Text = $"{acountBrief.Header.Totals[1].Name} {dummyDecimal2.ToString(SysVar.IntegerFormat)}",
-                                TextColor = dummyDecimal2 < 0
+                                Text = $"{model.Header.Totals[1].Name} {increases.ToString(SysVar.IntegerFormat)}",
+                                TextColor = increases < 0
                                     ? UIHelper.GetDangerRed()
                                     : UIHelper.GetSuccessGreen(),
                                 FontSize = 12,
@@ -189,7 +189,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                             },
                             new Label
                             {
-                                Text = $"{detail.Name} {dummyDecimal.ToString(SysVar.IntegerFormat)}",
+                                Text = $"{detail.Name} {amount.ToString(SysVar.IntegerFormat)}",
                                 TextColor = Color.FromHex("#E97017"),
                                 FontSize = 12,
                                 HorizontalOptions = LayoutOptions.Center,
@@ -197,13 +197,13 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                             }
                         }
                     };
-                    dummyString = "INCREMENTOS/DECREMENTOS";
+                    header = "INCREMENTOS/DECREMENTOS";
                 }
                 // Entry 4 is the last one and is rendered by CreateFooter. Skipping it here
                 // without incrementing the index is harmless.
                 if(index == 4)
                     continue;
-                var detailLayout = CreateBriefLayout(panelSetting.Source, dummyString, viewControl, panelSetting.Color, tapGesture, panelSetting.DoAction);
+                var detailLayout = CreateBriefLayout(panelSetting.Source, header, viewControl, panelSetting.Color, tapGesture, panelSetting.DoAction);
                 layout.Children.Add(detailLayout);
                 index++;
             }
@@ -264,16 +264,16 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             return layout;
         }
 
-        internal override View CreateHeader(InvestmentAnalysisModel acountBrief)
+        internal override View CreateHeader(InvestmentAnalysisModel model)
         {
             return new StackLayout();
         }
 
-        internal override View CreateFooter(InvestmentAnalysisModel acountBrief)
+        internal override View CreateFooter(InvestmentAnalysisModel model)
         {
             // A result of exactly zero gets the red background, as a loss does. Green is used only
             // for a strictly positive amount.
-            var itemValue = acountBrief.Header.Totals[4].Amount ?? decimal.Zero;
+            var itemValue = model.Header.Totals[4].Amount ?? decimal.Zero;
             var layout = new StackLayout
             {
                 Padding = new Thickness(30, 20),
@@ -288,7 +288,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                         TextColor = UIHelper.GetBackgroundHeaderContrast(),
                         FontSize = 20,
                         HorizontalOptions = LayoutOptions.Start,
-                        Text = acountBrief.Header.Totals[4].Name,
+                        Text = model.Header.Totals[4].Name,
                         FontAttributes = FontAttributes.Bold
                     },
                     new Label

@@ -15,16 +15,15 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
 
             BackgroundColor = UIHelper.GetBackground();
 
-            StackLayout stack = new StackLayout
+            StackLayout mainLayout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 5,
                 Padding = new Thickness(10, 10),
             };
-            stack.Children.Add(noConnectionLayout);
+            mainLayout.Children.Add(noConnectionLayout);
 
-            var mainLayout = stack;
             // A fresh recognizer is created for each card so every card keeps its own Tapped
             // handler; reusing one instance would stack handlers.
             var tapGestureRecognizer = new TapGestureRecognizer();
@@ -60,9 +59,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
                 mainLayout.Children.Add(column);
             }
 
-            var content = mainLayout;
-
-            Content = content;
+            Content = mainLayout;
         }
 
         /// <summary>

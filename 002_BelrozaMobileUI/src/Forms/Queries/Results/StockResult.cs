@@ -87,7 +87,6 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             // in step.
             var topLayout = UIHelper.CreateBackgroundLayout<VariationTotals>(x => x.StockDayTotalVariationAmount, StockPrices.Totals);
             topLayout.VerticalOptions = LayoutOptions.End;
-            topLayout.VerticalOptions = LayoutOptions.End;
             topLayout.Padding = new Thickness(20, 10);
             topLayout.Children.Add(totalAmountLabel);
 
@@ -227,14 +226,14 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
         /// One bold white header cell. The caller chooses the alignment, and the three headers all
         /// use End so they line up with the numeric columns.
         /// </summary>
-        private ContentView GetHeaderLayout(string text, TextAlignment horizontaltTextAlignment)
+        private ContentView GetHeaderLayout(string text, TextAlignment horizontalTextAlignment)
         {
             return new ContentView
             {
                 Content = new Label
                 {
                     TextColor = Color.White,
-                    HorizontalTextAlignment = horizontaltTextAlignment,
+                    HorizontalTextAlignment = horizontalTextAlignment,
                     Text = text,
                     FontAttributes = FontAttributes.Bold,
                     FontSize = 15

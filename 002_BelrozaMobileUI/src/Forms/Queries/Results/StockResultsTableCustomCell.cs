@@ -16,7 +16,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
     {
         public StockResultsTableCustomCell()
         {
-            var FlowLayout = new Grid
+            var grid = new Grid
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 RowSpacing = 0,
@@ -27,41 +27,41 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             // This reads the same "DiaryResultGridRowIndex" counter as
             // DiaryResultsTableCustomCell. It must hold an int before any cell is built, and both
             // tables advance the same count.
-            int SctockCellRowIndex = (int)Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"];
+            int rowIndex = (int)Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"];
 
             var FontSize = 12;
 
-            var Tic = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
-            var Sell = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyPrice, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
-            var Prices = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5), bold: true);
-            var Forward = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
-            var Cantidad = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15, thickness: new Thickness(5, 5));
+            var price = UIHelper.CreateLabel<DiaryResultModel>(x => x.Price, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var buyPrice = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyPrice, FormatType.Decimal, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var ticker = UIHelper.CreateLabel<DiaryResultModel>(x => x.Ticker, FormatType.Default, Color.Default, TextAlignment.Start, fontSize: 15, thickness: new Thickness(5, 5), bold: true);
+            var quantity = UIHelper.CreateLabel<DiaryResultModel>(x => x.Quantity, FormatType.Integer, Color.Default, TextAlignment.Center, fontSize: FontSize, thickness: new Thickness(5, 5));
+            var buyVariation = UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariation, FormatType.Variation, Color.Default, TextAlignment.Center, fontSize: 15, thickness: new Thickness(5, 5));
             // The background layout is bound to BuyVariationAmount. The label inside is drawn in
             // white over that colour.
-            var Limite = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.BuyVariationAmount);
-            Limite.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: 15, textColor: Color.White, thickness: new Thickness(5, 5)));
+            var buyVariationAmount = UIHelper.CreateBackgroundLayout<DiaryResultModel>(x => x.BuyVariationAmount);
+            buyVariationAmount.Children.Add(UIHelper.CreateLabel<DiaryResultModel>(x => x.BuyVariationAmount, FormatType.Money, Color.Default, TextAlignment.Center, fontSize: 15, textColor: Color.White, thickness: new Thickness(5, 5)));
 
             // Grid placement is (column, row). Columns 0–2 of row 0 carry the headline values, and
             // the same columns of row 1 carry the detail values beneath them.
-            FlowLayout.Children.Add(Prices, 0, 0);
-            FlowLayout.Children.Add(Cantidad, 1, 0);
-            FlowLayout.Children.Add(Limite, 2, 0);
-            FlowLayout.Children.Add(Forward, 0, 1);
-            FlowLayout.Children.Add(Sell, 1, 1);
-            FlowLayout.Children.Add(Tic, 2, 1);
+            grid.Children.Add(ticker, 0, 0);
+            grid.Children.Add(buyVariation, 1, 0);
+            grid.Children.Add(buyVariationAmount, 2, 0);
+            grid.Children.Add(quantity, 0, 1);
+            grid.Children.Add(buyPrice, 1, 1);
+            grid.Children.Add(price, 2, 1);
 
-            Prices.HorizontalOptions = LayoutOptions.StartAndExpand;
-            Cantidad.HorizontalOptions = LayoutOptions.EndAndExpand;
+            ticker.HorizontalOptions = LayoutOptions.StartAndExpand;
+            buyVariation.HorizontalOptions = LayoutOptions.EndAndExpand;
 
             var StockCell = new StackLayout
             {
                 Spacing = 0,
                 Padding = new Thickness(0, 0),
-                BackgroundColor = SctockCellRowIndex % 2 == 0 ? UIHelper.GetUIColor("unEvenRowBackgroundColor") : Color.White,
+                BackgroundColor = rowIndex % 2 == 0 ? UIHelper.GetUIColor("unEvenRowBackgroundColor") : Color.White,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Children = 
                 {
-                    FlowLayout
+                    grid
                 }
             };
 
@@ -79,7 +79,7 @@ namespace Belroza.Mobile.UI.Forms.Queries.Results
             View = group;
             // The counter is advanced after the colour is chosen, so the next constructed cell of
             // either table gets the opposite colour.
-            Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"] = (SctockCellRowIndex + 1);
+            Xamarin.Forms.Application.Current.Properties["DiaryResultGridRowIndex"] = (rowIndex + 1);
         }
 
         void OfferTap(StockModel model)

@@ -14,11 +14,11 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
             // Shared counter in Application.Current.Properties that the page sets to 1 before any
             // cell is built; each constructed cell takes the next value.
             var rowIndex = (int)Application.Current.Properties["DiaryResultGridRowIndex"];
-            var fs = 11;
+            var fontSize = 11;
 
-            var labelMarketName = UIHelper.CreateLabel<StockAccountChangeModel>(x => x.Name, FormatType.Default, Color.Default, TextAlignment.Start, null, fs, false, null, null, new Thickness(5, 5), true);
-            var labelMarketNumber = UIHelper.CreateLabel<StockAccountChangeModel>(x => x.Number, FormatType.Default, Color.Default, TextAlignment.End, null, fs, false, null, null, new Thickness(5, 5), false);
-            labelMarketNumber.WidthRequest = 50;
+            var accountNameLabel = UIHelper.CreateLabel<StockAccountChangeModel>(x => x.Name, FormatType.Default, Color.Default, TextAlignment.Start, null, fontSize, false, null, null, new Thickness(5, 5), true);
+            var accountNumberLabel = UIHelper.CreateLabel<StockAccountChangeModel>(x => x.Number, FormatType.Default, Color.Default, TextAlignment.End, null, fontSize, false, null, null, new Thickness(5, 5), false);
+            accountNumberLabel.WidthRequest = 50;
 
             var mainStack = new StackLayout
             {
@@ -30,7 +30,7 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
                     new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
-                        Children = { labelMarketNumber, labelMarketName }
+                        Children = { accountNumberLabel, accountNameLabel }
                     },
                 }
             };

@@ -52,10 +52,10 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
             // previous account.
             this.StockAccountListView.ItemTapped += async (sender, args) =>
             {
-                var sder = (ListView)sender;
+                var listView = (ListView)sender;
 
                 // Returns early when the tap leaves no row selected.
-                if (sder.SelectedItem == null)
+                if (listView.SelectedItem == null)
                 {
                     return;
                 }
@@ -68,7 +68,7 @@ namespace Belroza.Mobile.UI.Forms.User.StockAccount
 
                 // Clearing the selection lets the same row be tapped again and raise ItemTapped
                 // next time.
-                sder.SelectedItem = null;
+                listView.SelectedItem = null;
 
                 // Fresh empty lists, so no holdings or page history from the previous account
                 // remain.
