@@ -12,8 +12,8 @@ namespace Belroza.Mobile.UI.BaseHelpers
         /// </summary>
         public const string RegistrationToken = "RegistrationToken";
         /// <summary>
-        /// Where the settings documents are read from: a Firestore collection, or the stand-in
-        /// server that serves the same path.
+        /// Where the settings documents are read from: a Firestore collection, or a server that
+        /// serves the same path.
         /// </summary>
         public static string SettingsUrl = "https://firestore.googleapis.com/v1/projects/YOUR_PROJECT_ID/databases/(default)/documents/Routes/";
     }
