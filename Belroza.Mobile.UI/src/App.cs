@@ -88,7 +88,7 @@ namespace Belroza.Mobile.UI
         /// </summary>
         public static bool GetSettings(string company, string version)
         {
-            var json = JsonConvert.DeserializeObject<dynamic>(ConnectionService.GetAsync(Const.SettingsUrl + company + version));
+            var json = JsonConvert.DeserializeObject<dynamic>(ConnectionService.Get(Const.SettingsUrl + company + version));
             var result = string.Empty;
 
             //si el cliente no tiene acceso a internet verifico si me guardo alguna configuracion previa y los datos de usuario

@@ -9,11 +9,10 @@ namespace Belroza.Mobile.Services.Connectivity
     public static class ConnectionService
     {
         /// <summary>
-        /// Despite the name this blocks on .Result. Every failure, whether non-success status,
-        /// network error or bad URL, returns an empty string, so callers cannot tell an empty body
-        /// from an error.
+        /// Blocks on .Result. Every failure, whether non-success status, network error or bad URL,
+        /// returns an empty string, so callers cannot tell an empty body from an error.
         /// </summary>
-        public static string GetAsync(string url)
+        public static string Get(string url)
         {
             try
             {
