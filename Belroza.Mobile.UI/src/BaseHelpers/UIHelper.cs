@@ -375,9 +375,9 @@ namespace Belroza.Mobile.UI.BaseHelpers
             // Bitwise OR on two bools evaluates both sides. Either the Variation format or the
             // variationColor flag selects sign colouring. All other labels get the bold flash.
             if (format == FormatType.Variation | variationColor)
-                ChangeBackgroundVariation(label);
+                ColorByVariation(label);
             else
-                ChangeBackgroundColor(label);
+                FlashBold(label);
 
             if (bold)
                 label.FontAttributes = FontAttributes.Bold;
@@ -425,10 +425,9 @@ namespace Belroza.Mobile.UI.BaseHelpers
         #region code changes
 
         /// <summary>
-        /// Despite the name, only the font changes. Each text update flashes the label bold for 500
-        /// ms so changed figures stand out.
+        /// Each text update flashes the label bold for 500 ms so changed figures stand out.
         /// </summary>
-        public static void ChangeBackgroundColor(Label ctrl)
+        public static void FlashBold(Label ctrl)
         {
             ctrl.PropertyChanged += (s, e) =>
             {
@@ -450,7 +449,7 @@ namespace Belroza.Mobile.UI.BaseHelpers
         /// Recolours a percentage label each time its text changes: blue for zero, green for
         /// positive, red for negative. The text is then flashed bold for 500 ms.
         /// </summary>
-        public static void ChangeBackgroundVariation(Label variation)
+        public static void ColorByVariation(Label variation)
         {
             variation.PropertyChanged += (s, e) =>
             {
